@@ -1,0 +1,17 @@
+using System;
+using Park;
+using Park.BuildingsHandler;
+
+namespace BattleRoyaleTycoon {
+
+    /// <summary>
+    /// Event data naming the guest who joined a queue, entered a building or left it.
+    /// </summary>
+    public class GuestEventArgs : EventArgs {
+        public Guest guest;
+    }
+
+    public class BaseBuildingCompleteEventArgs : EventArgs {
+        public BaseBuildingComplete baseBuildingComplete;
+    }
+}

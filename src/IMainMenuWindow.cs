@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IMainMenuWindow
+{
+    void Show();
+    void Hide();
+}

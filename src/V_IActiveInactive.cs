@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface V_IActiveInactive {
+
+    void SetActive();
+
+    void SetInactive();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface V_IBuilding {
+    Vector3 GetPosition();
+    Team GetTeam();
+}

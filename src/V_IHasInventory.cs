@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface V_IHasInventory {
+    V_Inventory GetInventory();
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface V_IHasObjectParent {
+    V_Object GetParentObject();
+}

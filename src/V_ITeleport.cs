@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface V_ITeleport {
+    void Teleport(Vector3 position);
+}
