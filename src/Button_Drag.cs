@@ -1,5 +1,5 @@
 using System;
-using MyUtils;
+using static MyUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,5 @@
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MyUtils;
+using static MyUtils;
 using static Inklings;
 
 public static class InkMapAreas {

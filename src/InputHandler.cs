@@ -153,8 +153,8 @@ public static class InputHandler {
         }
     }
 
-    public static Player player;
-    public static Player playerSelectController;
+    public static Rewired.Player player;
+    public static Rewired.Player playerSelectController;
 
     public static int playerId = 0;
 

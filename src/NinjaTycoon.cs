@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MyUtils;
+using static MyUtils;
 
 public static partial class NinjaTycoon {
 

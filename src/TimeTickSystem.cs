@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using MyUtils;
+using static MyUtils;
 
 public class TimeTickSystem {
 

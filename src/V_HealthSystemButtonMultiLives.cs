@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Player;
+using static Player;
 using static V_IHealthSystemButton_Class;
 using static V_IHealthSystemButtonMultiLives_Class;
 

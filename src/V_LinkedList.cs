@@ -1,4 +1,4 @@
-using MyUtils;
+using static MyUtils;
 using UnityEngine;
 
 public class V_LinkedList {

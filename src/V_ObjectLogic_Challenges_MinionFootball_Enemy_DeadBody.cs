@@ -1,7 +1,7 @@
 using UnityEngine;
 using CodeMonkey;
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 using System;
 
 /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
 using CodeMonkey;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 public class V_ObjectLogic_NinjaTycoon_Worker : V_IObjectActiveLogic {
 

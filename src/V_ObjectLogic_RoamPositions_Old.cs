@@ -2,7 +2,7 @@ using UnityEngine;
 using CodeMonkey;
 using CodeMonkey.Utils;
 using V_AnimationSystem;
-using MyUtils;
+using static MyUtils;
 
 /// <summary>
 /// Alternates between idling for a wait time and walking to the next position from GetNextPosition.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey;
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 using V_AnimationSystem;
 
 /// <summary>

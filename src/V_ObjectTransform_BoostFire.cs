@@ -1,5 +1,5 @@
 using UnityEngine;
-using Player;
+using static Player;
 
 public class V_ObjectTransform_BoostFire : V_IDestroySelf
 {

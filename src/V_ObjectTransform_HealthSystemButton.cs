@@ -1,5 +1,5 @@
 using UnityEngine;
-using Player;
+using static Player;
 using CodeMonkey.Utils;
 
 /// <summary>

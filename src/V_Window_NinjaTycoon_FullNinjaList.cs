@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 /// <summary>
 /// Lazily created window singleton listing every ninja; one row per ninja, rebuilt whenever any

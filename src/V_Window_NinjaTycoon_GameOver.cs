@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 /// <summary>
 /// Game-over window with reload and main-menu buttons, created lazily from its prefab like the

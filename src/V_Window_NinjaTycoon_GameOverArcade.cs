@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 /// <summary>
 /// Arcade game-over window; unlike the other game-over screen it offers only a return to the main

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 /// <summary>
 /// Victory window shown once the game is won. One instance is kept in a static field and is created

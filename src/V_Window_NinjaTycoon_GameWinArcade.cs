@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 
 /// <summary>
 /// Arcade variant of the victory window. It also shows the arcade score and saves it as a best

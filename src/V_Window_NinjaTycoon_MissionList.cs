@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using CodeMonkey.MonoBehaviours;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 using Resource = NinjaTycoon.Resource;
 using UnityEngine;
 using UnityEngine.UI;

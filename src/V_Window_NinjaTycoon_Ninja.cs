@@ -1,5 +1,5 @@
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 using Rewired;
 using Sound;
 using System;

@@ -1,5 +1,5 @@
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

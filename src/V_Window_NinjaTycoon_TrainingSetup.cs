@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using CodeMonkey.Utils;
 using CodeMonkey.MonoBehaviours;
-using NinjaTycoon;
+using static NinjaTycoon;
 using static MyUtils;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CodeMonkey.Utils;
-using NinjaTycoon;
+using static NinjaTycoon;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -674,10 +674,6 @@ public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitP
 
     private partial class VisualHandler : BaseVisualHandler {
 
-        public interface IArenaEvents {
-            void ArenaStateChanged(Arena arena);
-        }
-
         private const int VISUAL_WALL_GRID_DIVIDER = 1;
         private const float VISUAL_WALL_GRID_SIZE = 5f;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
 using UnityEngine.EventSystems;
-using Park;
+using static BattleRoyaleTycoon.Park;
 using V_Animation;
 using static MyUtils;
 

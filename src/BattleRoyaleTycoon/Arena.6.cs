@@ -6,7 +6,7 @@ using UnityEngine;
 namespace BattleRoyaleTycoon {
     public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, Park.BuildingsHandler.IBuildingLogic {
 
-        private partial class ArenaBuildingManager : Park.BaseBuildingManager {
+        private partial class ArenaBuildingManager : BaseBuildingManager {
 
             /// <summary>
             /// Save files name each object by its runtime class name (GetType().Name in each Save),
@@ -14,7 +14,7 @@ namespace BattleRoyaleTycoon {
             /// stops older saves from loading that object.
             /// </summary>
             private Park.BuildingObject LoadBuildingObject(string saveJson, ObjectReferences objectReferences) {
-                Park.BaseBuildingManager.BuildingObjectTypeIdentifier buildingObjectTypeIdentifier = JsonUtility.FromJson<Park.BaseBuildingManager.BuildingObjectTypeIdentifier>(saveJson);
+                BaseBuildingManager.BuildingObjectTypeIdentifier buildingObjectTypeIdentifier = JsonUtility.FromJson<BaseBuildingManager.BuildingObjectTypeIdentifier>(saveJson);
 
                 // The order of the branches does not matter, because every class name is distinct
                 // and is compared exactly.

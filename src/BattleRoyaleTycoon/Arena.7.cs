@@ -1,5 +1,5 @@
 using Helper;
-using Park;
+using static BattleRoyaleTycoon.Park;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,15 +17,7 @@ namespace BattleRoyaleTycoon {
             public const int PATHFINDING_RISK_WEIGHT_MED      = 14;
             public const int PATHFINDING_RISK_WEIGHT_HIGH     = 22;
             public const int PATHFINDING_DESIRE_WEIGHT_DESIRE = 0;
-            public const int PATHFINDING_DESIRE_WEIGHT_AVOID  = 30;
 
-            private Arena.ArenaBuildingManager buildingManager;
-            private Arena.VisualHandler visualHandler;
-            private Arena.ArenaRiskMap arenaRiskMap;
-            private Arena.ArenaDesireMap arenaDesireMap;
-            public Arena.GameMode.Type arenaGameModeType;
-            public Arena arena;
-            private Arena.ArenaAttributes arenaAttributes;
         }
 
         public class ArenaAttributes {

@@ -11,7 +11,7 @@ namespace BattleRoyaleTycoon {
     public partial class Arena :  IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, Park.BuildingsHandler.IBuildingLogic, IQueueBuildingManager_Building {
 
         // *** Class Visual (World) ***
-        public class BuildingComplete : BaseBuildingComplete {
+        public partial class BuildingComplete : BaseBuildingComplete {
 
             /// <summary>
             /// Walkable cells start at half this weight (15), so painted avoid areas cost double

@@ -26,44 +26,13 @@ namespace BattleRoyaleTycoon {
             private Vector3 exitPosition;
 
             // State
-            private State state = State.Init;
-            /// <summary>
-            /// Lifecycle of one guest from entry to exit; Respawning and GetLoot sit between Dead
-            /// and walking out.
-            /// </summary>
-            private enum State {
-                Init,
-                MoveToSpawnPosition,
-                WaitingForArenaStart,
-                InFightMode,
-                Dead,
-                Respawning,
-                GetLoot,
-                WalkToExitPosition,
-            }
+            private State state;
             /// <summary>
             /// Sub-state used only while InFightMode; fightStateObject holds the target or data for
             /// the current sub-state.
             /// </summary>
             private FightState fightState;
             private object fightStateObject;
-            private enum FightState {
-                Wander,
-                Roam,
-                Attack,
-                PickUp,
-                CombatRoll,
-                MoveTo,
-                Equip,
-                RandomItemSelect,
-                WaitForItem,
-                PickUpAndEquip,
-                WaitInTheStorm,
-                ArenaPlacedItemInteract,
-                EnvironmentObject,
-                Latch,
-                SquadLost,
-            }
             private ArenaFightHandler arenaFightHandler;
 
             // Cooldowns

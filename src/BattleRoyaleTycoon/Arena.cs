@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
-using Park;
+using static BattleRoyaleTycoon.Park;
 using System.Linq;
 
 namespace BattleRoyaleTycoon {
@@ -645,7 +645,7 @@ namespace BattleRoyaleTycoon {
         /// area lies within the mode range. For example, Battle Royale 40x50 = 2000 needs sides of
         /// at least 22 and an area from 1800 up to 2200, or 3000 after research.
         /// </summary>
-        public static bool CanBuild(BattleRoyaleTycoon.GameMode.Type arenaGameModeType, MyUtils.PosXY_Int size) {
+        public static bool CanBuild(GameMode.Type arenaGameModeType, MyUtils.PosXY_Int size) {
             int minX = 12;
             int minY = 12;
 
@@ -702,7 +702,7 @@ namespace BattleRoyaleTycoon {
         /// These limits must match the ones in CanBuild. The largest-side bounds of 1 to 999 do not
         /// restrict anything for sides of 12 to 100.
         /// </summary>
-        private static void GetValidBuildingValues(BattleRoyaleTycoon.GameMode.Type arenaGameModeType, out int minX, out int minY, out int maxX, out int maxY, out int minArea, out int maxArea, out int minLargestSide, out int maxLargestSide) {
+        private static void GetValidBuildingValues(GameMode.Type arenaGameModeType, out int minX, out int minY, out int maxX, out int maxY, out int minArea, out int maxArea, out int minLargestSide, out int maxLargestSide) {
             minX = 12;
             minY = 12;
 
@@ -754,7 +754,7 @@ namespace BattleRoyaleTycoon {
             }
         }
 
-        public static void GetCanBuildError(BattleRoyaleTycoon.GameMode.Type arenaGameModeType, MyUtils.PosXY_Int size, out bool widthTooSmallError, out bool widthTooLargeError, out bool heightTooSmallError, out bool heightTooLargeError, out bool areaTooSmallError, out bool areaTooLargeError) {
+        public static void GetCanBuildError(GameMode.Type arenaGameModeType, MyUtils.PosXY_Int size, out bool widthTooSmallError, out bool widthTooLargeError, out bool heightTooSmallError, out bool heightTooLargeError, out bool areaTooSmallError, out bool areaTooLargeError) {
             int minX, minY, maxX, maxY, minArea, maxArea, minLargestSide, maxLargestSide;
             GetValidBuildingValues(arenaGameModeType, out minX, out minY, out maxX, out maxY, out minArea, out maxArea, out minLargestSide, out maxLargestSide);
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using CodeMonkey.Utils;
-using Park;
+using static BattleRoyaleTycoon.Park;
 
 namespace BattleRoyaleTycoon {
 	/// <summary>

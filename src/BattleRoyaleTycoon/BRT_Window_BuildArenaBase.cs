@@ -1,7 +1,7 @@
 using UnityEngine;
 using CodeMonkey.Utils;
 using UnityEngine.UI;
-using MyUtils;
+using static MyUtils;
 
 namespace BattleRoyaleTycoon {
     /// <summary>

@@ -1,4 +1,4 @@
-using Park;
+using static BattleRoyaleTycoon.Park;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
-using MyUtils;
-using Park;
+using static MyUtils;
+using static BattleRoyaleTycoon.Park;
 
 namespace BattleRoyaleTycoon {
     /**

@@ -1,4 +1,4 @@
-using MyUtils;
+using static MyUtils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

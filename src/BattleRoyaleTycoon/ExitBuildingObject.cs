@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 
 namespace BattleRoyaleTycoon {
     

@@ -1,6 +1,6 @@
 using System;
-using Park;
-using Park.BuildingsHandler;
+using static BattleRoyaleTycoon.Park;
+using static BattleRoyaleTycoon.Park.BuildingsHandler;
 
 namespace BattleRoyaleTycoon {
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 
 namespace BattleRoyaleTycoon {
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using Park;
-using Park.BuildingsHandler;
+using static BattleRoyaleTycoon.Park;
+using static BattleRoyaleTycoon.Park.BuildingsHandler;
 using UnityEngine;
 using GridPathfindingSystem;
 using CodeMonkey.Utils;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MyUtils = Utils.Utils;
+using static MyUtils;
 
 namespace BattleRoyaleTycoon {
 

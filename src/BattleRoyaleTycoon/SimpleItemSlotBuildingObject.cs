@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using CodeMonkey.Utils;
-using MyUtils;
+using static MyUtils;
 
 namespace BattleRoyaleTycoon {
     public static partial class Park {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using MyUtils = Utils.Utils;
+using static MyUtils;
 using CodeMonkey.Utils;
 using V_AnimationSystem;
 
