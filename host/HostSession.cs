@@ -66,6 +66,7 @@ public class HostSession {
     /// <summary>Pointer enter, down, up and click on the object's handlers, then one frame.</summary>
     public void Click(string path, PointerEventData.InputButton button) {
         GameObject target = Find(path) ?? throw new InvalidOperationException("No active object " + path);
+        EventSystem.pointerTarget = target;
         var eventData = new PointerEventData { button = button, position = Input.mousePosition };
         Component[] handlers = target.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.enabled).ToArray();
         foreach (Component c in handlers) {
@@ -80,6 +81,7 @@ public class HostSession {
         }
         EngineHost.MouseButton((int)button, false);
         EngineHost.Step();
+        EventSystem.pointerTarget = null;
     }
 
     /// <summary>Typed text goes to the focused input field's text, as the keyboard would.</summary>

@@ -113,11 +113,11 @@ public class TimeTickSystem {
             "" + time,
         };
 
-        return MyUtils.MyUtils.SaveStringWithEndpoints(saveArr, "TIMETICKSYSTEM");
+        return MyUtils.SaveStringWithEndpoints(saveArr, "TIMETICKSYSTEM");
     }
 
     public static void Load(string save) {
-        string[] saveArr = MyUtils.MyUtils.LoadStringWithEndpoints(save, "TIMETICKSYSTEM");
+        string[] saveArr = MyUtils.LoadStringWithEndpoints(save, "TIMETICKSYSTEM");
         time = int.Parse(saveArr[0]);
         // Round-trip check: re-saving the parsed time must reproduce the input exactly, so extra
         // fields or formatting differences are logged as an invalid save.

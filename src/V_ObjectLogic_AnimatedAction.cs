@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using CodeMonkey;
-using static V_AnimationSystem;
+using V_AnimationSystem;
 
 /// <summary>
 /// Plays an animation when a condition holds and runs the action on a named animation trigger

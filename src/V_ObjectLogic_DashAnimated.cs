@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using static V_AnimationSystem;
+using V_AnimationSystem;
 
 /*
  * Object uses Logic to do something

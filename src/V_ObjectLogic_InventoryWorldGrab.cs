@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using static V_AnimationSystem;
+using V_AnimationSystem;
 using static V_IObjectWalker_Class;
 
 /*

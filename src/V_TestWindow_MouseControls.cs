@@ -60,10 +60,10 @@ public class V_TestWindow_MouseControls : MonoBehaviour {
         selectionArea = Instantiate(pfSquare_LowerLeftCorner);
         SpriteRenderer selectionAreaSprite = selectionArea.Find("Sprite").GetComponent<SpriteRenderer>();
         // Color comes from a hex string with alpha for the drag rectangle.
-        selectionAreaSprite.color = MyUtils.MyUtils.GetColorFromString_Alpha("FFCE0066");
+        selectionAreaSprite.color = MyUtils.GetColorFromString_Alpha("FFCE0066");
         selectionArea.gameObject.SetActive(false);
 
-        GetWorldPositionFromUIFunc = MyUtils.MyUtils.GetWorldPositionFromUI;
+        GetWorldPositionFromUIFunc = MyUtils.GetWorldPositionFromUI;
 
         // Starts hidden; Show must be called to supply callbacks before clicks are reported.
         Hide_Instance();

@@ -6,8 +6,12 @@ public class HostRun {
     private readonly StringWriter output = new StringWriter();
     public readonly HostSession Session;
 
+    /// <summary>The game reads its folders once per process (GameHandler.LOC_*), so all tests share one data folder.</summary>
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game_tests", Path.GetRandomFileName());
+
+    static HostRun() { EngineHost.DataPath = DataPath; }
+
     public HostRun(string scene, string sceneType = null) {
-        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "game_tests", Path.GetRandomFileName());
         Session = new HostSession(output);
         Session.Start(scene, sceneType);
     }

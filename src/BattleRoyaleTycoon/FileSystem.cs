@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CodeMonkey;
 using CodeMonkey.Utils;
-using SaveSystem;
+using static SaveSystem;
 using CloudSave;
 
 namespace BattleRoyaleTycoon {

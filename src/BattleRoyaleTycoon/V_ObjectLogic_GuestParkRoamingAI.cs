@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static V_AnimationSystem;
+using V_AnimationSystem;
 
 namespace BattleRoyaleTycoon {
     /// <summary>

@@ -17,4 +17,12 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class EventSystem
+    {
+        public static EventSystem current { get; } = new EventSystem();
+        /// <summary>The object the host's pointer is on during a click.</summary>
+        public static GameObject pointerTarget;
+        public bool IsPointerOverGameObject() { return pointerTarget != null && pointerTarget.transform is RectTransform; }
+    }
 }

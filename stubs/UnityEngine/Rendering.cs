@@ -83,6 +83,8 @@ namespace UnityEngine
         public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        /// <summary>Nothing is drawn into the active render texture, so there is nothing to read: the pixels stay as they are.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Compress(bool highQuality) { }
 

@@ -9,6 +9,7 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public float scaleFactor { get; set; } = 1f;
+        public Camera worldCamera { get; set; }
     }
 
     public class CanvasGroup : Behaviour

@@ -1,0 +1,12 @@
+// Namespaces the files import that hold nothing the game uses.
+namespace AStarPathfinding { }
+namespace BattleLib { }
+namespace CodeHelpers { }
+namespace CodeMonkeyRewiredInput { }
+namespace ExtensionMethods { }
+namespace Helper { }
+namespace myNameSpace.Util.Speaker { }
+namespace myUtility { }
+namespace NodePathfinding { }
+namespace V_MapTileSystem { }
+namespace WallSystem { }

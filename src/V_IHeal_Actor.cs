@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public interface V_IHeal_Actor {
+}

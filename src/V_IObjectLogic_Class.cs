@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class V_IObjectLogic_Class : V_IObjectLogic {
+}

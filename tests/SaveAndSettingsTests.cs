@@ -1,0 +1,45 @@
+using System.IO;
+using Xunit;
+
+[Collection("Program")]
+public class SaveAndSettingsTests {
+    public SaveAndSettingsTests() { new HostRun("LoadingScreen"); }
+
+    [Fact]
+    public void SaveSystemGivesTheContentBackAndRefusesADamagedFile() {
+        string folder = Path.Combine(HostRun.DataPath, "SaveTest");
+        SaveSystem.Save(folder, "a.svb", SaveSystem.FileData.FileType.NinjaTycoonSave, "content\nwith lines");
+        Assert.True(SaveSystem.Load(folder, "a.svb", out SaveSystem.FileData data));
+        Assert.Equal("content\nwith lines", data.save);
+        Assert.Equal(SaveSystem.FileData.FileType.NinjaTycoonSave, data.headerData.fileType);
+
+        string path = Path.Combine(folder, "a.svb");
+        byte[] bytes = File.ReadAllBytes(path);
+        bytes[bytes.Length / 2] ^= 0x5a;
+        File.WriteAllBytes(path, bytes);
+        Assert.False(SaveSystem.Load(folder, "a.svb", out data));
+        File.WriteAllText(Path.Combine(folder, "b.svb"), "not a save file from this game, just text");
+        Assert.False(SaveSystem.Load(folder, "b.svb", out data));
+    }
+
+    [Fact]
+    public void OptionsAreSavedAndReadBackAtTheNextStart() {
+        Options.MusicVolume = .25f;
+        Options.LowMemoryMode = true;
+        Options.Save(false);
+        Options.MusicVolume = 1f;
+        Options.LowMemoryMode = false;
+        Options.Init();
+        Assert.Equal(.25f, Options.MusicVolume);
+        Assert.True(Options.LowMemoryMode);
+    }
+
+    [Fact]
+    public void ALanguageWithoutItsFileFallsBackToEnglish() {
+        Localization.Init();
+        Localization.ClearChangeLanguageFuncs();
+        Localization.SetLanguage(Localization.Language.French);
+        Assert.Equal("Loading", Localization.GetString(Localization.Key.Loading));
+        Localization.SetLanguage(Localization.Language.English);
+    }
+}
