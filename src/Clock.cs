@@ -150,6 +150,39 @@ public class Clock : MonoBehaviour {
         return tickMultiplayer;
     }
 
+    /// <summary>
+    /// Game months follow TimeTickSystem: 900 ticks a month, starting in January of year 1.
+    /// </summary>
+    public static event System.EventHandler OnNewMonth;
+    private const int TICKS_PER_MONTH = 900;
+    private static int month;
+
+    /// <summary>
+    /// Drops old month listeners; call after TimeTickSystem.Init or Init_Load.
+    /// </summary>
+    public static void Init_Month() {
+        OnNewMonth = null;
+        month = GetMonthUncapped();
+        TimeTickSystem.OnTimeTick += (object sender, TimeTickSystem.OnTimeTickEventArgs e) => {
+            if (GetMonthUncapped() != month) {
+                month = GetMonthUncapped();
+                OnNewMonth?.Invoke(null, System.EventArgs.Empty);
+            }
+        };
+    }
+
+    public static int GetMonthUncapped() {
+        return TimeTickSystem.GetTime() / TICKS_PER_MONTH;
+    }
+
+    public static string GetMonthString() {
+        return MyUtils.GetMonthName(GetMonthUncapped() % 12);
+    }
+
+    public static int GetYear() {
+        return 1 + GetMonthUncapped() / 12;
+    }
+
     public static float GetSecondsAgoMultiplayerTick(ushort testTick) {
         // The ushort values are widened to int, so after a wrap the difference comes out negative:
         // 5 minus 65530 gives -65525, not 11.

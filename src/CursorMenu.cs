@@ -263,7 +263,7 @@ public class CursorMenu {
     /// These overloads all append and return the new entry. Overloads without an explicit index use
     /// the current Count, so that index matches the list position lookups expect.
     /// </summary>
-    public Single AddCursorAction(int index, int upIndex, int downIndex, int leftIndex, int rightIndex, Action deselectFunc, Action selectFunc, Action activateFunc, Action menuAction_1, Action menuAction_2) {
+    public Single AddCursorAction(int index, int upIndex, int downIndex, int leftIndex, int rightIndex, Action deselectFunc, Action selectFunc, Action activateFunc, Action menuAction_1, Action menuAction_2 = null) {
         Single single = new Single(index, upIndex, downIndex, leftIndex, rightIndex, deselectFunc, selectFunc, activateFunc, menuAction_1, menuAction_2, null);
         singleList.Add(single);
         return single;

@@ -189,7 +189,10 @@ public static class MyUtils {
         return SaveStringWithEndpoints(list.Select(save).ToArray(), name);
     }
     public static List<T> Load_ListEndPoints<T>(string save, Func<string, T> load, string name) {
-        return LoadStringWithEndpoints(save, name).Select(load).ToList();
+        string[] fields = LoadStringWithEndpoints(save, name);
+        // An empty list is saved with one empty field.
+        if (fields.Length == 1 && fields[0] == "") return new List<T>();
+        return fields.Select(load).ToList();
     }
 
     public static string Save_List<T>(this List<T> list, Func<T, string> save, string separator) {

@@ -8,5 +8,8 @@ namespace Helper { }
 namespace myNameSpace.Util.Speaker { }
 namespace myUtility { }
 namespace NodePathfinding { }
+namespace Park.BuildingsHandlers.QueueBuilding.QueueBuildingMoveToDefault { }
+namespace Park.TriggersSystem.States { }
+namespace V_Animation { }
 namespace V_MapTileSystem { }
 namespace WallSystem { }

@@ -22,7 +22,7 @@ public interface V_ISuperLogic {
     /// Returns false and changes nothing when the current super logic outranks the new one.
     /// OnSuperLogicInterrupted runs if this logic is later displaced.
     /// </summary>
-    bool TrySetSuperLogic(V_IObjectActiveLogic objectLogic, int objectLogicPriority, Action OnSuperLogicInterrupted);
+    bool TrySetSuperLogic(V_IObjectActiveLogic objectLogic, int objectLogicPriority, Action OnSuperLogicInterrupted = null);
     /// <summary>
     /// The Func overload reads the priority each time it is needed, so the rank can change while
     /// the logic runs.
@@ -32,7 +32,7 @@ public interface V_ISuperLogic {
     /// <summary>
     /// Sets the logic regardless of the current priority.
     /// </summary>
-    void SetSuperLogic(V_IObjectActiveLogic objectLogic, int objectLogicPriority, Action OnSuperLogicInterrupted);
+    void SetSuperLogic(V_IObjectActiveLogic objectLogic, int objectLogicPriority, Action OnSuperLogicInterrupted = null);
     void SetSuperLogic(V_IObjectActiveLogic objectLogic, Func<int> GetObjectLogicPriorityFunc, Action OnSuperLogicInterrupted);
 
     void ClearSuperLogic();

@@ -48,6 +48,13 @@ public class V_Object {
         }
     }
 
+    /// <summary>
+    /// Runs one update with this delta time, outside the update lists.
+    /// </summary>
+    public void FakeUpdate(float deltaTime) {
+        Update(deltaTime);
+    }
+
     public void SetUpdateType(V_Main.UpdateType updateType) {
         V_Main.DeregisterOnUpdate(Update, this.updateType);
         this.updateType = updateType;
@@ -100,6 +107,10 @@ public class V_Object {
 
     private bool HasPosition() {
         return GetLogic<V_IHasWorldPosition>() != null || GetLogic<V_IObjectTransform>() != null;
+    }
+
+    public Transform GetTransform() {
+        return GetLogic<V_IObjectTransform>().GetTransform();
     }
 
     public Team GetTeam() {
@@ -192,7 +203,7 @@ public class V_Object {
 
         Transform t_body = GameObject.Instantiate(SpriteHolder.instance.t_pfV_Unit_Basic, spawnPosition, Quaternion.identity);
 
-        V_IObjectWalker walker = new V_ObjectWalker_Pathfinding(spawnPosition, walkerSpeed, t_body.GetComponent<Pathfinding.Seeker>());
+        V_IObjectWalker walker = new V_ObjectWalker_Pathfinding(spawnPosition, walkerSpeed, t_body.GetComponent<Seeker>());
         unitObject.AddRelatedObject(walker);
         unitObject.AddActiveLogic(new V_ObjectLogic_WalkerUpdater(walker));
 

@@ -356,6 +356,8 @@ namespace BattleRoyaleTycoon {
                 CaptureTheFlag,
                 Duel,
                 KingOfTheHill,
+                DeathMatch,
+                FreeForAll,
             }
 
             public Type type;

@@ -527,7 +527,7 @@ namespace BattleRoyaleTycoon {
             public virtual string Save() {
                 string[] saveData = {
                     "",
-                    Save_List(buildingObjectList, BuildingObject.Save_Static, "#BUILDINGOBJECTLIST#"),
+                    MyUtils.Save_List(buildingObjectList, BuildingObject.Save_Static, "#BUILDINGOBJECTLIST#"),
                 };
                 return SaveStringWithEndpoints(saveData, "ARENABUILDINGMANAGER");
             }
@@ -542,7 +542,7 @@ namespace BattleRoyaleTycoon {
                 buildingQuadrantSystem.Clear();
 
                 buildingObjectList.Clear();
-                buildingObjectList = Load_List<BuildingObject>(loadList[1], (string saveJson) => { return LoadBuildingObject(saveJson, objectReferences); }, "#BUILDINGOBJECTLIST#");
+                buildingObjectList = MyUtils.Load_List<BuildingObject>(loadList[1], (string saveJson) => { return LoadBuildingObject(saveJson, objectReferences); }, "#BUILDINGOBJECTLIST#");
                 // Entrance and exit are restored from the loaded objects. Null entries fail both
                 // "is" checks, so they are skipped here.
                 foreach (var buildingObject in buildingObjectList) {

@@ -512,6 +512,7 @@ namespace BattleRoyaleTycoon {
             Blue,
             Green,
             Yellow,
+            Brawler,
         }
 
         public interface IArenaBuilding {

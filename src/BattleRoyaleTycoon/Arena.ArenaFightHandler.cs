@@ -3,6 +3,7 @@ using System;
 using CodeMonkey.Utils;
 using System.Collections.Generic;
 using System.Linq;
+using static BattleRoyaleTycoon.Park;
 
 namespace BattleRoyaleTycoon {
     public partial class Arena {

@@ -120,15 +120,15 @@ namespace BattleRoyaleTycoon {
             // Factory Methods
             public static Arena.BuildingComplete Create(Vector3 lowerLeftPosition, Vector3 upperRightPosition, GameMode.Type arenaGameModeType) {
                 // Calculate Size and Cost
-                V_IPathfinding pathfinding = BaseBuildingComplete.CreateGridPathfinding(5f, lowerLeftPosition, upperRightPosition, isWalkable: true, isShowMeshGrid: false);
+                V_IPathfinding pathfinding = BaseBuildingComplete.CreateGridPathfinding(5f, lowerLeftPosition, upperRightPosition, true, false);
                 // Default cell weight is half the avoid weight, 30 / 2 = 15; RemoveBuilding
                 // restores the same value when a wall is removed.
                 pathfinding.SetAllWeight(PATHFINDING_DESIRE_WEIGHT_AVOID/2);
                 Arena.ArenaBuildingManager buildingManager = new Arena.ArenaBuildingManager(pathfinding, 5f, lowerLeftPosition, upperRightPosition);
                 // Size and base price are fixed from the footprint at creation time; later loads
                 // may overwrite the entry price.
-                Arena.ArenaSize arenaSize = GetArenaSize(arenaGameModeType, buildingManager.GetBaseBuildingQuadrantSystem());
-                GoldCost goldCost = new GoldCost(GetArenaBaseGoldCostAmount(arenaSize));
+                Arena.ArenaSize arenaSize = Arena.GetArenaSize(arenaGameModeType, buildingManager.GetBaseBuildingQuadrantSystem());
+                GoldCost goldCost = new GoldCost(Arena.GetArenaBaseGoldCostAmount(arenaSize));
                 // Create DesireMapQuadrantSystem
                 Arena.ArenaDesireMap arenaDesireMap = new Arena.ArenaDesireMap(pathfinding as GridPathfindingSystem.GridPathfinding, buildingManager);
                 // Create Structures
@@ -297,17 +297,17 @@ namespace BattleRoyaleTycoon {
             public ArenaSize GetArenaSize() {
                 // Size is derived from the current grid width and height with the game mode, so it
                 // follows later changes to the manager's dimensions.
-                return GetArenaSize(GetArenaGameModeType(), new MyUtils.PosXY_Int(baseBuildingManager.GetWidth(), baseBuildingManager.GetHeight()));
+                return Arena.GetArenaSize(GetArenaGameModeType(), new MyUtils.PosXY_Int(baseBuildingManager.GetWidth(), baseBuildingManager.GetHeight()));
             }
 
             public ArenaLayout GetArenaLayout() {
-                return GetArenaLayout(buildingManager.GetBuildingQuadrantSystem().GetWidth(), buildingManager.GetBuildingQuadrantSystem().GetHeight(),
+                return Arena.GetArenaLayout(buildingManager.GetBuildingQuadrantSystem().GetWidth(), buildingManager.GetBuildingQuadrantSystem().GetHeight(),
                     buildingManager.GetAvgDistanceToWall(), buildingManager.GetAvgLineOfSightScore(), 
                     GetArenaGameModeType());
             }
 
             public int GetArenaBaseGoldCostAmount() {
-                return GetArenaBaseGoldCostAmount(GetArenaSize());
+                return Arena.GetArenaBaseGoldCostAmount(GetArenaSize());
             }
 
             /// <summary>
@@ -357,7 +357,7 @@ namespace BattleRoyaleTycoon {
                 CalculateArenaAttributes();
             }
 
-            public void TryAddItemSpawnPosition(Vector3 worldPosition, global::V_Item.Type itemType) {
+            public void TryAddItemSpawnPosition(Vector3 worldPosition, V_Item.Type itemType) {
                 if (buildingManager.IsValidAndEmptyWithSize(worldPosition, new MyUtils.PosXY_Int(1, 1))) {
                     // There is space to build
                     AddItemSpawnPosition(worldPosition, itemType);
@@ -367,7 +367,7 @@ namespace BattleRoyaleTycoon {
                 }
             }
 
-            public void TryAddSpawnWithItemPosition(Vector3 worldPosition, ArenaTeam team, global::V_Item.Type itemType) {
+            public void TryAddSpawnWithItemPosition(Vector3 worldPosition, ArenaTeam team, V_Item.Type itemType) {
                 if (buildingManager.IsValidAndEmptyWithSize(worldPosition, new MyUtils.PosXY_Int(1, 1))) {
                     // There is space to build
                     if (arena.gameMode.CanAddPlayerSpawn(team, arena.GetArenaSpawnPositions())) {
@@ -382,7 +382,7 @@ namespace BattleRoyaleTycoon {
                 }
             }
 
-            public void AddSpawnWithItemPosition(Vector3 worldPosition, ArenaTeam team, global::V_Item.Type itemType) {
+            public void AddSpawnWithItemPosition(Vector3 worldPosition, ArenaTeam team, V_Item.Type itemType) {
                 MyUtils.PosXY_Int quadrantPosition = buildingManager.GetBuildingQuadrantSystem().GetQuadrantPositionFromWorld(worldPosition);
                 worldPosition = buildingManager.GetBuildingQuadrantSystem().GetWorldPositionFromQuadrant(quadrantPosition);
 
@@ -394,7 +394,7 @@ namespace BattleRoyaleTycoon {
                 CalculateArenaAttributes();
             }
 
-            public void AddItemSpawnPosition(Vector3 worldPosition, global::V_Item.Type itemType) {
+            public void AddItemSpawnPosition(Vector3 worldPosition, V_Item.Type itemType) {
                 MyUtils.PosXY_Int quadrantPosition = buildingManager.GetBuildingQuadrantSystem().GetQuadrantPositionFromWorld(worldPosition);
                 worldPosition = buildingManager.GetBuildingQuadrantSystem().GetWorldPositionFromQuadrant(quadrantPosition);
 

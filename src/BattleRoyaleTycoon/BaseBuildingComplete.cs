@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CodeMonkey;
 using CodeMonkey.Utils;
 using static BattleRoyaleTycoon.Park;
+using static BattleRoyaleTycoon.Park.BuildingsHandler;
 using UnityEngine;
 using static MyUtils;
 using GridPathfindingSystem;

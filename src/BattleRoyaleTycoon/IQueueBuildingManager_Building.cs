@@ -4,6 +4,9 @@ using static BattleRoyaleTycoon.Park.BuildingsHandler;
 
 namespace BattleRoyaleTycoon {
 
+    public interface IQueueBuildingManager_Building : IReceiveGuests, IBuildingLogic {
+    }
+
     /// <summary>
     /// Event data naming the guest who joined a queue, entered a building or left it.
     /// </summary>

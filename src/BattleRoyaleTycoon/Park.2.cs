@@ -413,7 +413,7 @@ namespace BattleRoyaleTycoon {
                     // otherwise null.
                     if (arenaBuildingComplete.GetArenaSize() == guestPreferences.arenaSize &&
                         arenaBuildingComplete.GetArenaLayout() == guestPreferences.arenaLayout &&
-                        global::V_Item.GetWeaponType(arenaBuildingComplete.buildingWeaponType.GetWeaponItemType()) == guestPreferences.weaponType &&
+                        V_Item.GetWeaponType(arenaBuildingComplete.buildingWeaponType.GetWeaponItemType()) == guestPreferences.weaponType &&
                         arenaBuildingComplete.GetArenaGameModeType() == guestPreferences.gameModeType) {
                         return arenaBuildingComplete;
                     }

@@ -88,7 +88,7 @@ namespace NodePathfindingSystem {
                 pathVectorList.Add(positionArr[node]);
             }
             pathVectorList.Reverse();
-            pathVectorList.Add(endPosition);
+            if (pathVectorList[pathVectorList.Count - 1] != endPosition) pathVectorList.Add(endPosition);
             return pathVectorList;
         }
     }

@@ -16,6 +16,9 @@ namespace V_AnimationSystem {
         private V_UnitSkeleton unitSkeleton;
         private Vector3 lastDir = new Vector3(0, -1);
 
+        public bool IsOnAnimCompleteEqual(OnAnimComplete onAnimComplete) { return unitSkeleton.IsOnAnimCompleteEqual(onAnimComplete); }
+        public void ClearOnAnimInterruptedIfMatches(OnAnimInterrupted onAnimInterrupted) { unitSkeleton.ClearOnAnimInterruptedIfMatches(onAnimInterrupted); }
+
         public V_UnitAnimation(V_UnitSkeleton unitSkeleton) {
             this.unitSkeleton = unitSkeleton;
         }

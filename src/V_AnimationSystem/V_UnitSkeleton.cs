@@ -41,6 +41,9 @@ namespace V_AnimationSystem {
         /// Starts unitAnim from its first frame. The animation this replaces gets its interrupted
         /// action, unless the replacement is started from its own complete action.
         /// </summary>
+        public bool IsOnAnimCompleteEqual(OnAnimComplete onAnimComplete) { return this.onAnimComplete == onAnimComplete; }
+        public void ClearOnAnimInterruptedIfMatches(OnAnimInterrupted onAnimInterrupted) { if (this.onAnimInterrupted == onAnimInterrupted) this.onAnimInterrupted = null; }
+
         public void PlayAnim(UnitAnim unitAnim, float frameRateMod, OnAnimComplete onAnimComplete, OnAnimTrigger onAnimTrigger, OnAnimInterrupted onAnimInterrupted) {
             UnitAnim interruptedUnitAnim = activeUnitAnim;
             OnAnimInterrupted interruptedAction = isCompleting ? null : this.onAnimInterrupted;

@@ -82,5 +82,6 @@ namespace myNameSpace {
         OvermapHero_ChangedTarget = 63,
         Window_HeroOrders_OrderingHero = 64,
         HasIncomingReinforcements = 65,
+        InputSubmit = 66,
     }
 }

@@ -1,0 +1,29 @@
+using UnityEngine;
+using static BattleRoyaleTycoon.Park;
+
+namespace BattleRoyaleTycoon {
+    /*
+     * Guests shoot at targets with the building's weapon type
+     * */
+    public class ShootingRange : BuildingLogic {
+
+        public ShootingRange() : base(1000) { }
+
+        public override int GetWorkerCountMax() => 1;
+        public override int GetGuestCountMax() => 2;
+        protected override Guest.Need.Type? GetSolvedNeedType() => Guest.Need.Type.Excitement;
+        protected override float GetServiceTime() => 8f;
+
+        public class BuildingComplete : BuildingCompleteBase {
+
+            private BuildingComplete(Vector3 lowerLeftPosition, Vector3 upperRightPosition) : base(BuildingsHandler.BuildingType.ShootingRange, lowerLeftPosition, upperRightPosition, new ShootingRange(), true) { }
+
+            public static BuildingComplete Create(Vector3 lowerLeftPosition, Vector3 upperRightPosition) {
+                return new BuildingComplete(lowerLeftPosition, upperRightPosition);
+            }
+
+            public static string SaveAllBuildings() => SaveAll(BuildingsHandler.BuildingType.ShootingRange);
+            public static void LoadAllBuildings(string saveString) => LoadAll(saveString, Create);
+        }
+    }
+}
