@@ -15,6 +15,7 @@ public static partial class NinjaTycoon {
                 Attack,
                 Support,
                 Agility,
+                None,
             }
             public struct UIBarFull {
                 public UI_Bar normal;

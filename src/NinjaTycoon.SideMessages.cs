@@ -102,7 +102,7 @@ public static partial class NinjaTycoon {
             SkillTraining.OnAnyTrainingCompleted += (object sender, EventArgs e) => {
                 SkillTraining.OnTrainingCompletedEventArgs args = e as SkillTraining.OnTrainingCompletedEventArgs;
                 string completedText;
-                if (args.trainType == SkillTraining.Type.NormalTraining) {
+                if (args.trainType == SkillTrainer.Type.Basic) {
                     completedText = Localization.GetString(Localization.Key.NinjaFinishedTraining, args.ninja.name) + " (" + Ninja.Skill.GetLocalizationString(args.skillType) + ")";
                 } else {
                     completedText = Localization.GetString(Localization.Key.NinjaFinishedTraining, args.ninja.name) + " (" + Localization.GetString(Localization.Key.SpecialTraining) + ", " + Ninja.Skill.GetLocalizationString(args.skillType) + ")";

@@ -458,8 +458,8 @@ public static partial class NinjaTycoon {
                 Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.MaxNinjas, 1);
                 Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.MaxNinjasTotal, 1);
 
-                // Fastest-time records are kept only for Normal and Arcade maps.
-                if (MapLevel.mapLevel == MapLevel.Type.Normal || MapLevel.mapLevel == MapLevel.Type.Arcade) {
+                // Fastest-time records are kept only for the campaign levels and Arcade maps.
+                if (MapLevel.mapLevel <= MapLevel.Type.Level_3 || MapLevel.mapLevel == MapLevel.Type.Arcade) {
                     GameState_Stats.ReplaceStatsIfBetter(GameState_Stats.Type.N_FastestTimeToFirstMaxNinja, TimeTickSystem.GetTime());
                 }
             }

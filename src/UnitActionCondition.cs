@@ -6,6 +6,7 @@ using UnityEngine;
  * Container to wrap single condition into nice array format
  * */
 public class UnitActionCondition {
+    protected const string STR_CODECONDITIONSINGLE = "CODECONDITIONSINGLE";
 
     /// <summary>
     /// Character set accepted in names, space and underscore included.

@@ -21,7 +21,7 @@ public class UnitActionCondition_TestListCount : UnitActionCondition
 		params_compareType = new VariableParam {
 			paramName = "Compare Type",
 			variableType = VariableObject.Type.Int,
-			defaultValue = (int)VariableObject.CompareType.Equals
+			defaultValue = (int)VariableObject.CompareType.Number_Equals
 		};
 		params_value = new VariableParam {
 			paramName = "Value",

@@ -28,7 +28,7 @@ public class UnitActionCondition_VarTest : UnitActionCondition
 		params_compareType = new VariableParam {
 			paramName = "Compare Type",
 			variableType = VariableObject.Type.Int,
-			defaultValue = (int)VariableObject.CompareType.Equals
+			defaultValue = (int)VariableObject.CompareType.Number_Equals
 		};
 		params_value = new VariableParam {
 			paramName = "Value",

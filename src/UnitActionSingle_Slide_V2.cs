@@ -112,7 +112,7 @@ public class UnitActionSingle_Slide_V2 : UnitActionCodeBlockSingle {
                     }
                     // The slide moves the target through its walker's teleport and position calls,
                     // so a target without a walker fails here.
-                    targetObject.AddActiveLogic(new V_ObjectLogic_Slide(targetObject, objectWalker.TeleportTo, objectWalker.GetPosition, posTo, speed, OnSlideComplete, targetObject.GetSuperLogic()));
+                    targetObject.AddActiveLogic(new V_ObjectLogic_Slide(targetObject, objectWalker.TeleportTo, objectWalker.GetPosition, posTo, speed, OnSlideComplete, targetObject.GetSuperLogic(), 990));
                 }
             }
         }

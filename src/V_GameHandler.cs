@@ -531,7 +531,7 @@ public class V_GameHandler : MonoBehaviour {
 		unitObject.AddActiveLogic(new V_ObjectLogic_RunAwayFromEnemies_Old(() => { return healthSystemNumber.GetHealthRatio() < 0.4f; }, 50f, Team.GetEnemyTeamCombined(unitObject.GetLogic<V_ITargetable>().GetTeam()), unitObject.GetLogic<V_IObjectWalker>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), unitObject.GetSuperLogic(), 50));
 
 
-		V_AttackAnimated_Melee attackAnimated_Melee = new V_AttackAnimated_Melee(unitObject, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), damage:15, manaCost: 1, attackSpeed: 1.0f, radiusHit: 35f);
+		V_AttackAnimated_Melee attackAnimated_Melee = new V_AttackAnimated_Melee(unitObject, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), 15f, 15, 1.0f, 35f);
 		unitObject.AddActiveLogic(new V_ObjectLogic_AttackSingleTarget(unitObject, unitObject.GetLogic<V_ITarget_Actor>(), unitTeam, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), null, 50f, attackAnimated_Melee, unitObject.GetSuperLogic(), 30, 30));
 
 
@@ -589,7 +589,7 @@ public class V_GameHandler : MonoBehaviour {
 			})
 		);
 
-		V_AttackAnimated_Melee attackAnimated_Melee = new V_AttackAnimated_Melee(unitObject, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), damage:15, manaCost: 1, attackSpeed: 1.0f, radiusHit: 35f);
+		V_AttackAnimated_Melee attackAnimated_Melee = new V_AttackAnimated_Melee(unitObject, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), 15f, 15, 1.0f, 35f);
 		unitObject.AddActiveLogic(new V_ObjectLogic_AttackSingleTarget(unitObject, unitObject.GetLogic<V_ITarget_Actor>(), unitTeam, unitObject.GetLogic<V_ObjectWalkerAnimated>(), unitObject.GetLogic<V_AnimationSystem.V_UnitAnimation>(), null, 400f, attackAnimated_Melee, unitObject.GetSuperLogic(), 50, 50));
 
 		return unitObject;

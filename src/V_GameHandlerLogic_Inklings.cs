@@ -114,8 +114,8 @@ public class V_GameHandlerLogic_Inklings : V_IGameHandlerLogic
             var dicPaintColorPercent = mapArea.GetDicPaintColorPercent();
             var spawnedObjectList = new List<V_Object>();
             foreach(var color in dicPaintColorPercent.Keys) {
-                // The None and Default colours never get a label.
-                if(color == Inklings.PaintColor.None || color == Inklings.PaintColor.Default) {
+                // The None and NULL colours never get a label.
+                if(color == Inklings.PaintColor.None || color == Inklings.PaintColor.NULL) {
                     continue;
                 }
 

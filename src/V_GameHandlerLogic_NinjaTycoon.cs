@@ -38,6 +38,8 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
             });
         };
 
+        // Deferred actions queued by the previous level's scene must not run again in this one.
+        NinjaTycoon.FirstUpdate_Late = null;
         NinjaTycoon.InitOrLoad();
     }
 
@@ -47,7 +49,9 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
 
     public void FirstUpdate() {
         NinjaTycoon.FirstUpdate();
+        // The resource bar, and the offered missions from the first level on.
         V_Window_NinjaTycoon_Info.Show();
+        V_Window_NinjaTycoon_AvailableMissionList.Show();
     }
 
     public void Update(float deltaTime) {

@@ -157,8 +157,6 @@ public class V_ObjectInfo_NinjaTycoon_Building {
         subBuilding?.OnWorkersChanged();
     }
 
-    public List<Worker> GetWorkerList() => workerList;
-
     public bool TryCloseOneWorkerSlot() {
         if (GetWorkerMax() <= GetBuildingWorkerMinMax(buildingType).min) return false;
         closedWorkerSlots++;

@@ -61,7 +61,7 @@ public class V_ObjectLogic_Camera_Fov : V_IObjectActiveLogic {
     /// <summary>
     /// This is the same offset-undoing shake as the orthographic camera, using unscaled time.
     /// </summary>
-    public static void ShakeCamera(float intensity, float timer) {
+    public static void ShakeCamera(float intensity, float timer = .1f) {
         Vector3 lastCameraMovement = Vector3.zero;
         FunctionUpdater.Create(() => {
             timer -= Time.unscaledDeltaTime;

@@ -25,7 +25,7 @@ public class V_ObjectLogic_Custom : V_IObjectActiveLogic, V_IActiveInactive {
     /// One handler can be subscribed to any mix of the three update events. With all three flags
     /// false it is subscribed to none.
     /// </summary>
-    public V_ObjectLogic_Custom(EventHandler<OnUpdateEventArgs> onUpdateEvent, bool isUpdate, bool isUpdateAsSuperLogicActive, bool isUpdateAsSuperLogicInactive) {
+    public V_ObjectLogic_Custom(EventHandler<OnUpdateEventArgs> onUpdateEvent, bool isUpdate = true, bool isUpdateAsSuperLogicActive = true, bool isUpdateAsSuperLogicInactive = true) {
         active = true;
         AddUpdateEvent(onUpdateEvent, isUpdate, isUpdateAsSuperLogicActive, isUpdateAsSuperLogicInactive);
     }

@@ -66,7 +66,7 @@ public class V_ObjectLogic_NinjaTycoon_Ninja : V_IObjectActiveLogic, V_IObjectLo
         objectWalkerAnimated.StopMoving();
     }
 
-    public void MoveTo(Vector3 position, State onArrivedState, System.Action OnArrivedAtPath) {
+    public void MoveTo(Vector3 position, State onArrivedState, System.Action OnArrivedAtPath = null) {
         // Any running building routine is torn down first so its callbacks no longer drive the
         // walker once a new move is given.
         if (subAnimation != null) {
@@ -147,7 +147,7 @@ public class V_ObjectLogic_NinjaTycoon_Ninja : V_IObjectActiveLogic, V_IObjectLo
         });
     }
 
-    public void MoveTo(Vector3 position, V_ObjectInfo_NinjaTycoon_Building infoBuilding, System.Action OnArrivedAtPath) {
+    public void MoveTo(Vector3 position, V_ObjectInfo_NinjaTycoon_Building infoBuilding, System.Action OnArrivedAtPath = null) {
         if (subAnimation != null) {
             subAnimation.DestroySelf();
             subAnimation = null;

@@ -1070,7 +1070,7 @@ public class V_ObjectLogic_NinjaTycoon_Worker : V_IObjectActiveLogic {
     /// This plain walk clears any building routine, so IsDoingBuildingAnimation returns false from
     /// the moment the worker leaves.
     /// </summary>
-    public void MoveTo(Vector3 position, State onArrivedState, Action OnArrivedAtPath) {
+    public void MoveTo(Vector3 position, State onArrivedState, Action OnArrivedAtPath = null) {
         subAnimation = null;
         SetState(State.Walking);
         objectWalkerAnimated.MoveTo(position, 3f, null, delegate (Vector3 vec) {

@@ -209,7 +209,7 @@ public class V_ObjectWalker_Pathfinding : V_IObjectWalker, V_IDestroySelf {
     /// A two-point path to the same target. The second point reaches the last-waypoint branch,
     /// which sets nextWaypointDistance to the arrival radius.
     /// </summary>
-    public void SetFakePath(Vector3 targetPosition, float finalPathMaxDistance, V_IObjectWalker_Class.AlternativePositions alternativePositions, Action<Vector3> OnPathArrivedAtPosition, Action<Vector3> OnPathMovementInterrupted) {
+    public void SetFakePath(Vector3 targetPosition, float finalPathMaxDistance, V_IObjectWalker_Class.AlternativePositions alternativePositions, Action<Vector3> OnPathArrivedAtPosition, Action<Vector3> OnPathMovementInterrupted = null) {
         List<Vector3> vectorPath = new List<Vector3>();
         vectorPath.Add(targetPosition);
         vectorPath.Add(targetPosition);
@@ -221,7 +221,7 @@ public class V_ObjectWalker_Pathfinding : V_IObjectWalker, V_IDestroySelf {
     /// This installs a given path without calling the Seeker. vectorPath must be non-empty, because
     /// its last element becomes the target.
     /// </summary>
-    public void SetFakePath(List<Vector3> vectorPath, float finalPathMaxDistance, V_IObjectWalker_Class.AlternativePositions alternativePositions, Action<Vector3> OnPathArrivedAtPosition, Action<Vector3> OnPathMovementInterrupted) {
+    public void SetFakePath(List<Vector3> vectorPath, float finalPathMaxDistance, V_IObjectWalker_Class.AlternativePositions alternativePositions, Action<Vector3> OnPathArrivedAtPosition, Action<Vector3> OnPathMovementInterrupted = null) {
         if (IsMoving()) {
             // Was already moving - interrupt
             Action<Vector3> temp = this.OnPathMovementInterrupted;

@@ -153,7 +153,7 @@ public class V_TestWindow_MouseControls : MonoBehaviour {
     }
 
 
-    public static void Show(System.Func<Vector3> GetWorldPositionFromUIFunc, System.Action<Vector3> OnLeftClick, System.Action<Vector3> OnRightClick, System.Action<Vector3> OnDragStart, System.Action<Vector3, Vector3> OnDragEnd) {
+    public static void Show(System.Func<Vector3> GetWorldPositionFromUIFunc, System.Action<Vector3> OnLeftClick, System.Action<Vector3> OnRightClick, System.Action<Vector3> OnDragStart = null, System.Action<Vector3, Vector3> OnDragEnd = null) {
         Init();
         instance.Show_Instance(GetWorldPositionFromUIFunc, OnLeftClick, OnRightClick, OnDragStart, OnDragEnd);
     }

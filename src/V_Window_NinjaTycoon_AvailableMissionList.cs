@@ -36,6 +36,9 @@ public class V_Window_NinjaTycoon_AvailableMissionList : MonoBehaviour {
 
     private void Show_Instance() {
         gameObject.SetActive(true);
+        // Shown by the level setup and by the game logic, so a second Show must not subscribe twice.
+        MissionInfo.OnAvailableMissionInfoAdd -= Refresh;
+        MissionInfo.OnAvailableMissionInfoRemove -= Refresh;
         MissionInfo.OnAvailableMissionInfoAdd += Refresh;
         MissionInfo.OnAvailableMissionInfoRemove += Refresh;
         Refresh(null, EventArgs.Empty);

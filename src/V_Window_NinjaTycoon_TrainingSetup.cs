@@ -197,7 +197,7 @@ public class V_Window_NinjaTycoon_TrainingSetup : MonoBehaviour {
 
             // Removes both event subscriptions when the row's object goes away, so destroyed rows
             // do not stay attached to the ninja.
-            ninjaTransform.gameObject.AddComponent( delegate () {
+            ComponentActions.AddComponent(ninjaTransform.gameObject, delegate () {
                 ninja.OnSkillTrainingIncrease -= refreshEventHandler;
                 ninja.OnStateChange -= refreshEventHandler;
             } );

@@ -10,6 +10,6 @@ public class FrontEndTests {
     public void MainMenuShowsTheVersion() {
         var run = new HostRun("BattleRoyaleTycoon_MainMenu");
         run.Do("frames 2");
-        Assert.Contains("Version \"v0.08\"", run.Screen("Canvas/Window_Version"));
+        Assert.Contains("Version \"v0.08 - 23-01-2019\"", run.Screen("Canvas/Window_Version"));
     }
 }

@@ -6,7 +6,7 @@ using CodeMonkey.Utils;
 using System.Linq;
 
 namespace BattleRoyaleTycoon {
-    public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, Park.BuildingsHandler.IBuildingLogic, IQueueBuildingManager_Building, IBuildingLogic {
+    public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, Park.BuildingsHandler.IBuildingLogic, IQueueBuildingManager_Building {
 
         private partial class ItemsHandler : Park.Item.IItemsHandler {
 

@@ -494,6 +494,7 @@ namespace BattleRoyaleTycoon {
 
         public enum ArenaLayout {
             Any,
+            None = Any,
             Open,
             Balanced,
             Closed,
@@ -501,6 +502,7 @@ namespace BattleRoyaleTycoon {
 
         public enum ArenaSize {
             Any,
+            None = Any,
             Small,
             Medium,
             Large,

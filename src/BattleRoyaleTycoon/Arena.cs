@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace BattleRoyaleTycoon {
     
-    public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, BuildingsHandler.IBuildingLogic, IQueueBuildingManager_Building, IBuildingLogic {
+    public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitPositions, BuildingsHandler.IBuildingLogic, IQueueBuildingManager_Building {
 
         public const int DUEL_ARENA_SIZE_MAX_SMALL = 550;
         public const int DUEL_ARENA_SIZE_MAX_MEDIUM = 1000;

@@ -372,7 +372,7 @@ namespace BattleRoyaleTycoon {
                 PrintWalls();
             }
 
-            wallShadowMesh = new WallShadowMesh(baseBuildingQuadrantSystem.GetLowerLeftPosition(), visualWallGridSystem);
+            wallShadowMesh = new WallShadowMesh(baseBuildingQuadrantSystem.GetLowerLeftPosition(), visualWallGridSystem, null, null);
             wallShadowMesh.Refresh();
             
             if(printBackground) {

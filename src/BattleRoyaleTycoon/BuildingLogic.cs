@@ -179,8 +179,20 @@ namespace BattleRoyaleTycoon {
             public void UpdateAsSuperLogicInactive(float deltaTime) { }
         }
 
-        public virtual string Save() => string.Empty;
-        public virtual void Load(string saveJson) { }
+        /// <summary>
+        /// Only the workers are kept: loaded workers leave transport and come back here.
+        /// </summary>
+        public string Save() {
+            return MyUtils.Save_List_Json(workerTupleList, (WorkerTuple workerTuple) => "" + workerTuple.worker.SaveId());
+        }
+
+        public void Load(string saveJson) {
+            Worker.LoadIdList(saveJson, (Worker worker) => {
+                TransportManager.RemoveWorker(worker);
+                worker.SetWorkerHolder(this);
+                AddWorker(worker);
+            });
+        }
 
 
         /*

@@ -14,6 +14,9 @@ namespace BattleRoyaleTycoon {
 
             public VisualHandler(BuildingManager buildingManager, BuildingQuadrantSystem buildingQuadrantSystem, bool printBackground) {
                 Setup(buildingManager, buildingQuadrantSystem, printBackground, false);
+                // The park is no building with a window, so its selector would only cover
+                // everything on the map.
+                DestroySelectorWorldSprite();
                 // A queue piece's fences and flag depend on its neighbours, so every piece is drawn
                 // again when one is added or removed.
                 waitingQueueManager.OnWaitingQueueBuildingInfoAdded += (object sender, EventArgs e) => UpdateWaitingQueueVisuals();

@@ -42,6 +42,13 @@ namespace BattleRoyaleTycoon {
                 baseBuildingComplete.SetWaitingQueue(waitingQueue);
                 Vector3 entranceBuildingPosition = baseBuildingComplete.GetBaseBuildingManager().GetEntranceBuildingObject().GetPosition();
                 waitingQueueManager.AddWaitingQueue(waitingQueue, buildingManager.GetBuildingQuadrantPosition(entranceBuildingPosition), buildingDir);
+                // The first queue piece is laid on the 2x2 block in front of the entrance, so
+                // guests can line up at once.
+                MyUtils.PosXY_Int lowerLeft = new MyUtils.PosXY_Int(int.MaxValue, int.MaxValue);
+                foreach (MyUtils.PosXY_Int queuePosition in waitingQueueManager.GetWaitingQueueConnectionGroupWithWaitingQueue(waitingQueue).startingWaitingQueueConnection.GetDoubleSizePositionList()) {
+                    lowerLeft = new MyUtils.PosXY_Int(Mathf.Min(lowerLeft.x, queuePosition.x), Mathf.Min(lowerLeft.y, queuePosition.y));
+                }
+                parkPlacedObjectHandler.TryAddWaitingQueue(lowerLeft);
             }
             return true;
         }

@@ -76,7 +76,13 @@ namespace BattleRoyaleTycoon {
                 itemReturnedToSlotAction = () => {
                     slotInRepairList.Remove(slot);
                     workbenchInUseList.Remove(workbench);
-                    TransportManager.HandleLowDurabilityItem(parkItem);
+                    // Asked again until the item may move and a warehouse has room.
+                    TransportManager.EnqueueTask(() => {
+                        if (!parkItem.CanBeTransported()) return null;
+                        Warehouse warehouse = Warehouse.BuildingComplete.GetClosestWarehouseWithEmptySlot(parkItem.GetPosition());
+                        if (warehouse == null) return null;
+                        return TransportManager.Task.ItemToPosition.CreateTakeAndAdd<SimpleItem>(parkItem, warehouse.itemSlotContainer.AddItem);
+                    });
                 },
             });
         }

@@ -12,11 +12,11 @@ namespace CodeMonkey {
         /// <summary>
         /// A clickable world-space button: text on a grey box padded around it.
         /// </summary>
-        public static World_Sprite Button(Transform parent, Vector3 localPosition, string text, Action clickFunc, int fontSize = 30, float paddingX = 5, float paddingY = 5) {
-            TextMesh textMesh = UtilsClass.CreateWorldText(text, parent, localPosition, fontSize, Color.black, TextAnchor.MiddleCenter, TextAlignment.Center, 20001);
+        public static World_Sprite Button(Transform parent, Vector3 localPosition, string text, Action clickFunc, int fontSize = 30, float paddingX = 5, float paddingY = 5, int sortingOrder = 20000) {
+            TextMesh textMesh = UtilsClass.CreateWorldText(text, parent, localPosition, fontSize, Color.black, TextAnchor.MiddleCenter, TextAlignment.Center, sortingOrder + 1);
             Vector3 size = textMesh.GetComponent<MeshRenderer>().bounds.size + new Vector3(paddingX, paddingY) * 2f;
             World_Sprite worldSprite = World_Sprite.Create(parent, localPosition, size, Assets.i.s_White, Color.grey);
-            worldSprite.SetSortingOrder(20000);
+            worldSprite.SetSortingOrder(sortingOrder);
             worldSprite.AddButton(clickFunc);
             return worldSprite;
         }

@@ -32,6 +32,7 @@ namespace UnityEngine {
             StepCoroutines();
             StepInvokes();
             foreach (Component c in ActiveComponents()) if (c.started && IsRunning(c)) SendMessage(c, "LateUpdate");
+            SendKeyboardEvents();
             ProcessDestroyQueue();
             Input.EndFrame();
             Time.frameCount++;
@@ -109,6 +110,18 @@ namespace UnityEngine {
             } catch (TargetInvocationException e) {
                 Debug.LogException(e.InnerException ?? e);
             }
+        }
+
+        /// <summary>Nothing is drawn, so OnGUI runs only to hand this frame's keyboard events to the components that read them.</summary>
+        private static void SendKeyboardEvents() {
+            var events = Input.KeyEvents();
+            if (events.Count == 0) return;
+            List<Component> running = ActiveComponents();
+            foreach (Event e in events) {
+                Event.current = e;
+                foreach (Component c in running) if (c.started && IsRunning(c)) SendMessage(c, "OnGUI");
+            }
+            Event.current = null;
         }
 
         internal static void QueueDestroy(Object obj, float delay) { destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }
@@ -243,6 +256,29 @@ namespace UnityEngine {
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButtonDown(string buttonName) { return false; }
 
+        /// <summary>A key event for each key pressed this frame, then a key and a character event for each typed character, as the engine sends them.</summary>
+        internal static List<Event> KeyEvents() {
+            EventModifiers modifiers = held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift) ? EventModifiers.Shift : EventModifiers.None;
+            var events = down.Select(k => new Event { keyCode = k, modifiers = modifiers }).ToList();
+            foreach (char c in inputString) {
+                events.Add(new Event { keyCode = KeyCodeOf(c), modifiers = char.IsUpper(c) || c == '_' ? EventModifiers.Shift : modifiers });
+                events.Add(new Event { character = c, modifiers = modifiers });
+            }
+            return events;
+        }
+        private static KeyCode KeyCodeOf(char c) {
+            char lower = char.ToLowerInvariant(c);
+            if (lower >= 'a' && lower <= 'z') return KeyCode.A + (lower - 'a');
+            if (c >= '0' && c <= '9') return KeyCode.Alpha0 + (c - '0');
+            switch (c) {
+                case ' ': return KeyCode.Space;
+                case '-': return KeyCode.Minus;
+                case '_': return KeyCode.Underscore;
+                case '.': return KeyCode.Period;
+                default: return KeyCode.None;
+            }
+        }
+
         internal static void Press(KeyCode key) { if (held.Add(key)) down.Add(key); }
         internal static void Release(KeyCode key) { if (held.Remove(key)) up.Add(key); }
         internal static void MouseButton(int button, bool isDown) {
@@ -257,7 +293,7 @@ namespace UnityEngine {
             Array.Clear(mouseUp, 0, 3);
             inputString = "";
         }
-        internal static void Reset() { held.Clear(); Array.Clear(mouseHeld, 0, 3); EndFrame(); mousePosition = Vector3.zero; }
+        internal static void Reset() { held.Clear(); Array.Clear(mouseHeld, 0, 3); EndFrame(); mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f); }
     }
 
     public enum KeyCode {
@@ -284,6 +320,21 @@ namespace UnityEngine {
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+    }
+
+    public enum EventType { KeyDown = 4, KeyUp = 5 }
+
+    [Flags]
+    public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4 }
+
+    /// <summary>The keyboard event that OnGUI reads; null outside OnGUI.</summary>
+    public class Event {
+        public static Event current { get; internal set; }
+        public EventType type = EventType.KeyDown;
+        public KeyCode keyCode;
+        public char character;
+        public EventModifiers modifiers;
+        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -333,6 +384,9 @@ namespace UnityEngine {
 
     public class Camera : Behaviour {
         public float orthographicSize = 5f;
+        public float nearClipPlane = .3f;
+        public float farClipPlane = 1000f;
+        public float depth;
         public bool orthographic = true;
         public Color backgroundColor;
         public CameraClearFlags clearFlags;

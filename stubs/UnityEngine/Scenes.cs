@@ -179,6 +179,11 @@ namespace UnityEngine {
             if (type == typeof(string)) return value.Replace("\\n", "\n");
             if (type.IsEnum) return Enum.Parse(type, value);
             if (type.IsPrimitive) return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color)) {
+                float[] n = value.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).Concat(new[] { 0f, 0f, 1f }).ToArray();
+                if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
+                return type == typeof(Vector3) ? (object)new Vector3(n[0], n[1], n[2]) : new Color(n[0], n[1], n[2], value.Split(',').Length > 3 ? n[3] : 1f);
+            }
             if (type.IsArray) {
                 Type element = type.GetElementType();
                 string[] parts = value.Split(',').Select(s => s.Trim()).ToArray();

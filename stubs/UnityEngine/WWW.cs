@@ -61,3 +61,9 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine.Networking
+{
+    /// <summary>WebAPI imports this namespace and uses nothing from it; a namespace needs a type to exist in the assembly.</summary>
+    internal static class NetworkingNamespace { }
+}

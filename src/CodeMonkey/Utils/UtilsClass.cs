@@ -39,7 +39,7 @@ namespace CodeMonkey.Utils {
         /// <summary>
         /// Rotates around the z axis by angle degrees, counter-clockwise.
         /// </summary>
-        public static Vector3 ApplyRotationToVector(Vector3 vec, float angle) {
+        public static Vector3 ApplyRotationToVector(this Vector3 vec, float angle) {
             double rad = angle * Math.PI / 180.0;
             float cos = (float)Math.Cos(rad);
             float sin = (float)Math.Sin(rad);
