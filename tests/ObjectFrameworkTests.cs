@@ -1,0 +1,57 @@
+using UnityEngine;
+using Xunit;
+
+[Collection("Program")]
+public class ObjectFrameworkTests {
+    public ObjectFrameworkTests() {
+        new HostRun("LoadingScreen");
+        V_Main.Init();
+        UnitAnimTypeDefault.Init();
+        OverlapSystem.Init(8f, Vector3.zero, new Vector3(1280, 960));
+    }
+
+    [Fact]
+    public void ABasicUnitWalksAroundAWallToItsTarget() {
+        AstarPath astar = new GameObject("AstarPath", typeof(AstarPath)).GetComponent<AstarPath>();
+        astar.Scan();
+        // A wall at world x 320-328 from the bottom up to y 640.
+        for (int z = 40; z < 120; z++) astar.astarData.gridGraph.GetGraphNode(40, z).Walkable = false;
+        V_Object unit = V_Object.CreateBasicUnit(new Vector3(200, 300), Team.GetGood(), 60f, 10, null);
+        bool arrived = false;
+        float highest = 0f;
+        unit.GetLogic<V_ObjectWalkerAnimated>().MoveTo(new Vector3(450, 300), () => arrived = true, 5f);
+        for (int i = 0; i < 3000 && !arrived; i++) {
+            EngineHost.Step();
+            highest = Mathf.Max(highest, unit.GetPosition().y);
+        }
+        Assert.True(arrived);
+        Assert.True(highest > 640f);
+        Assert.True(Vector3.Distance(unit.GetPosition(), new Vector3(450, 300)) < 10f);
+    }
+
+    [Fact]
+    public void GetListFindsObjectsInRangeFilterDropsTheWrongTeamAndADestroyedObjectLeaves() {
+        V_Object good = V_Object.CreateBasicUnit(new Vector3(100, 100), Team.GetGood(), 60f, 10, null);
+        V_Object evil = V_Object.CreateBasicUnit(new Vector3(130, 100), Team.GetEvil(), 60f, 10, null);
+        V_Object far = V_Object.CreateBasicUnit(new Vector3(900, 900), Team.GetEvil(), 60f, 10, null);
+        EngineHost.Step();
+        var inRange = V_Object.GetList(good.GetPosition(), 100f);
+        Assert.Contains(evil, inRange);
+        Assert.DoesNotContain(far, inRange);
+        var enemies = V_Object.FilterObjectList(inRange, o => good.GetEnemyTeamCombined().ContainsTeam(o.GetTeam()));
+        Assert.Equal(new[] { evil }, enemies);
+        evil.DestroySelf();
+        EngineHost.Step();
+        Assert.DoesNotContain(evil, V_Object.GetList(good.GetPosition(), 100f));
+    }
+
+    [Fact]
+    public void ATimerObjectFiresAfterItsTime() {
+        bool fired = false;
+        V_Object.CreateFunctionTimerObject(() => fired = true, 1f);
+        EngineHost.Run(20);
+        Assert.False(fired);
+        EngineHost.Run(15);
+        Assert.True(fired);
+    }
+}
