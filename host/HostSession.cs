@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
-/// <summary>One run of the player: scene loading, frames and the typed commands (frames, click, rclick, key, mouse, type, show, quit).</summary>
+/// <summary>One run of the player: scene loading, frames and the typed commands (frames, click, rclick, drag, rdrag, key, mouse, type, show, quit).</summary>
 public class HostSession {
     private readonly TextWriter output;
 
@@ -42,6 +42,8 @@ public class HostSession {
                 case "frames": EngineHost.Run(int.Parse(arg)); break;
                 case "click": Click(arg, PointerEventData.InputButton.Left); break;
                 case "rclick": Click(arg, PointerEventData.InputButton.Right); break;
+                case "drag": Drag(arg, 0); break;
+                case "rdrag": Drag(arg, 1); break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
                     EngineHost.PressKey(key);
@@ -63,9 +65,30 @@ public class HostSession {
         }
     }
 
+    /// <summary>The mouse button held from one screen point to another over five frames (the same point twice: a click on the world there).</summary>
+    private void Drag(string arg, int button) {
+        float[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        EngineHost.MousePosition(p[0], p[1]);
+        EngineHost.Step();
+        EngineHost.MouseButton(button, true);
+        EngineHost.Step();
+        for (int i = 1; i <= 5; i++) {
+            EngineHost.MousePosition(p[0] + (p[2] - p[0]) * i / 5f, p[1] + (p[3] - p[1]) * i / 5f);
+            EngineHost.Step();
+        }
+        EngineHost.MouseButton(button, false);
+        EngineHost.Step();
+    }
+
     /// <summary>Pointer enter, down, up and click on the object's handlers, then one frame.</summary>
     public void Click(string path, PointerEventData.InputButton button) {
         GameObject target = Find(path) ?? throw new InvalidOperationException("No active object " + path);
+        if (!(target.transform is RectTransform) && Camera.main != null) {
+            // A world object reacts to the mouse over its collider: the mouse moves onto it first.
+            Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+            EngineHost.MousePosition(screen.x, screen.y);
+            EngineHost.Step();
+        }
         EventSystem.pointerTarget = target;
         var eventData = new PointerEventData { button = button, position = Input.mousePosition };
         Component[] handlers = target.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.enabled).ToArray();
@@ -93,11 +116,17 @@ public class HostSession {
         EngineHost.Step();
     }
 
+    /// <summary>An active object by its path from a scene root; `Name#2` picks the second child of that name.</summary>
     public static GameObject Find(string path) {
-        string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+        string[] parts = path.Trim('/').Split('/');
         foreach (GameObject root in SceneRoots()) {
             if (root.name != parts[0]) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            Transform t = root.transform;
+            for (int i = 1; i < parts.Length && t != null; i++) {
+                string[] nameIndex = parts[i].Split('#');
+                int index = nameIndex.Length > 1 ? int.Parse(nameIndex[1]) : 1;
+                t = t.Cast<Transform>().Where(c => c.name == nameIndex[0] && c.gameObject.activeSelf).Skip(index - 1).FirstOrDefault();
+            }
             if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
         }
         return null;

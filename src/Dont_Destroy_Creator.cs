@@ -88,6 +88,12 @@ public class Dont_Destroy_Creator : MonoBehaviour
             gameObject.AddComponent<Steamworks_Stats>();
             gameObject.AddComponent<TwitchIrc>();
 
+            // Workshop content (the custom ninjas under Workshop/) and the game's web service.
+            Workshop.Init();
+            Workshop.LoadAll();
+            WebAPI.Init();
+            WebAPI.BeginSubscribeToCuratedWorkshopList(delegate (bool success) { });
+
             //Music
             GameObject music = new GameObject();
             music.name = "Music_Player";

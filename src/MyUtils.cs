@@ -204,6 +204,8 @@ public static class MyUtils {
     }
 
     public static string Save_Array<T>(T[] array, Func<T, string> save, string separator) {
+        // A null array saves as an empty string (ResourceAmount reads that back as null).
+        if (array == null) return "";
         return Save_List(array.ToList(), save, separator);
     }
     public static T[] Load_Array<T>(string save, Func<string, T> load, string separator) {

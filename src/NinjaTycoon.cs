@@ -460,7 +460,7 @@ public static partial class NinjaTycoon {
 
                 // Fastest-time records are kept only for the campaign levels and Arcade maps.
                 if (MapLevel.mapLevel <= MapLevel.Type.Level_3 || MapLevel.mapLevel == MapLevel.Type.Arcade) {
-                    GameState_Stats.ReplaceStatsIfBetter(GameState_Stats.Type.N_FastestTimeToFirstMaxNinja, TimeTickSystem.GetTime());
+                    GameState_Stats.ReplaceStatsIfLess(GameState_Stats.Type.N_FastestTimeToFirstMaxNinja, TimeTickSystem.GetTime());
                 }
             }
         };

@@ -21,6 +21,7 @@ public static class SaveSystem {
             NinjaTycoonSave,
             GameState_Stats,
             BattleRoyaleTycoonSave,
+            Animation,
         }
 
         public HeaderData headerData;

@@ -151,7 +151,7 @@ public class UnitAction
                 {
                     // Other types need a "UnitAction_" class with a constructor that takes the
                     // save string.
-                    var toReturn = (UnitAction)System.Type.GetType("UnitAction_" + type).GetConstructor(new System.Type[] { typeof(string) }).Invoke(null, new string[] { save });
+                    var toReturn = (UnitAction)System.Type.GetType("UnitAction_" + type).GetConstructor(new System.Type[] { typeof(string) }).Invoke(new object[] { save });
                     return toReturn;
                 }
         }

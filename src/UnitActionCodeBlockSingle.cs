@@ -197,7 +197,7 @@ public class UnitActionCodeBlockSingle {
         
         // Each subclass must provide a constructor taking the save string, or this throws.
         ConstructorInfo aUnitActionSingleType = System.Type.GetType("UnitActionSingle_" + type).GetConstructor(new System.Type[] { typeof (string) });
-        UnitActionCodeBlockSingle instance = (UnitActionCodeBlockSingle) aUnitActionSingleType.Invoke(null, new object[] {save});
+        UnitActionCodeBlockSingle instance = (UnitActionCodeBlockSingle) aUnitActionSingleType.Invoke(new object[] {save});
         return instance;
     }
 }

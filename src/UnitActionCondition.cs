@@ -173,7 +173,7 @@ public class UnitActionCondition {
         }
         // The subclass must have a constructor taking the save string.
         System.Reflection.ConstructorInfo ci = System.Type.GetType("UnitActionCondition_" + type.ToString()).GetConstructor(new System.Type[] { typeof(string) });
-        UnitActionCondition single = (UnitActionCondition)ci.Invoke(null, new string[] { save });
+        UnitActionCondition single = (UnitActionCondition)ci.Invoke(new object[] { save });
         return single;
     }
 

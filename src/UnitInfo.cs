@@ -725,6 +725,9 @@ public class UnitInfo {
 		unitInfoList.Add(minionUnitInfo);
 		unitInfoList.Add(new UnitInfo("dShielder", "Shielder", V_AnimationSystem.UnitAnimType.GetUnitAnimType("dShielder_Idle"), V_AnimationSystem.UnitAnimType.GetUnitAnimType("dShielder_Walk"), 1f, 24, 170));
 		unitInfoList.Add(new UnitInfo("dArrow", "Arrow", V_AnimationSystem.UnitAnimType.GetUnitAnimType("dArrow_Idle"), V_AnimationSystem.UnitAnimType.GetUnitAnimType("dArrow_Walk"), 1f, 30, 150));
+		// Every unit carries the variables action the editor reads (the unit editor opens the last
+		// unit, a built-in one when Data/Units holds none); Spawn ignores it for these three.
+		foreach (UnitInfo builtInUnitInfo in unitInfoList) builtInUnitInfo.AddAction(new UnitAction_UnitVariables { extraUnitVariableContainer = new VariableObjectContainer() });
 		// Add Default Sample Units
 		Minion = UnitInfo.GetUnitInfo_NameReadable("Minion");
 		Shielder = UnitInfo.GetUnitInfo_NameReadable("Shielder");

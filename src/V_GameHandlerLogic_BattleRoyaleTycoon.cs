@@ -85,12 +85,13 @@ public class V_GameHandlerLogic_BattleRoyaleTycoon : V_IGameHandlerLogic {
 
     /// <summary>
     /// A park unit: it walks on the park grid or inside a building, as its
-    /// V_ObjectLogic_PathfindingHandler switches, carries items and is clicked through the
-    /// Button_Sprite of its transform.
+    /// V_ObjectLogic_PathfindingHandler switches, carries items, has inspector text and is clicked
+    /// through the Button_Sprite of its transform.
     /// </summary>
     public static V_Object CreateBasicUnit(Vector3 spawnPosition, float speed, Material material, UnitAnimType walkAnimType, UnitAnimType idleAnimType) {
         V_Object unitObject = CreateGhostUnit(spawnPosition, speed, material, walkAnimType, idleAnimType);
         unitObject.AddRelatedObject(new V_ItemHolder(unitObject));
+        unitObject.AddRelatedObject(new V_GuestInspectorText());
         Transform transform = unitObject.GetLogic<V_IObjectTransform>().GetTransform();
         if (transform.GetComponent<Button_Sprite>() == null) transform.gameObject.AddComponent<Button_Sprite>();
         return unitObject;

@@ -41,6 +41,11 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
         // Deferred actions queued by the previous level's scene must not run again in this one.
         NinjaTycoon.FirstUpdate_Late = null;
         NinjaTycoon.InitOrLoad();
+        // The month's report lists the wages NewMonth has just paid.
+        NinjaTycoon.OnNewMonth += (object sender, EventArgs e) => {
+            NinjaTycoon.OnNewMonthEventArgs args = (NinjaTycoon.OnNewMonthEventArgs)e;
+            V_Window_NinjaTycoon_MonthEndStats.Show(args.lastMonth, args.lastYear, NinjaTycoon.Ninja.GetNinjaWageCostGold(), NinjaTycoon.Worker.GetWorkerWageCostGold(), () => { });
+        };
     }
 
     public void Start() {
@@ -49,9 +54,12 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
 
     public void FirstUpdate() {
         NinjaTycoon.FirstUpdate();
-        // The resource bar, and the offered missions from the first level on.
+        // The resource bar, the build bar, and the offered missions from the first level on.
         V_Window_NinjaTycoon_Info.Show();
+        V_Window_NinjaTycoon_Build.Show();
         V_Window_NinjaTycoon_AvailableMissionList.Show();
+        // The raid bar waits for Raid's incoming-raid event, hidden until then.
+        V_Window_NinjaTycoon_Raid.Hide();
     }
 
     public void Update(float deltaTime) {

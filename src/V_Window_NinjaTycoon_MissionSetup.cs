@@ -28,7 +28,7 @@ public class V_Window_NinjaTycoon_MissionSetup : MonoBehaviour {
         if (instance == null) {
             Type currentClassType = Type.GetType(windowTypeName);
             Transform windowTransform = Instantiate(Resource_Loader.Load<GameObject>("V_Window/pf" + windowTypeName), UICanvas.uiContainer).transform;
-            currentClassType.GetMethod("Setup").Invoke(windowTransform.GetComponent(currentClassType.GetType()), null);
+            currentClassType.GetMethod("Setup").Invoke(windowTransform.GetComponent(currentClassType), null);
         }
     }
 

@@ -22,7 +22,7 @@ public class V_Window_NinjaTycoon_MonthEndStats : MonoBehaviour {
             // A bare type name resolves only for types in the calling assembly or mscorlib.
             Type currentClassType = Type.GetType(windowTypeName);
             Transform windowTransform = Instantiate(Resource_Loader.Load<GameObject>("V_Window/pf" + windowTypeName), UICanvas.uiContainer).transform;
-            currentClassType.GetMethod("Setup").Invoke(windowTransform.GetComponent(currentClassType.GetType()), null);
+            currentClassType.GetMethod("Setup").Invoke(windowTransform.GetComponent(currentClassType), null);
         }
     }
 

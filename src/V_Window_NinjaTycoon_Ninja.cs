@@ -36,7 +36,7 @@ public class V_Window_NinjaTycoon_Ninja : MonoBehaviour
         {
             Type windowType = Type.GetType(windowTypeName);
             Transform t = UnityEngine.Object.Instantiate(Resource_Loader.Load<GameObject>("V_Window/pfV_Window_NinjaTycoon_Ninja"), UICanvas.uiContainer).transform;
-            windowType.GetMethod("Setup").Invoke(t.GetComponent(windowType.GetType()), null);
+            windowType.GetMethod("Setup").Invoke(t.GetComponent(windowType), null);
         }
     }
 

@@ -42,7 +42,7 @@ public class V_Window_NinjaTycoon_NinjaList : MonoBehaviour
         {
             Type windowType = Type.GetType(windowTypeName);
             Transform t = UnityEngine.Object.Instantiate(Resource_Loader.Load<GameObject>("V_Window/pf" + windowTypeName), UICanvas.uiContainer).transform;
-            windowType.GetMethod("Setup").Invoke(t.GetComponent(windowType.GetType()), null);
+            windowType.GetMethod("Setup").Invoke(t.GetComponent(windowType), null);
         }
     }
 

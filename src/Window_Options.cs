@@ -69,7 +69,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
     }
 
     private static float StepVolume(float volume, int dir) {
-        return Mathf.Clamp01(Mathf.Round(volume * 10f + dir) / 10f);
+        return Step(Mathf.RoundToInt(volume * 10f), dir, 11) / 10f;
     }
 
     private static int GetResolutionIndex() {

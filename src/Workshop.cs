@@ -203,6 +203,9 @@ public static class Workshop {
 
 	public static void Init() {
 		Debug.Log("Workshop.Init();");
+		OnCreateItemResultCallResult = CallResult<CreateItemResult_t>.Create(OnCreateItemResult);
+		OnSubmitItemUpdateResultCallResult = CallResult<SubmitItemUpdateResult_t>.Create(OnSubmitItemUpdateResult);
+		OnRemoteStorageSubscribePublishedFileResultCallResult = CallResult<RemoteStorageSubscribePublishedFileResult_t>.Create(OnRemoteStorageSubscribePublishedFileResult);
 	}
 
 	/// <summary>
@@ -1156,6 +1159,10 @@ public static class Workshop {
 
 	public static void MakeSureDefaultPreviewExists() {
 		Debug.Log("Making sure defaultPreview.jpg exists");
+		if(!File.Exists(WORKSHOP_LOC + "defaultPreview.jpg")) {
+			// A blank 256x256 preview; LoadImage reads PNG data whatever the file's extension.
+			File.WriteAllBytes(WORKSHOP_LOC + "defaultPreview.jpg", new Texture2D(256, 256).EncodeToPNG());
+		}
 	}
 
 	public static List<Workshop_UnitInfo> workshopUnitInfoList = new List<Workshop_UnitInfo>();

@@ -36,6 +36,8 @@ public class WorkshopScene : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // The menus are driven by the mouse, so the cursor is shown.
+        Cursor.visible = true;
         container_LoadedObjects = transform.Find("Container_LoadedObjects");
         container_NewObject = transform.Find("Container_NewObject");
         container_Instructions = transform.Find("Container_Instructions");
@@ -99,6 +101,11 @@ public class WorkshopScene : MonoBehaviour
         cursorMenu.AddCursorAction(4, 0, -1, 1, -1, SetBackgroundVisibility("BtnBack", false), SetBackgroundVisibility("BtnBack", true), Click_Back);
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+        cursorMenu.AddMouseButtonToIndex(0, transform.Find("BtnNewObject"));
+        cursorMenu.AddMouseButtonToIndex(1, transform.Find("BtnInstructions"));
+        cursorMenu.AddMouseButtonToIndex(2, transform.Find("BtnUploadWorkshop"));
+        cursorMenu.AddMouseButtonToIndex(3, transform.Find("BtnBrowseWorkshop"));
+        cursorMenu.AddMouseButtonToIndex(4, transform.Find("BtnBack"));
 
         // Run before the upload setup, which lists thumbnails from the workshop folder.
         Workshop.MakeSureDefaultPreviewExists();
@@ -148,6 +155,15 @@ public class WorkshopScene : MonoBehaviour
             );
             newObjectCursorMenu.AddCursorAction(newObjectSpriteStructList.Count + 4, newObjectSpriteStructList.Count + 3, newObjectSpriteStructList.Count + 5, -1, -1, SetBackgroundVisibility(container_NewObject.Find("BtnCreate"), false), SetBackgroundVisibility(container_NewObject.Find("BtnCreate"), true), Click_NewObject_Create);
             newObjectCursorMenu.AddCursorAction(newObjectSpriteStructList.Count + 5, newObjectSpriteStructList.Count + 4, -1, -1, -1, SetBackgroundVisibility(container_NewObject.Find("BtnBack"), false), SetBackgroundVisibility(container_NewObject.Find("BtnBack"), true), Click_BackToLoadedObjects);
+            for (int i = 0; i < newObjectSpriteStructList.Count; i++)
+            {
+                newObjectCursorMenu.AddMouseButtonToIndex(i, newObjectSpriteStructList[i].transform);
+            }
+            string[] newObjectButtons = new string[] { "BtnName", "BtnType", "BtnSpawnAs", "BtnMaxUses", "BtnCreate", "BtnBack" };
+            for (int i = 0; i < newObjectButtons.Length; i++)
+            {
+                newObjectCursorMenu.AddMouseButtonToIndex(newObjectSpriteStructList.Count + i, container_NewObject.Find(newObjectButtons[i]));
+            }
         }
         newObjectCursorMenu.SetupDirections();
         newObjectCursorMenu.SelectFirstAction();
@@ -283,6 +299,8 @@ public class WorkshopScene : MonoBehaviour
         uploadWorkshopObjectTransformList = new List<UploadWorkshopObjectTransform>();
         uploadWorkshopCursorMenu = new CursorMenu();
         uploadWorkshopCursorMenu.AddCursorAction(0, -1, 1, -1, -1, SetBackgroundVisibility(container_UploadWorkshop, "BtnPackName", false), SetBackgroundVisibility(container_UploadWorkshop, "BtnPackName", true), Click_UploadWorkshop_Name);
+        // This menu is rebuilt on Refresh, so the mouse functions of the scene's own buttons are replaced.
+        uploadWorkshopCursorMenu.AddMouseButtonToIndex(0, container_UploadWorkshop.Find("BtnPackName"), true);
 
         int row = 0;
         int col = 0;
@@ -298,9 +316,9 @@ public class WorkshopScene : MonoBehaviour
 
         foreach (Workshop_Base workshopBase in Workshop.GetAllList_SortDateModified())
         {
-            // Every entry is cast with as, so a Workshop_Base that is not a Workshop_UnitInfo
-            // arrives as null and CreateWorkshopSingle would fail on its unitInfo.
-            Transform pfObj = CreateWorkshopSingle(workshopBase as Workshop_UnitInfo, container_LoadedObjects_Mask, col * (205), -row * (105));
+            // A Workshop_UnitInfo tile shows its unit; any other object (the .ini objects
+            // Workshop.LoadAll reads) gets a plain tile.
+            Transform pfObj = workshopBase is Workshop_UnitInfo ? CreateWorkshopSingle(workshopBase as Workshop_UnitInfo, container_LoadedObjects_Mask, col * (205), -row * (105)) : CreateWorkshopSingle(container_LoadedObjects_Mask, col * (205), -row * (105));
             UploadWorkshopObjectTransform uploadWorkshopObjectTransform = new UploadWorkshopObjectTransform(pfObj, workshopBase);
             uploadWorkshopObjectTransformList.Add(uploadWorkshopObjectTransform);
 
@@ -331,6 +349,7 @@ public class WorkshopScene : MonoBehaviour
                     pfObj.Find("Border").GetComponent<Image>().color = uploadWorkshopObjectTransform.include ? new Color(1, 1, 1) : new Color(0, 0, 0);
                 }
             );
+            uploadWorkshopCursorMenu.AddMouseButtonToIndex(cursorMenuActionArray[col, row].index, pfObj);
 
             // Remembers the first object in the lower row so the thumbnail row can point up to it.
             if (row == 1 && firstButtonInColumn == null)
@@ -350,6 +369,8 @@ public class WorkshopScene : MonoBehaviour
 
         CursorMenu.Single cursorActionUpload = uploadWorkshopCursorMenu.AddCursorAction(SetBackgroundVisibility(container_UploadWorkshop, "BtnUpload", false), SetBackgroundVisibility(container_UploadWorkshop, "BtnUpload", true), Click_UploadWorkshop_Upload);
         CursorMenu.Single cursorActionBack = uploadWorkshopCursorMenu.AddCursorAction(SetBackgroundVisibility(container_UploadWorkshop, "BtnBack", false), SetBackgroundVisibility(container_UploadWorkshop, "BtnBack", true), Click_BackToLoadedObjects);
+        uploadWorkshopCursorMenu.AddMouseButtonToIndex(cursorActionUpload.index, container_UploadWorkshop.Find("BtnUpload"), true);
+        uploadWorkshopCursorMenu.AddMouseButtonToIndex(cursorActionBack.index, container_UploadWorkshop.Find("BtnBack"), true);
 
         // Upload and Back are linked to each other vertically by hand; their other directions are
         // left for SetupDirections.
@@ -413,6 +434,7 @@ public class WorkshopScene : MonoBehaviour
                 }
             );
             thumbnailCursorMenuSingleList.Add(cursorMenuSingle);
+            uploadWorkshopCursorMenu.AddMouseButtonToIndex(cursorMenuSingle.index, thumbnailTransform);
 
             col ++;
             // Every thumbnail moves down to the Upload button.

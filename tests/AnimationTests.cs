@@ -5,7 +5,7 @@ using Xunit;
 
 [Collection("Program")]
 public class AnimationTests {
-    public AnimationTests() { new HostRun("LoadingScreen"); }
+    public AnimationTests() { new HostRun(); }
 
     [Fact]
     public void AnAnimationFiresEachTriggerOnceAndCompletesAfterItsFrames() {

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 
@@ -11,9 +12,31 @@ public class HostRun {
 
     static HostRun() { EngineHost.DataPath = DataPath; }
 
-    public HostRun(string scene, string sceneType = null) {
+    public HostRun(string scene = null, string sceneType = null) {
         Session = new HostSession(output);
-        Session.Start(scene, sceneType);
+        if (scene != null) Session.Start(scene, sceneType);
+        else EngineHost.Reset();
+    }
+
+    /// <summary>A new empty folder: a player's install with no game_Data yet.</summary>
+    public static string NewFolder() {
+        string folder = Path.Combine(Path.GetTempPath(), "game_tests", Path.GetRandomFileName());
+        Directory.CreateDirectory(folder);
+        return folder;
+    }
+
+    /// <summary>Starts the program itself (dotnet Host.dll) in the folder, types the commands and gives back all it printed.</summary>
+    public static string Program(string folder, string[] args, params string[] commands) {
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        start.ArgumentList.Add(typeof(HostSession).Assembly.Location);
+        foreach (string arg in args) start.ArgumentList.Add(arg);
+        using (Process process = Process.Start(start)) {
+            var output = process.StandardOutput.ReadToEndAsync();
+            foreach (string command in commands) process.StandardInput.WriteLine(command);
+            process.StandardInput.Close();
+            process.WaitForExit(120000);
+            return output.Result;
+        }
     }
 
     public string Do(params string[] commands) {

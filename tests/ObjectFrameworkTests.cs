@@ -4,7 +4,7 @@ using Xunit;
 [Collection("Program")]
 public class ObjectFrameworkTests {
     public ObjectFrameworkTests() {
-        new HostRun("LoadingScreen");
+        new HostRun();
         V_Main.Init();
         UnitAnimTypeDefault.Init();
         OverlapSystem.Init(8f, Vector3.zero, new Vector3(1280, 960));

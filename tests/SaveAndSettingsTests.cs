@@ -3,7 +3,7 @@ using Xunit;
 
 [Collection("Program")]
 public class SaveAndSettingsTests {
-    public SaveAndSettingsTests() { new HostRun("LoadingScreen"); }
+    public SaveAndSettingsTests() { new HostRun(); }
 
     [Fact]
     public void SaveSystemGivesTheContentBackAndRefusesADamagedFile() {

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET: the Steam client is not running here, so Init fails, every call answers "not available" and no callback fires.
+// Stand-in for Steamworks.NET: the Steam client is not running here, so Init fails, every call answers "not available", no Callback fires and every CallResult answers "not logged on".
 namespace Steamworks {
     public static class SteamAPI {
         public static bool Init() { return false; }
@@ -54,7 +54,10 @@ namespace Steamworks {
 
     public sealed class Callback<T> { }
 
-    /// <summary>Holds the handler and the call it waits for; with no Steam the call never completes.</summary>
+    /// <summary>
+    /// Holds the handler and the call it waits for. With no Steam every call handle is Invalid: Set answers at once
+    /// with an I/O failure whose m_eResult (where the result has one) is k_EResultNotLoggedOn.
+    /// </summary>
     public sealed class CallResult<T> {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
 
@@ -65,6 +68,13 @@ namespace Steamworks {
 
         public static CallResult<T> Create(APIDispatchDelegate func) { return new CallResult<T>(func); }
 
-        public void Set(SteamAPICall_t hAPICall) { m_hAPICall = hAPICall; }
+        public void Set(SteamAPICall_t hAPICall) {
+            m_hAPICall = hAPICall;
+            if (hAPICall.m_SteamAPICall != SteamAPICall_t.Invalid.m_SteamAPICall) return;
+            object result = default(T);
+            System.Reflection.FieldInfo eResult = typeof(T).GetField("m_eResult");
+            if (eResult != null) eResult.SetValue(result, EResult.k_EResultNotLoggedOn);
+            m_Func((T)result, true);
+        }
     }
 }

@@ -159,16 +159,21 @@ namespace UnityEngine {
             return found;
         }
 
+        /// <summary>A dotted name (`.astarData.gridGraph.center = 0, 0`) sets a field of an object that a component's public field holds.</summary>
         private static void SetField(GameObject go, string fieldName, string value, List<GameObject> roots) {
+            string[] names = fieldName.Split('.');
             foreach (Component c in go.components) {
-                for (Type t = c.GetType(); t != null; t = t.BaseType) {
+                object target = c;
+                for (int i = 0; i < names.Length - 1 && target != null; i++) target = target.GetType().GetField(names[i])?.GetValue(target);
+                if (target == null) continue;
+                for (Type t = target.GetType(); t != null; t = t.BaseType) {
                     const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                    FieldInfo f = t.GetField(fieldName, flags);
-                    PropertyInfo p = f == null ? t.GetProperty(fieldName, flags) : null;
+                    FieldInfo f = t.GetField(names[names.Length - 1], flags);
+                    PropertyInfo p = f == null ? t.GetProperty(names[names.Length - 1], flags) : null;
                     if (f == null && (p == null || !p.CanWrite)) continue;
                     Type type = f != null ? f.FieldType : p.PropertyType;
                     object converted = Convert(type, value, go, roots);
-                    if (f != null) f.SetValue(c, converted); else p.SetValue(c, converted);
+                    if (f != null) f.SetValue(target, converted); else p.SetValue(target, converted);
                     return;
                 }
             }
@@ -210,7 +215,7 @@ namespace UnityEngine {
             return root.transform.Find(parts[1])?.gameObject;
         }
 
-        /// <summary>An art field that no line sets is a blank placeholder, as is art that Resources has no file for.</summary>
+        /// <summary>An art field that no line sets is a blank placeholder (an array or List of art holds one), as is art that Resources has no file for.</summary>
         private static void FillArt(Component c) {
             if (c.GetType().Assembly == typeof(ViewLoader).Assembly) return;
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
@@ -223,13 +228,19 @@ namespace UnityEngine {
                         array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name), 0);
                         f.SetValue(c, array);
                     }
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && artTypes.Contains(f.FieldType.GetGenericArguments()[0])) {
+                        var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        list.Add(Placeholder(f.FieldType.GetGenericArguments()[0], f.Name));
+                        f.SetValue(c, list);
+                    }
                 }
             }
         }
 
         public static Object Placeholder(Type type, string name) {
             Object art;
-            if (type == typeof(Sprite)) art = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f));
+            // A blank sprite is a 64-pixel tile at one pixel per unit, the scale of the game's world (a map spans ~1000 units).
+            if (type == typeof(Sprite)) art = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(.5f, .5f), 1f);
             else if (type == typeof(Texture2D) || type == typeof(Texture)) art = new Texture2D(4, 4);
             else if (type == typeof(Material)) art = new Material(Shader.Find("Sprites/Default"));
             else if (type == typeof(Font)) art = new Font();

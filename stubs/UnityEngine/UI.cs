@@ -103,19 +103,33 @@ namespace UnityEngine.UI
             }
         }
 
+        // Focusing selects the whole text (the engine's onFocusSelectAll), so typing replaces it and Backspace clears it.
+        private bool allSelected;
+
         public void ActivateInputField()
         {
             isFocused = true;
+            allSelected = true;
         }
 
         public void Select()
         {
             isFocused = true;
+            allSelected = true;
+        }
+
+        private void Update()
+        {
+            if (!isFocused || !Input.GetKeyDown(KeyCode.Backspace)) return;
+            m_Text = allSelected || m_Text.Length == 0 ? "" : m_Text.Substring(0, m_Text.Length - 1);
+            allSelected = false;
         }
 
         /// <summary>Typed characters as the host delivers them, each checked by onValidateInput and characterLimit.</summary>
         public void Append(string input)
         {
+            if (allSelected && input.Length > 0) m_Text = "";
+            allSelected = false;
             foreach (char typed in input)
             {
                 if (characterLimit > 0 && m_Text.Length >= characterLimit) return;
