@@ -267,6 +267,8 @@ public class V_Object {
     public static V_Object CreateArrow(V_Object arrowFiredFromObject, Vector3 position, Vector3 dir, float speed, Team.Combined targetTeamCombined, V_ObjectLogic_ObjectArrow.DelOnHitTarget OnHitTarget) {
         V_Object arrowObject = CreateObject(V_Main.UpdateType.Unit);
         V_IObjectTransform objectTransform = new V_ObjectTransform(new GameObject("Arrow").transform);
+        // Like a unit, an arrow has a Shadow child (the RTS selection marks what it selects under it).
+        new GameObject("Shadow").transform.SetParent(objectTransform.GetTransform(), false);
         arrowObject.AddRelatedObject(objectTransform);
         Team team = arrowFiredFromObject.GetTeam();
         arrowObject.AddRelatedObject(new V_IHasTeam_Class(team));
@@ -279,6 +281,8 @@ public class V_Object {
     public static V_Object CreateArrowGuided(V_Object arrowFiredFromObject, Vector3 position, Vector3 dir, V_Object targetObject, float speed, float guidedToTargetAmount, Team.Combined targetTeamCombined, V_ObjectLogic_ObjectArrowGuided.DelOnHitTarget OnHitTarget) {
         V_Object arrowObject = CreateObject(V_Main.UpdateType.Unit);
         V_IObjectTransform objectTransform = new V_ObjectTransform(new GameObject("ArrowGuided").transform);
+        // Like a unit, an arrow has a Shadow child (the RTS selection marks what it selects under it).
+        new GameObject("Shadow").transform.SetParent(objectTransform.GetTransform(), false);
         arrowObject.AddRelatedObject(objectTransform);
         Team team = arrowFiredFromObject.GetTeam();
         arrowObject.AddRelatedObject(new V_IHasTeam_Class(team));

@@ -95,6 +95,9 @@ public class V_ObjectInfo_NinjaTycoon_Building {
         case BuildingType.SpecialTrainingField:
             V_Window_NinjaTycoon_TrainingSetup.Show((subBuilding as SubBuilding.TrainingField).skillTrainer, buildingType);
             break;
+        case BuildingType.Library:
+            V_Window_NinjaTycoon_Research.Show(this);
+            break;
         }
     }
 

@@ -6,8 +6,7 @@ using CodeMonkey.Utils;
 using static NinjaTycoon;
 
 /// <summary>
-/// The build bar: one button a building type that is researched (types without a research of
-/// their name are always open). A click spends the cost and places a construction area on the
+/// The build bar: one button a building type that is researched. A click spends the cost and places a construction area on the
 /// first free spot of the valid build area; the builders' hut workers build it.
 /// </summary>
 public class V_Window_NinjaTycoon_Build : MonoBehaviour {
@@ -57,7 +56,7 @@ public class V_Window_NinjaTycoon_Build : MonoBehaviour {
         }
         buttonList.Clear();
         foreach (BuildingType buildingType in buildingTypeArr) {
-            if (Enum.TryParse(buildingType.ToString(), out Research.Type researchType) && !Research.IsUnlocked(researchType)) continue;
+            if (!Research.IsUnlocked(buildingType)) continue;
             Transform button = MyUtils.CloneTransform(copy, container, "" + buildingType, new Vector2(0, -30 * buttonList.Count));
             button.Find("name").GetComponent<Text>().text = GetBuildingTypeString(buildingType);
             button.Find("cost").GetComponent<Text>().text = GetBuildingCost(buildingType).ToString();
