@@ -83,8 +83,11 @@ public class HostSession {
     /// <summary>Pointer enter, down, up and click on the object's handlers, then one frame.</summary>
     public void Click(string path, PointerEventData.InputButton button) {
         GameObject target = Find(path) ?? throw new InvalidOperationException("No active object " + path);
-        if (!(target.transform is RectTransform) && Camera.main != null) {
-            // A world object reacts to the mouse over its collider: the mouse moves onto it first.
+        Vector3 mouseBefore = Input.mousePosition;
+        bool world = !(target.transform is RectTransform) && Camera.main != null;
+        if (world) {
+            // A world object reacts to the mouse over its collider: the mouse moves onto it first,
+            // and back once clicked, so the next click on a window does not click the object too.
             Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
             EngineHost.MousePosition(screen.x, screen.y);
             EngineHost.Step();
@@ -105,6 +108,7 @@ public class HostSession {
         EngineHost.MouseButton((int)button, false);
         EngineHost.Step();
         EventSystem.pointerTarget = null;
+        if (world) EngineHost.MousePosition(mouseBefore.x, mouseBefore.y);
     }
 
     /// <summary>Typed text goes to the focused input field's text, as the keyboard would.</summary>

@@ -21,6 +21,8 @@ public class V_GameHandlerLogic_BattleRoyaleTycoon : V_IGameHandlerLogic {
         }
 
         Transform mapInfo = V_GameHandler.SetupDefaultMap().Find("Info");
+        // The park windows wake with the park; the other games share this scene.
+        UICanvas.uiContainer.Find("BRTCanvas").gameObject.SetActive(true);
 
         V_Object.CreateObject(V_Main.UpdateType.Main).AddActiveLogic(new V_ObjectLogic_Camera(Camera.main));
         V_ObjectLogic_Camera.SetDefaultOrthoTarget(180f);

@@ -58,8 +58,10 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
         V_Window_NinjaTycoon_Info.Show();
         V_Window_NinjaTycoon_Build.Show();
         V_Window_NinjaTycoon_AvailableMissionList.Show();
-        // The raid bar waits for Raid's incoming-raid event, hidden until then.
-        V_Window_NinjaTycoon_Raid.Hide();
+        // The notices that SideMessages.AddSingle posts (goal complete, research done, raid over, ...).
+        V_Window_NinjaTycoon_SideMessages.Show();
+        // The raid bar's Start subscribes to Raid's events and hides it until a raid comes.
+        V_Window_NinjaTycoon_Raid.Show();
     }
 
     public void Update(float deltaTime) {

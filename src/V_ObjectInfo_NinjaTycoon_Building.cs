@@ -98,6 +98,9 @@ public class V_ObjectInfo_NinjaTycoon_Building {
         case BuildingType.Library:
             V_Window_NinjaTycoon_Research.Show(this);
             break;
+        case BuildingType.Blacksmith:
+            V_Window_NinjaTycoon_Blacksmith.Show();
+            break;
         }
     }
 

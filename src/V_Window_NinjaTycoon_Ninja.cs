@@ -122,6 +122,17 @@ public class V_Window_NinjaTycoon_Ninja : MonoBehaviour
             this.transform.Find("equip").Find("equipAgility").GetComponent<Image>().sprite = (ninja.GetEquip(Ninja.Skill.Type.Agility)).GetTier() == 0 ? Equip.GetSprite(Equip.Type.AGI_0) : ninja.GetEquip(Ninja.Skill.Type.Agility).GetSprite();
         };
 
+        // A click on an equipment slot picks the slot's equipment among the free pieces.
+        foreach (Ninja.Skill.Type skillType in new[] { Ninja.Skill.Type.Stealth, Ninja.Skill.Type.Attack, Ninja.Skill.Type.Support, Ninja.Skill.Type.Agility }) {
+            Sprite[] tierSpriteArr = new Sprite[4];
+            foreach (Equip.Type equipType in Enum.GetValues(typeof(Equip.Type))) {
+                if (equipType != Equip.Type.None && Equip.TypeInfo.GetTypeInfo(equipType).skillType == skillType) tierSpriteArr[Equip.TypeInfo.GetTypeInfo(equipType).tier] = Equip.GetSprite(equipType);
+            }
+            this.transform.Find("equip").Find("equip" + skillType).GetComponent<Button_UI>().ClickFunc = () => {
+                V_Window_NinjaTycoon_PickEquip.Show(Equip.GetAvailableEquipList(skillType), (Equip equip) => ninja.SetEquip(skillType, equip), tierSpriteArr[0], tierSpriteArr[1], tierSpriteArr[2], tierSpriteArr[3]);
+            };
+        }
+
         // Clicking the portrait border centres the camera on the ninja's position at that moment
         // and sets the orthographic zoom to 70.
         transform.Find("border").GetComponent<Button_UI>().ClickFunc = delegate 

@@ -162,6 +162,11 @@ public class V_Window_NinjaTycoon_TimeControls : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    // The next level's scene replaces this window, and the static event outlives it.
+    private void OnDestroy() {
+        NinjaTycoon.OnTimeStateChanged -= NinjaTycoon_OnTimeStateChanged;
+    }
+
 
 
 
