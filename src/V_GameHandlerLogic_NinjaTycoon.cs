@@ -58,6 +58,7 @@ public class V_GameHandlerLogic_NinjaTycoon : V_IGameHandlerLogic {
         V_Window_NinjaTycoon_Info.Show();
         V_Window_NinjaTycoon_Build.Show();
         V_Window_NinjaTycoon_AvailableMissionList.Show();
+        V_Window_NinjaTycoon_Regions.Show();
         // The notices that SideMessages.AddSingle posts (goal complete, research done, raid over, ...).
         V_Window_NinjaTycoon_SideMessages.Show();
         // The raid bar's Start subscribes to Raid's events and hides it until a raid comes.
