@@ -392,10 +392,17 @@ namespace UnityEngine {
         public CameraClearFlags clearFlags;
         public RenderTexture targetTexture;
 
+        private static Camera mainCamera;
+        private static int mainCameraFrame = -1;
+
+        /// <summary>Looked up once a frame, as the search goes through every object.</summary>
         public static Camera main {
             get {
+                if (mainCameraFrame == Time.frameCount && mainCamera != null && mainCamera.isActiveAndEnabled) return mainCamera;
                 Camera[] cameras = FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-                return cameras.FirstOrDefault(c => c.tag == "MainCamera" || c.name == "Main Camera") ?? cameras.FirstOrDefault();
+                mainCamera = cameras.FirstOrDefault(c => c.tag == "MainCamera" || c.name == "Main Camera") ?? cameras.FirstOrDefault();
+                mainCameraFrame = Time.frameCount;
+                return mainCamera;
             }
         }
         public float aspect { get { return (targetTexture != null ? targetTexture.width : Screen.width) / (float)(targetTexture != null ? targetTexture.height : Screen.height); } }
