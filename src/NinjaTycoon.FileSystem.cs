@@ -65,6 +65,7 @@ public static partial class NinjaTycoon {
         public static List<string> GetLoadFileList() {
             System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(GameHandler.LOC_NINJATYCOON_SAVES);
             List<System.IO.FileInfo> info = new List<System.IO.FileInfo>(dir.GetFiles("*.svb"));
+            info.RemoveAll(file => !SaveSystem.Load(file.FullName, out SaveSystem.FileData fileData) || fileData.headerData.fileType != SaveSystem.FileData.FileType.NinjaTycoonSave);
 
             // Selection-style swap sort: after pass i, slot i holds the newest of the remaining
             // files. It is quadratic, which is acceptable for a small save folder.

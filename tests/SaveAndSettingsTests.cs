@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -20,6 +21,30 @@ public class SaveAndSettingsTests {
         Assert.False(SaveSystem.Load(folder, "a.svb", out data));
         File.WriteAllText(Path.Combine(folder, "b.svb"), "not a save file from this game, just text");
         Assert.False(SaveSystem.Load(folder, "b.svb", out data));
+    }
+
+    private static HostRun PlayButton(string button) {
+        var run = new HostRun("BattleRoyaleTycoon_MainMenu");
+        run.Do("frames 2", "key Space", "frames 2", "click Canvas/Window_MainMenu/Play/MouseButton", "frames 2", "click Canvas/Window_Play/" + button + "/MouseButton", "frames 30");
+        return run;
+    }
+
+    [Fact]
+    public void EachGamesContinueLoadsOnlyItsOwnSave() {
+        HostRun run = PlayButton("NinjaTycoon");
+        run.Do("click UICanvas/pfV_Window_NinjaTycoon_Assistant(Clone)/okBtn", "click UICanvas/pfV_Window_NinjaTycoon_Build(Clone)/container/WoodGenerator",
+            "click UICanvas/pfV_Window_NinjaTycoon_TimeControls(Clone)/superfast", "frames 620");
+        string campaign = Path.Combine(GameHandler.LOC_NINJATYCOON_SAVES, NinjaTycoon.FileSystem.GetContinueFile());
+        PlayButton("BattleRoyaleTycoon");
+        BattleRoyaleTycoon.Bank.Load("{\"goldAmount\":12345}");
+        BattleRoyaleTycoon.FileSystem.File_Save("park");
+        File.SetLastWriteTime(Path.Combine(GameHandler.LOC_NINJATYCOON_SAVES, "park.svb"), DateTime.Now.AddHours(1));
+
+        run = PlayButton("NinjaTycoon_Continue");
+        Assert.Contains("wood \"270\"", run.Screen("UICanvas/pfV_Window_NinjaTycoon_Info(Clone)"));
+        File.SetLastWriteTime(campaign, DateTime.Now.AddHours(2));
+        PlayButton("BattleRoyaleTycoon_Continue");
+        Assert.Equal(12345, BattleRoyaleTycoon.Bank.GetGoldAmount());
     }
 
     [Fact]

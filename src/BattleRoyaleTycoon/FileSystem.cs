@@ -138,6 +138,7 @@ namespace BattleRoyaleTycoon {
 
             // Get all the files from the Directory
             List<FileInfo> fileInfoList = new List<FileInfo>(dirInfo.GetFiles("*.svb"));
+            fileInfoList.RemoveAll(fileInfo => !SaveSystem.Load(fileInfo.FullName, out FileData fileData) || fileData.headerData.fileType != FileData.FileType.BattleRoyaleTycoonSave);
             for (int i = 0; i < fileInfoList.Count; i++) {
                 for (int j = i + 1; j < fileInfoList.Count; j++) {
                     // Selection-style sort, newest write time first, so index 0 is always the most
