@@ -272,7 +272,7 @@ public class V_UnitAnimTypeScene : MonoBehaviour{
         // Spaces become underscores because the name doubles as the file name. For example, "My
         // Walk" is saved as My_Walk.hkt.
         string animTypeName = unitAnimType.GetName().Replace(" ", "_");
-        V_AnimationSystem.UnitAnimType existingunitAnimType = V_AnimationSystem.UnitAnimType.GetUnitAnimType(animTypeName);
+        V_AnimationSystem.UnitAnimType existingunitAnimType = V_AnimationSystem.UnitAnimType.TryGetUnitAnimType(animTypeName);
         // Two separate checks are needed. The one above covers the type being edited; this one
         // covers a stored type that already uses the target name.
         if (existingunitAnimType != null && !existingunitAnimType.CanOverwrite()) { //You are overwriting a file that cannot be overwritten

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,12 +10,21 @@ using Xunit;
 public class EditorsTests {
     private const string Editor = "Canvas/V_UnitInfo";
     private const string Options = "Canvas/Misc_PickOption/Container/Container";
+    private const string TypeEditor = "Canvas/V_UnitAnimTypeScene";
+    private const string SkeletonEditor = "Canvas/V_AnimationSkeleton";
 
     /// <summary>A sprite sheet the player puts in Data/Textures for a new unit.</summary>
     private static void PutSpriteSheet(string fileName) {
         string unused = HostRun.DataPath;
         Directory.CreateDirectory(GameHandler.LOC_TEXTURES);
         File.WriteAllBytes(GameHandler.LOC_TEXTURES + fileName, new Texture2D(64, 64).EncodeToPNG());
+    }
+
+    /// <summary>An animation the player has in Data/Animations.</summary>
+    private static void PutAnimation(string name) {
+        string unused = HostRun.DataPath;
+        SaveSystem.Save(GameHandler.LOC_ANIMATIONS, name + ".hka", SaveSystem.FileData.FileType.Animation, V_AnimationSystem.UnitAnim.GetUnitAnim(name).Save());
+        V_AnimationSystem.UnitAnim.SetDirty();
     }
 
     /// <summary>Clicks the option of the open Misc_PickOption that shows this text.</summary>
@@ -114,14 +124,14 @@ public class EditorsTests {
 
     [Fact]
     public void AnimationTypeIsSavedAndLoadedAfterARestart() {
-        const string TypeEditor = "Canvas/V_UnitAnimTypeScene";
+        PutAnimation("Bow");
         var run = new HostRun("V_UnitAnimTypeScene");
         run.Do("click " + TypeEditor + "/NewBtn", "key Backspace", "click Canvas/Misc_InputText/OkBtn");
         Assert.Contains("Invalid name", run.Screen("Canvas/Window_InfoDialog"));
         run.Do("click Canvas/Window_InfoDialog/Ok/MouseButton", "click " + TypeEditor + "/NewBtn");
         Type(run, "Salute");
         run.Do("click " + TypeEditor + "/UnitAnimsContainer/Down/BtnIn");
-        Pick(run, "dMinion_AttackDown");
+        Pick(run, "Bow");
         run.Do("click " + TypeEditor + "/SaveBtn");
         Assert.True(File.Exists(GameHandler.LOC_ANIMATIONTYPES + "Salute.hkt"));
 
@@ -130,12 +140,11 @@ public class EditorsTests {
         run.Do("click " + TypeEditor + "/LoadBtn");
         Pick(run, "Salute");
         Assert.Contains("Text \"Salute\"", run.Screen(TypeEditor + "/AnimationNameBtn"));
-        Assert.Contains("UnitAnim \"dMinion_AttackDown\"", run.Screen(TypeEditor + "/UnitAnimsContainer/Left"));
+        Assert.Contains("UnitAnim \"Bow\"", run.Screen(TypeEditor + "/UnitAnimsContainer/Left"));
     }
 
     [Fact]
     public void SkeletonEditorBuildsAFrameAndSavesTheAnimation() {
-        const string SkeletonEditor = "Canvas/V_AnimationSkeleton";
         var run = new HostRun("V_AnimationSkeleton");
         run.Do("click " + SkeletonEditor + "/AddBodyPartBtn");
         Pick(run, "Head");
@@ -146,5 +155,41 @@ public class EditorsTests {
         V_AnimationSystem.V_Skeleton_Anim head = V_AnimationSystem.UnitAnim.GetUnitAnim("Nod").GetAnims()[0];
         Assert.Equal(V_AnimationSystem.BodyPart.Preset.Head, head.bodyPart.preset);
         Assert.Single(head.frames);
+    }
+
+    [Fact]
+    public void AnimationPickListAfterASavedTypeHoldsOnlyRealAnimations() {
+        PutAnimation("Wave");
+        var run = new HostRun("V_UnitAnimTypeScene");
+        run.Do("click " + TypeEditor + "/NewBtn");
+        Type(run, "Slash");
+        run.Do("click " + TypeEditor + "/SaveBtn", "click Canvas/Window_InfoDialog/Ok/MouseButton", "click " + TypeEditor + "/UnitAnimsContainer/Down/BtnIn");
+        var listed = HostSession.Find(Options).transform.Cast<Transform>().Select(item => item.Find("Name").GetComponent<Text>().text);
+        var files = Directory.GetFiles(GameHandler.LOC_ANIMATIONS, "*.hka").Select(Path.GetFileNameWithoutExtension);
+        Assert.Contains("Wave", listed);
+        Assert.Equal(files.OrderBy(name => name), listed.OrderBy(name => name));
+    }
+
+    [Fact]
+    public void SkeletonAnimationIsSavedReloadedThroughLoadAndAPartDeleted() {
+        var run = new HostRun("V_AnimationSkeleton");
+        run.Do("click " + SkeletonEditor + "/AddBodyPartBtn");
+        Pick(run, "Head");
+        run.Do("click " + SkeletonEditor + "/AddBodyPartBtn");
+        Pick(run, "Body");
+        run.Do("click " + SkeletonEditor + "/SaveBtn", "click Canvas/Misc_InputText/OkBtn");
+        Assert.Contains("Invalid name", run.Screen("Canvas/Window_InfoDialog"));
+        run.Do("click Canvas/Window_InfoDialog/Ok/MouseButton", "click " + SkeletonEditor + "/SaveBtn");
+        Type(run, "Bend");
+        run.Do("click Canvas/Window_InfoDialog/Ok/MouseButton", "click " + SkeletonEditor + "/DelBodyPartBtn");
+        Pick(run, "Body");
+        Assert.Contains("\"Head: 1\\n\"", run.Screen(SkeletonEditor + "/BodyParts"));
+
+        run.Do("click " + SkeletonEditor + "/LoadBtn");
+        Pick(run, "Bend.hka");
+        Assert.Contains("\"Head: 1\\nBody: 1\\n\"", run.Screen(SkeletonEditor + "/BodyParts"));
+        run.Do("click " + SkeletonEditor + "/DelBodyPartBtn");
+        Pick(run, "Head");
+        Assert.Contains("\"Body: 1\\n\"", run.Screen(SkeletonEditor + "/BodyParts"));
     }
 }

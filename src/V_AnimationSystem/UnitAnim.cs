@@ -7,7 +7,8 @@ namespace V_AnimationSystem {
     /// <summary>
     /// A named animation of a whole unit: one skeleton animation per body part. Animations are
     /// loaded from the .hka files (the format of Save) and found by name; a name no file holds gets
-    /// a blank placeholder that still loops, fires the game's usual triggers and completes.
+    /// a blank placeholder that still loops, fires the game's usual triggers and completes, kept
+    /// apart from the loaded animations that the editors list.
     /// </summary>
     public class UnitAnim {
 
@@ -28,6 +29,7 @@ namespace V_AnimationSystem {
         private static readonly AnimDir[] ANGLE_DIRS = new AnimDir[] { AnimDir.Right, AnimDir.UpRight, AnimDir.Up, AnimDir.UpLeft, AnimDir.Left, AnimDir.DownLeft, AnimDir.Down, AnimDir.DownRight };
 
         private static Dictionary<string, UnitAnim> unitAnimDic;
+        private static Dictionary<string, UnitAnim> placeholderDic = new Dictionary<string, UnitAnim>();
         private static bool isDirty;
 
         private string name;
@@ -51,9 +53,9 @@ namespace V_AnimationSystem {
 
         public static UnitAnim GetUnitAnim(string name) {
             UnitAnim unitAnim = TryGetUnitAnim(name);
-            if (unitAnim == null) {
+            if (unitAnim == null && !placeholderDic.TryGetValue(name, out unitAnim)) {
                 unitAnim = CreatePlaceholder(name);
-                unitAnimDic[name] = unitAnim;
+                placeholderDic[name] = unitAnim;
             }
             return unitAnim;
         }

@@ -9,7 +9,7 @@ namespace V_AnimationSystem {
     /// One unit animation for each of the eight directions, found by name. Types are loaded from
     /// the .hkt files (the format of Save_Linked, which names the animations); a name no file holds
     /// gets a placeholder whose directions are the animations named the type's name plus the
-    /// direction, such as "dBareHands_IdleDown".
+    /// direction, such as "dBareHands_IdleDown", kept apart from the loaded types that the editors list.
     /// </summary>
     public class UnitAnimType {
 
@@ -17,6 +17,7 @@ namespace V_AnimationSystem {
         private const string LINKED_SEPARATOR = "#UNITANIMTYPELINKED#";
 
         private static Dictionary<string, UnitAnimType> unitAnimTypeDic;
+        private static Dictionary<string, UnitAnimType> placeholderDic = new Dictionary<string, UnitAnimType>();
         private static bool isDirty;
 
         private string name;
@@ -46,14 +47,23 @@ namespace V_AnimationSystem {
         }
 
         public static UnitAnimType GetUnitAnimType(string name) {
-            if (unitAnimTypeDic == null) LoadAll();
-            if (!unitAnimTypeDic.TryGetValue(name, out UnitAnimType unitAnimType)) {
+            UnitAnimType unitAnimType = TryGetUnitAnimType(name);
+            if (unitAnimType == null && !placeholderDic.TryGetValue(name, out unitAnimType)) {
                 unitAnimType = new UnitAnimType(name);
                 foreach (UnitAnim.AnimDir animDir in Enum.GetValues(typeof(UnitAnim.AnimDir))) {
                     unitAnimType.SetAnim(animDir, UnitAnim.GetUnitAnim(name + animDir));
                 }
-                unitAnimTypeDic[name] = unitAnimType;
+                placeholderDic[name] = unitAnimType;
             }
+            return unitAnimType;
+        }
+
+        /// <summary>
+        /// The loaded type of this name, or null when no file holds it.
+        /// </summary>
+        internal static UnitAnimType TryGetUnitAnimType(string name) {
+            if (unitAnimTypeDic == null) LoadAll();
+            unitAnimTypeDic.TryGetValue(name, out UnitAnimType unitAnimType);
             return unitAnimType;
         }
 
