@@ -35,9 +35,9 @@ public static class Options {
     public static KeyCode K_Attack_Y = KeyCode.K;
     public static KeyCode K_Counter = KeyCode.L;
     public static KeyCode K_Dash = KeyCode.Space;
-    public static KeyCode K_ComboWindow = KeyCode.LeftShift;
-    public static KeyCode K_ZoomIn = KeyCode.E;
-    public static KeyCode K_ZoomOut = KeyCode.Q;
+    public static KeyCode K_ComboWindow = KeyCode.C;
+    public static KeyCode K_ZoomIn = KeyCode.Period;
+    public static KeyCode K_ZoomOut = KeyCode.Minus;
     public static KeyCode K_HideUI = KeyCode.H;
     public static KeyCode K_Move_Down = KeyCode.S;
     public static KeyCode K_Move_Up = KeyCode.W;
@@ -49,7 +49,7 @@ public static class Options {
     public static KeyCode K_Menu_Prev = KeyCode.Q;
     public static KeyCode K_StartButton = KeyCode.Escape;
     public static KeyCode K_SelectButton = KeyCode.Tab;
-    public static KeyCode K_RunOvermapSim = KeyCode.R;
+    public static KeyCode K_RunOvermapSim = KeyCode.F;
     public static KeyCode K_Menu_Action_1 = KeyCode.Z;
     public static KeyCode K_Menu_Action_2 = KeyCode.X;
     public static KeyCode K_Time_Paused = KeyCode.Alpha1;

@@ -45,9 +45,9 @@ public class V_Window_NinjaTycoon_Assistant : MonoBehaviour {
     private static string GetMessage(AssistantType assistantType) {
         switch (assistantType) {
         default:
-        case AssistantType.Welcome: return "Welcome, Sensei! Hire workers at the workers' house, recruit ninjas and send them on missions to grow the clan.";
-        case AssistantType.Level_2: return "A new land! Your best ninjas came with you. Keep the reinforcements meter low by sending ninjas to the outpost.";
-        case AssistantType.Arcade_1: return "Arcade mode: survive as long as you can. Send ninjas to the reinforcements before the meter fills.";
+        case AssistantType.Welcome: return Localization.GetString(Localization.Key.Assistant_Welcome);
+        case AssistantType.Level_2: return Localization.GetString(Localization.Key.Assistant_Level_2);
+        case AssistantType.Arcade_1: return Localization.GetString(Localization.Key.Assistant_Arcade_1);
         }
     }
 

@@ -201,7 +201,7 @@ public class ArenaTests {
         run.Do("click " + B + "BRT_Window_BuildMenu/TargetPracticeBtn", Drag(120, 60, 127, 67), "frames 2");
         // The building costs 2000, the objective pays 500 back.
         Assert.Equal(gold - 200_000 + 50_000, Bank.GetGoldAmount());
-        Assert.StartsWith("Place object", BRT_ObjectiveSystem.GetActiveObjectiveTitle());
+        Assert.StartsWith("Place Entrance", BRT_ObjectiveSystem.GetActiveObjectiveTitle());
         // A second one pays nothing more.
         run.Do("click " + B + "BRT_Window_BuildMenu/TargetPracticeBtn", Drag(130, 60, 137, 67), "frames 2");
         Assert.Equal(gold - 400_000 + 50_000, Bank.GetGoldAmount());

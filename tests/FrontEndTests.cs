@@ -58,8 +58,13 @@ public class FrontEndTests {
     [Fact]
     public void ControlsShowTheirHints() {
         string output = Play(HostRun.NewFolder(), SkipIntro + "|" + French + "|key Space|show Canvas/Window_Controls");
-        Assert.Contains("Label_Back \"BACK\"", output);
-        Assert.Contains("Label_Select \"SELECT\"", output);
+        Assert.Contains("Label_Back \"RETOUR\"", output);
+        Assert.Contains("Label_Select \"SÉLECTIONNER\"", output);
+    }
+
+    [Fact]
+    public void ChoosingFrenchGivesTheMenuItsFrenchTexts() {
+        Assert.Contains("Text \"JOUER\"", Play(HostRun.NewFolder(), SkipIntro + "|" + French + "|key Space|show " + Menu + "Play"));
     }
 
     [Fact]

@@ -38,7 +38,7 @@ public class SaveAndSettingsTests {
     public void ALanguageWithoutItsFileFallsBackToEnglish() {
         Localization.Init();
         Localization.ClearChangeLanguageFuncs();
-        Localization.SetLanguage(Localization.Language.French);
+        Localization.SetLanguage(Localization.Language.Polish);
         Assert.Equal("Loading", Localization.GetString(Localization.Key.Loading));
         Localization.SetLanguage(Localization.Language.English);
     }
