@@ -280,7 +280,7 @@ public class V_Window_NinjaTycoon_Workshop : MonoBehaviour
         MyUtils.DestroyChildren(containerObjectTrans, new string[] { "copy" });
         // Entries that report IsWorkshop are filtered out below, so only the remaining ninjas are
         // offered for upload.
-        List<Workshop_Ninja> usedWorkshopNinjaList = Workshop_Ninja.GetAllList();
+        List<Workshop_Ninja> usedWorkshopNinjaList = new List<Workshop_Ninja>(Workshop_Ninja.GetAllList());
         for (int i = 0; i < usedWorkshopNinjaList.Count; i++)
         {
             if (usedWorkshopNinjaList[i].IsWorkshop())

@@ -131,10 +131,12 @@ public class Window_NinjaTycoon_MainMenu : MonoBehaviour, IMainMenuWindow {
 
     public void Show() {
         transform.gameObject.SetActive(true);
+        Window_WorkshopShowcase.Show();
     }
 
     public void Hide() {
         transform.gameObject.SetActive(false);
+        Window_WorkshopShowcase.Hide();
     }
 
 }

@@ -111,7 +111,12 @@ public class Window_WorkshopShowcase : MonoBehaviour {
     }
 
     private void Show_Instance() {
-
+        gameObject.SetActive(true);
+        if (alreadyDownloaded) {
+            PrintThumbnails();
+        } else {
+            StartCoroutine(WorkshopShowcase_Download());
+        }
     }
 
     private System.Collections.IEnumerator WorkshopShowcase_Download() {
@@ -178,6 +183,6 @@ public class Window_WorkshopShowcase : MonoBehaviour {
         instance.Hide_Instance();
     }
     public static void Show() {
-
+        instance.Show_Instance();
     }
 }

@@ -241,6 +241,19 @@ public static class Workshop {
 			//Don't Load "tmp" folder
 			if(di.Name == "tmp") continue;
 
+			//Load the units (.hku) first, so a unit's own .ini is not read as a ninja below.
+			FileInfo[] hkuInfo = di.GetFiles("*.hku");
+			for(int i = 0; i < hkuInfo.Length; i++) {
+				string name = hkuInfo[i].Name.Substring(0, hkuInfo[i].Name.Length - ".hku".Length);
+				if(IsAlreadyLoaded(di.Name, name))
+					continue;
+				Debug.Log("Loading Workshop: " + di.Name + "; " + hkuInfo[i].Name);
+				try {
+					workshopUnitInfoList.Add(new Workshop_UnitInfo(di.Name, name));
+				} catch {
+				}
+			}
+
 			//Load Ini extensions, within this directory.
 			FileInfo[] info = di.GetFiles("*.ini");
 			for(int i = 0; i < info.Length; i++) {

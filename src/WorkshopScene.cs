@@ -317,8 +317,8 @@ public class WorkshopScene : MonoBehaviour
         foreach (Workshop_Base workshopBase in Workshop.GetAllList_SortDateModified())
         {
             // A Workshop_UnitInfo tile shows its unit; any other object (the .ini objects
-            // Workshop.LoadAll reads) gets a plain tile.
-            Transform pfObj = workshopBase is Workshop_UnitInfo ? CreateWorkshopSingle(workshopBase as Workshop_UnitInfo, container_LoadedObjects_Mask, col * (205), -row * (105)) : CreateWorkshopSingle(container_LoadedObjects_Mask, col * (205), -row * (105));
+            // Workshop.LoadAll reads) shows its name and type.
+            Transform pfObj = workshopBase is Workshop_UnitInfo ? CreateWorkshopSingle(workshopBase as Workshop_UnitInfo, container_LoadedObjects_Mask, col * (205), -row * (105)) : CreateWorkshopSingle(workshopBase as Workshop_Ninja, container_LoadedObjects_Mask, col * (205), -row * (105));
             UploadWorkshopObjectTransform uploadWorkshopObjectTransform = new UploadWorkshopObjectTransform(pfObj, workshopBase);
             uploadWorkshopObjectTransformList.Add(uploadWorkshopObjectTransform);
 
@@ -898,6 +898,16 @@ public class WorkshopScene : MonoBehaviour
 
         pfWorkshop_Single.Find("Name").GetComponent<Text>().text = workshopKnight.unitInfo.nameReadable;
         pfWorkshop_Single.Find("Type").GetComponent<Text>().text = "Knight";
+
+        return pfWorkshop_Single;
+    }
+
+    private Transform CreateWorkshopSingle(Workshop_Ninja workshopObject, Transform container, float positionX, float positionY)
+    {
+        Transform pfWorkshop_Single = CreateWorkshopSingle(container, positionX, positionY);
+
+        pfWorkshop_Single.Find("Name").GetComponent<Text>().text = workshopObject.ninjaName;
+        pfWorkshop_Single.Find("Type").GetComponent<Text>().text = workshopObject.objectType;
 
         return pfWorkshop_Single;
     }

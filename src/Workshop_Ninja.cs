@@ -8,6 +8,7 @@ using System.IO;
 public class Workshop_Ninja : Workshop_Base
 {
     public string ninjaName;
+    public string objectType;
 
     public Texture2D texture;
     private Texture2D textureThumbnail = null;
@@ -39,12 +40,13 @@ public class Workshop_Ninja : Workshop_Base
         string[] dataArray = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
         foreach (string iDataLine in dataArray)
         {
-            // Lines without "=" give one part. Only the "Name" case reads data[1], and any '='
-            // after the first cuts the value short.
+            // Lines without "=" give one part. Only the "Type" and "Name" cases read data[1], and
+            // any '=' after the first cuts the value short.
             string[] data = iDataLine.Split(new string[] { "=" }, System.StringSplitOptions.None);
             switch (data[0])
             {
                 case "Type":
+                    objectType = data[1];
                     break;
                 case "Name":
                     ninjaName = data[1];

@@ -69,20 +69,54 @@ public class WorkshopTests {
         Assert.Equal("Star-Blade 2", Workshop.GetWorkshopNinja("shuriken|shuriken").ninjaName);
     }
 
-    private static int WorkersHiredInStatsFile(string folder) {
+    [Fact]
+    public void PublishedUnitPackIsListedAsAWorkshopUnitAfterARestart() {
+        new HostRun("Workshop");
+        string folder = HostRun.NewFolder(), pack = folder + "/game_Data/Workshop/_2002/";
+        UnitInfo unit = UnitInfo.Create("Ogre");
+        UnitInfo.File_Save_Backup(pack, unit.name, unit);
+        File.WriteAllBytes(pack + unit.name + ".png", new Texture2D(64, 64).EncodeToPNG());
+        File.WriteAllText(pack + unit.name + ".ini", "Type=Knight\nName=Ogre");
+
+        string again = HostRun.Program(folder, new[] { "Workshop" }, "show UICanvas/WorkshopScene/Container_LoadedObjects");
+        Assert.Contains("Name \"Ogre\"", again);
+    }
+
+    [Fact]
+    public void OpeningTheUploadTabKeepsTheLoadedList() {
+        var run = new HostRun("NinjaTycoon_Workshop");
+        PutFile("samurai.png");
+        Workshop.CreateNinjaObject(new Workshop.FileSprite("samurai"), "Samurai Blue");
+        Directory.Move(Workshop.WORKSHOP_LOC + "usamurai", Workshop.WORKSHOP_LOC + "_1001"); // as a downloaded pack
+        Workshop.LoadAll(false);
+        run.Do("click " + Window + "/uploadBtn", "click " + Window + "/loadedBtn");
+        Assert.Contains("name \"Samurai Blue\"", run.Screen(Window + "/subLoaded"));
+    }
+
+    private static int StatInFile(string folder, string stat) {
         Assert.True(SaveSystem.Load(folder + "/game_Data/Data/Stats.hks", out SaveSystem.FileData fileData));
-        return int.Parse(Regex.Match(fileData.save, "N_WorkersHired:([0-9]+)").Groups[1].Value);
+        return int.Parse(Regex.Match(fileData.save, stat + ":([0-9]+)").Groups[1].Value);
     }
 
     [Fact]
     public void StatsAreWrittenByAGameAndLoadedAtTheNextStart() {
         string folder = HostRun.NewFolder();
         HostRun.Program(folder, new[] { "V_GameScene", "NinjaTycoon" }, "frames 300");
-        int firstGame = WorkersHiredInStatsFile(folder);
+        int firstGame = StatInFile(folder, "N_WorkersHired");
         Assert.True(firstGame > 0);
 
         HostRun.Program(folder, new[] { "V_GameScene", "NinjaTycoon" }, "frames 300");
-        Assert.Equal(2 * firstGame, WorkersHiredInStatsFile(folder));
+        Assert.Equal(2 * firstGame, StatInFile(folder, "N_WorkersHired"));
+    }
+
+    [Fact]
+    public void AStatCountedJustBeforeLeavingAGameIsInTheFileAtTheNextStart() {
+        string folder = HostRun.NewFolder();
+        string game = "UICanvas/pfV_Window_NinjaTycoon_";
+        HostRun.Program(folder, new[] { "V_GameScene", "NinjaTycoon" }, "frames 5", "click " + game + "Assistant(Clone)/okBtn",
+            "click " + game + "Build(Clone)/container/WoodGenerator", "click " + game + "TimeControls(Clone)/superfast", "frames 600",
+            "click " + game + "TimeControls(Clone)/options", "click UICanvas/pfV_Window_Generic_GameMenu(Clone)/QuitBtn", "frames 5");
+        Assert.True(StatInFile(folder, "N_BuildingsConstructed") > 0);
     }
 
     [Fact]
