@@ -127,8 +127,9 @@ public static partial class NinjaTycoon {
 			Transform mapInfo = GetMapInfo();
 			BuildQuadrantSystem.SetValidArea(mapInfo.Find("BuildArea_0_LL").localPosition, mapInfo.Find("BuildArea_0_UR").localPosition, true);
 			MissionInfo firstMissionInfo = MissionInfo.GenerateMissionInfo(0, MissionInfo.Type.Scout);
-			// int.MaxValue - 1 keeps this first scout mission from expiring in practice.
+			// int.MaxValue - 1 keeps this first scout mission from expiring in practice; new offers start once it is finished.
 			firstMissionInfo.expireTime = int.MaxValue - 1;
+			Mission.OnFinishedMission += (object sender, EventArgs e) => { if ((e as Mission.OnFinishedMissionEventArgs).missionInfo == firstMissionInfo) CreateMissionInfoGenerator(); };
 			V_ObjectInfo_NinjaTycoon_Building workersHouse = V_GameHandlerLogic_NinjaTycoon.SpawnBuilding(BuildingType.HouseWorker, new Vector3(470f, 370f));
 			V_GameHandlerLogic_NinjaTycoon.SpawnBuilding(BuildingType.Tower, new Vector3(450f, 330f));
 			V_GameHandlerLogic_NinjaTycoon.SpawnBuilding(BuildingType.Tower, new Vector3(570f, 330f));

@@ -32,6 +32,9 @@ public class V_Window_NinjaTycoon_Info : MonoBehaviour {
         OnResourceAdded += Refresh;
         OnResourceRemoved += Refresh;
         OnPopCapCalculated += Refresh;
+        // Spending fires before the ninja or worker exists, so the counts refresh again once they do.
+        Ninja.OnRecruitNinja += Refresh;
+        Worker.OnHiredWorker += Refresh;
         TimeTickSystem.OnTimeTick += (object sender, TimeTickSystem.OnTimeTickEventArgs e) => Refresh(sender, e);
         if (GetResource_Iron() > 0) SetResourceIronVisible();
         if (GetResource_Diamond() > 0) SetResourceDiamondVisible();

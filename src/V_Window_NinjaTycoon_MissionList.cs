@@ -139,10 +139,11 @@ public class V_Window_NinjaTycoon_MissionList : MonoBehaviour {
 		Action OnComplete = () => {
 			bool completeVis = true;
 			missionTransform.Find("complete").gameObject.SetActive(completeVis);
-			FunctionPeriodic.Create(() => {
+			FunctionPeriodic blink = FunctionPeriodic.Create(() => {
 				completeVis = !completeVis;
 				missionTransform.Find("complete").gameObject.SetActive(completeVis);
 			}, .4f, "NinjaTycoon_MissionList");
+			mission.OnFinished += (object sender, EventArgs e) => { blink.DestroySelf(); };
 			missionTransform.Find("progressBar").Find("barIn").GetComponent<Image>().color = MyUtils.GetColorFromString("008BFF");
 			missionTransform.GetComponent<Button_UI>().ClickFunc = () => {
 				mission.ShowResult();

@@ -11,6 +11,11 @@ public class NinjaTycoonTests {
     private static readonly string Ok = "click " + W("Assistant") + "/okBtn";
     private static readonly string SuperFast = "click " + W("TimeControls") + "/superfast";
     private static string Build(string type) { return "click " + W("Build") + "/container/" + type; }
+    /// <summary>From a new campaign's start: a ninja recruited, sent on the first Scout mission and its result taken.</summary>
+    private static readonly string[] FirstMission = { "frames 5", Ok, Build("HouseNinja"), SuperFast, "frames 1400", "click Building_HouseNinja", "frames 2",
+        "click " + W("RecruitNinja") + "/container/ninja", "frames 2", "click " + W("AvailableMissionList") + "/container/mission_0", "frames 2",
+        "click " + W("MissionSetup") + "/containerNinja/containerNinja/ninja", "frames 2", "click " + W("MissionSetup") + "/BeginBtn", "frames 1500",
+        "click " + W("MissionList") + "/container/mission", "frames 5", "click " + W("MissionResult") + "/closeBtn", "frames 2" };
 
     /// <summary>Main menu, Play, then one of the Play window's NinjaTycoon buttons.</summary>
     private static HostRun Play(string button = "NinjaTycoon") {
@@ -242,6 +247,30 @@ public class NinjaTycoonTests {
         run.Do("click " + W("MissionResult") + "/closeBtn", "frames 2");
         Assert.Equal(gold + 60, GetResource_Gold());
         Assert.Equal(1, GameStats.missionsSuccess);
+    }
+
+    [Fact]
+    public void ANewLevel1OffersNewMissionsOnceTheFirstMissionIsDone() {
+        HostRun run = Play();
+        run.Do(FirstMission);
+        Assert.Empty(MissionInfo.availableMissionInfoList);
+        run.Do("frames 300");
+        Assert.Contains("mission_0", run.Screen(W("AvailableMissionList")));
+    }
+
+    [Fact]
+    public void AFinishedMissionsRowStopsBlinkingWhenItGoes() {
+        string output = HostRun.Program(HostRun.NewFolder(), new[] { "V_GameScene", "NinjaTycoon" }, FirstMission.Append("frames 300").ToArray());
+        Assert.DoesNotContain("Command failed", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
+    public void TheInfoBarCountsARecruitWhilePaused() {
+        HostRun run = Play();
+        run.Do(Ok, Build("HouseNinja"), SuperFast, "frames 1400", "click " + W("TimeControls") + "/paused", "click Building_HouseNinja", "frames 2",
+            "click " + W("RecruitNinja") + "/container/ninja", "frames 2");
+        Assert.Contains("ninjas \"1/1\"", run.Screen(W("Info")));
     }
 
     [Fact]
