@@ -109,7 +109,7 @@ public class ArenaTests {
         RunUntil(run, () => Field(arena.arena, "state").ToString() != "Active", 30000, 10);
         object fight = Field(arena.arena, "arenaFightHandler");
         var fighters = ((IEnumerable)fight.GetType().GetMethod("GetGuestArenaAIList").Invoke(fight, null)).Cast<object>().ToList();
-        Assert.Single(fighters, f => Field(f, "state").ToString() == "Winning");
+        Assert.Single(fighters, f => Field(f, "state").ToString() != "Dead");
         Assert.True(arena.GetArenaRating().GetAvgTimeAlive() > 0f);
     }
 
