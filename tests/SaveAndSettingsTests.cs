@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Xunit;
 
@@ -34,15 +33,13 @@ public class SaveAndSettingsTests {
         HostRun run = PlayButton("NinjaTycoon");
         run.Do("click UICanvas/pfV_Window_NinjaTycoon_Assistant(Clone)/okBtn", "click UICanvas/pfV_Window_NinjaTycoon_Build(Clone)/container/WoodGenerator",
             "click UICanvas/pfV_Window_NinjaTycoon_TimeControls(Clone)/superfast", "frames 620");
-        string campaign = Path.Combine(GameHandler.LOC_NINJATYCOON_SAVES, NinjaTycoon.FileSystem.GetContinueFile());
         PlayButton("BattleRoyaleTycoon");
         BattleRoyaleTycoon.Bank.Load("{\"goldAmount\":12345}");
         BattleRoyaleTycoon.FileSystem.File_Save("park");
-        File.SetLastWriteTime(Path.Combine(GameHandler.LOC_NINJATYCOON_SAVES, "park.svb"), DateTime.Now.AddHours(1));
 
         run = PlayButton("NinjaTycoon_Continue");
         Assert.Contains("wood \"270\"", run.Screen("UICanvas/pfV_Window_NinjaTycoon_Info(Clone)"));
-        File.SetLastWriteTime(campaign, DateTime.Now.AddHours(2));
+        NinjaTycoon.FileSystem.File_Save("campaign");
         PlayButton("BattleRoyaleTycoon_Continue");
         Assert.Equal(12345, BattleRoyaleTycoon.Bank.GetGoldAmount());
     }
