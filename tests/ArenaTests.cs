@@ -119,11 +119,12 @@ public class ArenaTests {
         run.Do(Enumerable.Repeat("key W", 5).Append("frames 30").ToArray());
         run.Do("click " + B + "BRT_Window_BuildMenu/ArenaTeamDeathmatchBtn", Drag(55, 45, 84, 84), "mouse 640 360", "frames 2");
         Arena.BuildingComplete arena = FirstArena();
-        // The window places team-less spawn positions only: the two teams' spawns go in through the arena itself.
-        for (int i = 0; i < 5; i++) {
-            arena.TryAddSpawnWithItemPosition(new Vector3((58 + i * 3) * 5 + 2.5f, 75 * 5 + 2.5f), Arena.ArenaTeam.Red, V_Item.Type.None);
-            arena.TryAddSpawnWithItemPosition(new Vector3((58 + i * 3) * 5 + 2.5f, 55 * 5 + 2.5f), Arena.ArenaTeam.Blue, V_Item.Type.None);
-        }
+        // The window's red and blue spawn tools, in place of the team-less one.
+        Assert.DoesNotContain("spawnPositionBtn", run.Screen(W));
+        run.Do("click " + W + "teamSpawnsContainer/spawnPositionRedBtn");
+        for (int i = 0; i < 5; i++) run.Do(Click(58 + i * 3, 75));
+        run.Do("click " + W + "teamSpawnsContainer/spawnPositionBlueBtn");
+        for (int i = 0; i < 5; i++) run.Do(Click(58 + i * 3, 55));
         run.Do("click " + W + "workers/showWorkerBtnsBtn", "click " + W + "workers/addWorkerBtn", "click " + W + "itemSlotBtn");
         for (int i = 0; i < 10; i++) run.Do(Click(58 + i * 2, 50));
         run.Do("click " + W + "entranceBtn", Click(70, 45), Click(62, 45), "frames 2", "click " + W + "openCloseBtn", "frames 2");
@@ -135,7 +136,8 @@ public class ArenaTests {
         RunUntil(run, () => Field(arena.arena, "state").ToString() != "Active", 40000, 10);
         object fight = Field(arena.arena, "arenaFightHandler");
         var fighters = ((IEnumerable)fight.GetType().GetMethod("GetGuestArenaAIList").Invoke(fight, null)).Cast<object>().ToList();
-        var winners = fighters.Where(f => Field(f, "state").ToString() == "Winning").ToList();
+        // A winner whose victory animation is cut short (it was still walking) is already leaving; the losers leave 2 s later.
+        var winners = fighters.Where(f => Field(f, "state").ToString() == "Winning" || Field(f, "state").ToString() == "Leaving").ToList();
         Assert.Equal(5, winners.Count);
         Assert.Single(winners.Select(f => Field(f, "team")).Distinct());
     }
@@ -145,14 +147,12 @@ public class ArenaTests {
         HostRun run = Play();
         run.Do("click " + B + "BRT_Window_BuildMenu/ArenaCaptureTheFlagBtn", Drag(58, 45, 82, 74), "mouse 640 360", "frames 2");
         Arena.BuildingComplete arena = FirstArena();
-        // The flag, the two bases and the teams' spawns go in through the arena itself (the window has no tool for them).
-        arena.SetFlagPosition(new MyUtils.PosXY_Int(12, 15));
-        arena.SetBasePosition(new MyUtils.PosXY_Int(12, 26), Arena.ArenaTeam.Red);
-        arena.SetBasePosition(new MyUtils.PosXY_Int(20, 4), Arena.ArenaTeam.Blue);
-        for (int i = 0; i < 3; i++) {
-            arena.TryAddSpawnWithItemPosition(new Vector3((64 + i * 4) * 5 + 2.5f, 69 * 5 + 2.5f), Arena.ArenaTeam.Red, V_Item.Type.None);
-            arena.TryAddSpawnWithItemPosition(new Vector3((64 + i * 4) * 5 + 2.5f, 52 * 5 + 2.5f), Arena.ArenaTeam.Blue, V_Item.Type.None);
-        }
+        // The flag, the two bases and the teams' spawns through the window's Capture the Flag and team tools.
+        run.Do("click " + W + "captureTheFlagContainer/flagPositionBtn", Click(70, 60), "click " + W + "captureTheFlagContainer/basePositionRedBtn", Click(70, 71),
+            "click " + W + "captureTheFlagContainer/basePositionBlueBtn", Click(78, 49), "click " + W + "teamSpawnsContainer/spawnPositionRedBtn");
+        for (int i = 0; i < 3; i++) run.Do(Click(64 + i * 4, 69));
+        run.Do("click " + W + "teamSpawnsContainer/spawnPositionBlueBtn");
+        for (int i = 0; i < 3; i++) run.Do(Click(64 + i * 4, 52));
         run.Do("click " + W + "workers/showWorkerBtnsBtn", "click " + W + "workers/addWorkerBtn", "click " + W + "itemSlotBtn");
         for (int i = 0; i < 6; i++) run.Do(Click(60 + i * 2, 48));
         run.Do("click " + W + "entranceBtn", Click(70, 45), Click(62, 45), "frames 2", "click " + W + "openCloseBtn", "frames 2");
@@ -237,5 +237,45 @@ public class ArenaTests {
         rating.AddRating(60f, 1f, 10f);
         Assert.Equal(45f, rating.GetAvgTimeAlive());
         Assert.Equal(0.25f * 0.75f + 0.25f + 0.25f * 0.75f + 0.25f, rating.GetTotalRatingNormalized(), 4);
+    }
+
+    /// <summary>A duel arena with two spawns, two item slots, its entrance and exit, then its worker hired, opened; two pistols bought for it.</summary>
+    private static Arena.BuildingComplete OpenDuelArenaHiringLast(HostRun run) {
+        run.Do("click " + B + "BRT_Window_BuildMenu/ArenaDuelBtn", Drag(60, 50, 79, 69), "frames 2", "click " + W + "spawnPositionBtn", Click(66, 60), Click(74, 60),
+            "click " + W + "itemSlotBtn", Click(68, 64), Click(72, 64), "click " + W + "entranceBtn", Click(70, 50), Click(64, 50), "frames 2",
+            "click " + W + "workers/showWorkerBtnsBtn", "click " + W + "workers/addWorkerBtn", "click " + W + "openCloseBtn", "frames 600",
+            "click " + B + "BRT_Window_Items/Pistol/buyBtn", "click " + B + "BRT_Window_Items/Pistol/buyBtn", "click " + B + "BRT_Window_Items/transporters/increaseBtn");
+        return FirstArena();
+    }
+
+    /// <summary>How many of the window's three bars under the path are lit.</summary>
+    private static int LitBars(string path) {
+        Color hilight = CodeMonkey.Utils.UtilsClass.GetColorFromString("CC9933");
+        return Enumerable.Range(1, 3).Count(i => HostSession.Find(W + path + "/bar_" + i + "/bar").GetComponent<UnityEngine.UI.Image>().color == hilight);
+    }
+
+    [Fact]
+    public void AnArenaWorkerHiredAfterTheEntranceAndExitArrivesAndSetsTheArenaUp() {
+        HostRun run = Play();
+        Arena.BuildingComplete arena = OpenDuelArenaHiringLast(run);
+        RunUntil(run, () => Field(arena.arena, "state").ToString() == "Active", 6000);
+        Assert.Equal("Active", Field(arena.arena, "state").ToString());
+    }
+
+    [Fact]
+    public void TheArenaWindowShowsItsAttributesAndItsRatingAfterAFight() {
+        HostRun run = Play();
+        Arena.BuildingComplete arena = OpenDuelArenaHiringLast(run);
+        // Two spawns fill a duel; no fight yet, only the decoration counts (a quarter of the total).
+        Assert.Equal(3, LitBars("attributes/playerAmount"));
+        Assert.Equal(0, LitBars("rating/avgTimeAlive"));
+        Assert.Equal(1, LitBars("rating/total"));
+        RunUntil(run, () => Field(arena.arena, "state").ToString() == "Active", 6000);
+        RunUntil(run, () => Field(arena.arena, "state").ToString() != "Active", 9000, 10);
+        // The window opens again from a click on the sign over the arena's entrance.
+        run.Do("click " + W + "closeBtn", Click(70, 51), "frames 2");
+        Assert.Equal(3, LitBars("rating/avgTimeAlive"));
+        Assert.Equal(Mathf.RoundToInt(arena.GetArenaRating().GetTotalRatingNormalized() * 3f), LitBars("rating/total"));
+        Assert.True(LitBars("rating/total") > 1);
     }
 }

@@ -150,4 +150,27 @@ public class BattleRoyaleTycoonTests {
         run.Do("click " + Kiosk + "workers/showWorkerBtnsBtn", "click " + Kiosk + "workers/addWorkerBtn", "frames 2");
         Assert.Equal(wages + 100, Worker.GetWorkerTotalWages().amount);
     }
+
+    [Fact]
+    public void TwoKiosksSideBySideAreBothPlaced() {
+        HostRun run = Play();
+        // The second kiosk takes the 5x5 cells right of the first one's, from (475, 300).
+        run.Do("click " + B + "BRT_Window_BuildMenu/FoodKioskBtn", PlaceKiosk, "frames 2", "click " + Kiosk + "closeBtn",
+            "click " + B + "BRT_Window_BuildMenu/FoodKioskBtn", "drag 571 465 611 505", "frames 2");
+        Assert.Equal(2, buildingsHandler.GetBuildingCompleteList(BuildingsHandler.BuildingType.FoodKiosk).Count);
+        Assert.Contains("goldText \"$48000.00\"", run.Screen(B + "BRT_Window_Info"));
+    }
+
+    [Fact]
+    public void AFullBuildingRefusesAWorkerWithoutCharging() {
+        HostRun run = Play();
+        run.Do("click " + B + "BRT_Window_BuildMenu/FoodKioskBtn", PlaceKiosk, "frames 2",
+            "click " + Kiosk + "workers/showWorkerBtnsBtn", "click " + Kiosk + "workers/addWorkerBtn", "frames 2");
+        long gold = Bank.GetGoldAmount();
+        int workers = workerManager.GetWorkerTotalAmount();
+        run.Do("click " + Kiosk + "workers/showWorkerBtnsBtn", "click " + Kiosk + "workers/addWorkerBtn", "frames 2");
+        Assert.Contains("workerText \"1\"", run.Screen(Kiosk + "workers"));
+        Assert.Equal(gold, Bank.GetGoldAmount());
+        Assert.Equal(workers, workerManager.GetWorkerTotalAmount());
+    }
 }

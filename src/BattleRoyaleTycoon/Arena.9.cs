@@ -235,6 +235,7 @@ namespace BattleRoyaleTycoon {
             private SetUpHandler setUpHandler;
             private V_ICooldown cooldown;
             private Action cooldownAction;
+            private Action onWalkedIn;
 
             private V_Object debugTextObject;
             /// <summary>
@@ -299,13 +300,21 @@ namespace BattleRoyaleTycoon {
             public void GoToWorkerEntrance(Vector3 targetPosition, Action onArrivedAtTargetPosition) {
                 objectWalkerAnimated.StopMoving();
                 state = State.Busy;
+                // Kept until the worker is in; a set-up begun meanwhile is added to it (StartSetUp).
+                onWalkedIn = onArrivedAtTargetPosition;
                 objectWalkerAnimated.MoveTo(targetPosition, 1.0f, null, delegate (Vector3 vec) {
                     state = State.None;
-                    onArrivedAtTargetPosition();
+                    WalkedIn();
                 }, delegate (Vector3 vec) {
                     // Unable to move next target
-                    onArrivedAtTargetPosition();
+                    WalkedIn();
                 });
+            }
+
+            private void WalkedIn() {
+                Action action = onWalkedIn;
+                onWalkedIn = null;
+                action();
             }
 
             public void GoToIdlePosition() {
@@ -407,8 +416,14 @@ namespace BattleRoyaleTycoon {
 
 
             public void StartSetUp(SetUpHandler setUpHandler) {
-                objectWalkerAnimated.StopMoving();
                 this.setUpHandler = setUpHandler;
+                // A worker still walking in begins once in: stopped here, it would take the arena's
+                // pathfinding at the park gate, outside the arena, and never reach it.
+                if (onWalkedIn != null) {
+                    onWalkedIn += () => { state = State.Busy; RequestSetUpOrder(); };
+                    return;
+                }
+                objectWalkerAnimated.StopMoving();
                 state = State.Busy;
                 RequestSetUpOrder();
             }

@@ -34,6 +34,11 @@ namespace BattleRoyaleTycoon {
             public const int DesireDesire = 14;
             public const int DesireAvoid = 15;
             public const int SpawnPositionWithItem = 16;
+            public const int SpawnPositionRed = 17;
+            public const int SpawnPositionBlue = 18;
+            public const int FlagPosition = 19;
+            public const int BasePositionRed = 20;
+            public const int BasePositionBlue = 21;
             public const int PlacedItem_HealthPack = 30;
             public const int PlacedItem_Flashbang = 31;
             public const int PlacedItem_FragGrenade = 32;
@@ -101,6 +106,20 @@ namespace BattleRoyaleTycoon {
                     CodeMonkey.Utils.Tooltip_UI.AddTip(arenaPlacedItemsContainer.Find("fragGrenadeBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.FragGrenade); });
                 }
             }
+
+            // The team modes' tools: Show shows them only for the modes that need them.
+            Transform teamSpawnsContainer = transform.Find("teamSpawnsContainer");
+            teamSpawnsContainer.Find("spawnPositionRedBtn").GetComponent<Button_UI>().ClickFunc = () => { SetState(State.SpawnPositionRed); };
+            teamSpawnsContainer.Find("spawnPositionBlueBtn").GetComponent<Button_UI>().ClickFunc = () => { SetState(State.SpawnPositionBlue); };
+            CodeMonkey.Utils.Tooltip_UI.AddTip(teamSpawnsContainer.Find("spawnPositionRedBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.SpawnPositions); });
+            CodeMonkey.Utils.Tooltip_UI.AddTip(teamSpawnsContainer.Find("spawnPositionBlueBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.SpawnPositions); });
+            Transform captureTheFlagContainer = transform.Find("captureTheFlagContainer");
+            captureTheFlagContainer.Find("flagPositionBtn").GetComponent<Button_UI>().ClickFunc = () => { SetState(State.FlagPosition); };
+            captureTheFlagContainer.Find("basePositionRedBtn").GetComponent<Button_UI>().ClickFunc = () => { SetState(State.BasePositionRed); };
+            captureTheFlagContainer.Find("basePositionBlueBtn").GetComponent<Button_UI>().ClickFunc = () => { SetState(State.BasePositionBlue); };
+            CodeMonkey.Utils.Tooltip_UI.AddTip(captureTheFlagContainer.Find("flagPositionBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.PlaceFlagPosition); });
+            CodeMonkey.Utils.Tooltip_UI.AddTip(captureTheFlagContainer.Find("basePositionRedBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.PlaceBothBasePositions); });
+            CodeMonkey.Utils.Tooltip_UI.AddTip(captureTheFlagContainer.Find("basePositionBlueBtn"), () => { return BRT_Localization.GetString(BRT_Localization.Key.PlaceBothBasePositions); });
 
             if (transform.Find("environmentObjectsContainer") != null) {
                 Arena.EnvironmentObject.Type[] environmentObjectTypeArray = (Arena.EnvironmentObject.Type[]) System.Enum.GetValues(typeof(Arena.EnvironmentObject.Type));
@@ -188,6 +207,21 @@ namespace BattleRoyaleTycoon {
                 break;
             case State.SpawnPositionWithItem:
                 TryAddSpawnPositionWithItem(Arena.ArenaTeam.None, V_Item.Type.None);
+                break;
+            case State.SpawnPositionRed:
+                TryAddSpawnPositionWithItem(Arena.ArenaTeam.Red, V_Item.Type.None);
+                break;
+            case State.SpawnPositionBlue:
+                TryAddSpawnPositionWithItem(Arena.ArenaTeam.Blue, V_Item.Type.None);
+                break;
+            case State.FlagPosition:
+                TrySetFlagPosition();
+                break;
+            case State.BasePositionRed:
+                TrySetBasePosition(Arena.ArenaTeam.Red);
+                break;
+            case State.BasePositionBlue:
+                TrySetBasePosition(Arena.ArenaTeam.Blue);
                 break;
             case State.AddBuilding_WallHigh:
                 TryAddBuilding_WallHigh();
@@ -306,6 +340,24 @@ namespace BattleRoyaleTycoon {
             }
         }
 
+        public bool TrySetFlagPosition() {
+            if (Input.GetMouseButtonDown(0) && IsPointerValid()) {
+                arenaBuildingComplete.SetFlagPosition(arenaBuildingComplete.GetBuildingQuadrantPosition(GetParkQuadrantWorldPosition()));
+                return true;
+            } else {
+                return false;
+            }
+        }
+
+        public bool TrySetBasePosition(Arena.ArenaTeam arenaTeam) {
+            if (Input.GetMouseButtonDown(0) && IsPointerValid()) {
+                arenaBuildingComplete.SetBasePosition(arenaBuildingComplete.GetBuildingQuadrantPosition(GetParkQuadrantWorldPosition()), arenaTeam);
+                return true;
+            } else {
+                return false;
+            }
+        }
+
         public bool TryAddBuilding_WallHigh() {
             // GetMouseButton is true on every frame the button is held, so dragging paints walls
             // across many cells. The methods using GetMouseButtonDown place only once per press.
@@ -381,9 +433,34 @@ namespace BattleRoyaleTycoon {
         }
 
         private void CalculateAttributes() {
+            Arena.ArenaAttributes arenaAttributes = arenaBuildingComplete.GetArenaAttributes();
+            UpdateBars(transform.Find("attributes").Find("openness"), arenaAttributes.attr_openness);
+            UpdateBars(transform.Find("attributes").Find("size"), arenaAttributes.attr_size);
+            UpdateBars(transform.Find("attributes").Find("playerAmount"), arenaAttributes.attr_playerAmount);
+            UpdateBars(transform.Find("attributes").Find("weaponAmount"), arenaAttributes.attr_weaponAmount);
         }
 
         private void UpdateRatingBars() {
+            Arena.ArenaRating arenaRating = arenaBuildingComplete.GetArenaRating();
+            arenaRating.GetRatingNormalized(out float avgTimeAliveNormalized, out float itemQualityNormalized, out float mapUsageNormalized, out float decorationScoreNormalized);
+            UpdateBars(transform.Find("rating").Find("avgTimeAlive"), avgTimeAliveNormalized);
+            UpdateBars(transform.Find("rating").Find("itemQuality"), itemQualityNormalized);
+            UpdateBars(transform.Find("rating").Find("mapUsage"), mapUsageNormalized);
+            UpdateBars(transform.Find("rating").Find("decoration"), decorationScoreNormalized);
+            UpdateBars(transform.Find("rating").Find("total"), arenaRating.GetTotalRatingNormalized());
+        }
+
+        /// <summary>
+        /// A 0..1 value lights as many of the three bars as it fills, to the nearest bar: 0.5
+        /// lights two.
+        /// </summary>
+        private void UpdateBars(Transform barsTransform, float value) {
+            Color colorEmpty = CodeMonkey.Utils.UtilsClass.GetColorFromString("544F44");
+            Color colorHilight = CodeMonkey.Utils.UtilsClass.GetColorFromString("CC9933");
+            int barCount = Mathf.RoundToInt(value * 3f);
+            barsTransform.Find("bar_1").Find("bar").GetComponent<Image>().color = barCount >= 1 ? colorHilight : colorEmpty;
+            barsTransform.Find("bar_2").Find("bar").GetComponent<Image>().color = barCount >= 2 ? colorHilight : colorEmpty;
+            barsTransform.Find("bar_3").Find("bar").GetComponent<Image>().color = barCount >= 3 ? colorHilight : colorEmpty;
         }
 
         public void Hide() {
@@ -417,6 +494,13 @@ namespace BattleRoyaleTycoon {
 
             // Shows the game mode name followed by its player count text, joined by one space.
             transform.Find("gameMode").Find("text").GetComponent<Text>().text = arenaBuildingComplete.arena.gameMode.GetNameString() + " " + arenaBuildingComplete.arena.gameMode.GetPlayerCountString();
+            // The team modes place red and blue spawns in place of team-less ones; Capture the
+            // Flag also places its flag and the two bases.
+            Arena.GameMode.Type gameModeType = arenaBuildingComplete.GetArenaGameModeType();
+            bool hasTeams = gameModeType == Arena.GameMode.Type.TeamDeathmatch || gameModeType == Arena.GameMode.Type.CaptureTheFlag;
+            transform.Find("spawnPositionBtn").gameObject.SetActive(!hasTeams);
+            transform.Find("teamSpawnsContainer").gameObject.SetActive(hasTeams);
+            transform.Find("captureTheFlagContainer").gameObject.SetActive(gameModeType == Arena.GameMode.Type.CaptureTheFlag);
 
 
             Arena.ArenaSize arenaSize = arenaBuildingComplete.GetArenaSize();
@@ -441,8 +525,8 @@ namespace BattleRoyaleTycoon {
             }
 
 
-            // Hex RGB strings for the unlit and highlighted bar colours. The attribute handler
-            // repeats them, so both places must change together.
+            // Hex RGB strings for the unlit and highlighted bar colours. The attribute handler and
+            // UpdateBars repeat them, so all three places must change together.
             Color colorEmpty = CodeMonkey.Utils.UtilsClass.GetColorFromString("544F44");
             Color colorHilight = CodeMonkey.Utils.UtilsClass.GetColorFromString("CC9933");
             // Exactly one of the three bars is highlighted and the others are reset to the empty

@@ -47,9 +47,10 @@ namespace BattleRoyaleTycoon {
         }
 
         /// <summary>
-        /// Takes a free worker, or hires one when the bank can pay for it.
+        /// When the building has room: takes a free worker, or hires one when the bank can pay for it.
         /// </summary>
         private void AddWorker() {
+            if (!baseBuildingComplete.CanAddWorker()) return;
             if (Park.workerManager.GetWorkerAvailableToWork() == null) {
                 if (!Bank.TrySpendGoldCost(Worker.GetWorkerCost())) return;
                 Park.workerManager.CreateWorker();

@@ -56,8 +56,9 @@ namespace BattleRoyaleTycoon {
             }
             if (Input.GetMouseButtonUp(0) && dragStartPosition != null) {
                 Vector3 start = dragStartPosition.Value;
-                Vector3 lowerLeftPosition = new Vector3(Mathf.Min(start.x, mousePosition.x), Mathf.Min(start.y, mousePosition.y));
-                Vector3 upperRightPosition = new Vector3(Mathf.Max(start.x, mousePosition.x), Mathf.Max(start.y, mousePosition.y)) + new Vector3(1, 1) * BUILDING_QUADRANT_SIZE;
+                // The cells' centres, moved out half a cell: the corners of the area.
+                Vector3 lowerLeftPosition = new Vector3(Mathf.Min(start.x, mousePosition.x), Mathf.Min(start.y, mousePosition.y)) - new Vector3(1, 1) * BUILDING_QUADRANT_SIZE * .5f;
+                Vector3 upperRightPosition = new Vector3(Mathf.Max(start.x, mousePosition.x), Mathf.Max(start.y, mousePosition.y)) + new Vector3(1, 1) * BUILDING_QUADRANT_SIZE * .5f;
                 dragStartPosition = null;
                 TryPlaceBuilding(buildingType.Value, lowerLeftPosition, upperRightPosition);
             }

@@ -11,7 +11,8 @@ namespace BattleRoyaleTycoon {
                 /// <summary>
                 /// Only logs an error when the item can't be transported, and then carries on
                 /// anyway. The item is taken from its current slot before AddItemFunc reserves the
-                /// target slot.
+                /// target slot; it stays unavailable until it is dropped there, so no sale or other
+                /// slot takes it while its new slot holds only the reservation.
                 /// </summary>
                 public static ItemToPosition CreateTakeAndAdd<TItemSlotItem>(Park.Item parkItem, System.Func<Park.Item, ItemSlot<TItemSlotItem>> AddItemFunc) where TItemSlotItem : class, IHasParkItem {
                     if (!parkItem.CanBeTransported()) {
@@ -19,6 +20,7 @@ namespace BattleRoyaleTycoon {
                     }
 
                     parkItem.TakeItemFromSlot();
+                    parkItem.SetAvailable(false);
                     ItemSlot<TItemSlotItem> itemSlot = AddItemFunc(parkItem);
 
                     ItemToPosition itemToPosition = Create(parkItem, itemSlot);
@@ -31,8 +33,9 @@ namespace BattleRoyaleTycoon {
                             parkItem.GrabItem(itemHolder);
                         },
                         DropItemAction = delegate () {
-                            // The slot gets the reserved item before the item is dropped at that
-                            // slot's position.
+                            // The slot gets the reserved item, available again, before the item is
+                            // dropped at that slot's position.
+                            parkItem.SetAvailable(true);
                             itemSlot.ReceiveReservedItem(parkItem);
                             parkItem.DropItem(itemSlot.position);
                         },
