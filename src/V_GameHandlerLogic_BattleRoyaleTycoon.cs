@@ -58,6 +58,7 @@ public class V_GameHandlerLogic_BattleRoyaleTycoon : V_IGameHandlerLogic {
             GuestSpawner.Init_Load(saveFile.Value.guestSpawner);
         }
         BRT_ObjectiveSystem.Init();
+        BRT_ObjectiveSystem.OnChangedActiveObjective += BRT_Window_Assistant.ShowActiveObjective;
         BattleRoyaleTycoon.Park.Init();
     }
 

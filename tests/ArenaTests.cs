@@ -239,6 +239,39 @@ public class ArenaTests {
         Assert.Equal(0.25f * 0.75f + 0.25f + 0.25f * 0.75f + 0.25f, rating.GetTotalRatingNormalized(), 4);
     }
 
+    [Fact]
+    public void ALanePlacedThroughTheTargetPracticeWindowCompletesItsObjectiveAndTheAssistantShowsTheNext() {
+        HostRun run = Play();
+        const string TP = B + "BRT_Window_BuildTargetPractice/";
+        run.Do("click " + B + "BRT_Window_BuildMenu/TargetPracticeBtn", Drag(120, 60, 127, 67), "frames 2",
+            "click " + TP + "entranceBtn", Click(124, 60), "frames 2", Click(121, 60), "frames 2");
+        Assert.Contains("Place Target lane", run.Screen(B + "BRT_Window_Assistant"));
+        run.Do("click " + TP + "laneBtn", Click(123, 64), "frames 2");
+        Assert.Equal(1, buildingsHandler.GetFirstBuildingComplete(BuildingsHandler.BuildingType.TargetPractice).GetBaseBuildingManager().GetAmountOfType(BuildingObject.Type.TargetPractice_Lane));
+        Assert.Contains("Place Item slots", run.Screen(B + "BRT_Window_Assistant"));
+    }
+
+    [Fact]
+    public void TheDecorationsWindowShowsAndHidesTheEnvironmentOverlay() {
+        HostRun run = Play();
+        Assert.DoesNotContain("BRT_Overlay_Environment", run.Screen());
+        run.Do("click " + B + "BRT_Window_Decorations/environmentOverlayBtn");
+        Assert.Contains("BRT_Overlay_Environment", run.Screen());
+        run.Do("click " + B + "BRT_Window_Decorations/environmentOverlayBtn");
+        Assert.DoesNotContain("BRT_Overlay_Environment", run.Screen());
+    }
+
+    [Fact]
+    public void AResearchRefusedWhileAnotherRunsSaysSoAndCostsNothing() {
+        HostRun run = Play();
+        run.Do("click " + B + "BRT_Window_Research/AgilityTargetBtn", "frames 2");
+        long gold = Bank.GetGoldAmount();
+        run.Do("click " + B + "BRT_Window_Research/ParkSizeBtn", "frames 2");
+        Assert.Contains("text \"Actively developing\"", run.Screen("UICanvas/Tooltip_UI_Warning"));
+        Assert.Equal(gold, Bank.GetGoldAmount());
+        Assert.Equal(Research.Type.AgilityTarget, Research.GetActiveResearchType());
+    }
+
     /// <summary>A duel arena with two spawns, two item slots, its entrance and exit, then its worker hired, opened; two pistols bought for it.</summary>
     private static Arena.BuildingComplete OpenDuelArenaHiringLast(HostRun run) {
         run.Do("click " + B + "BRT_Window_BuildMenu/ArenaDuelBtn", Drag(60, 50, 79, 69), "frames 2", "click " + W + "spawnPositionBtn", Click(66, 60), Click(74, 60),

@@ -30,6 +30,16 @@ public class ObjectFrameworkTests {
     }
 
     [Fact]
+    public void AGridPathFromInsideABlockedAreaLeavesByTheClosestWalkableNode() {
+        // A worker at the centre of a building, which the park's grid blocks, walks out to a target.
+        var pathfinding = new GridPathfindingSystem.GridPathfinding(Vector3.zero, new Vector3(100, 100), 5f);
+        for (int x = 8; x < 12; x++) for (int y = 8; y < 12; y++) pathfinding.SetWalkable(x, y, false);
+        var pathVectorList = pathfinding.GetPathRouteWithShortcuts(new Vector3(50, 50), new Vector3(10, 10)).pathVectorList;
+        Assert.NotEmpty(pathVectorList);
+        Assert.Equal(new Vector3(10, 10), pathVectorList[pathVectorList.Count - 1]);
+    }
+
+    [Fact]
     public void GetListFindsObjectsInRangeFilterDropsTheWrongTeamAndADestroyedObjectLeaves() {
         V_Object good = V_Object.CreateBasicUnit(new Vector3(100, 100), Team.GetGood(), 60f, 10, null);
         V_Object evil = V_Object.CreateBasicUnit(new Vector3(130, 100), Team.GetEvil(), 60f, 10, null);

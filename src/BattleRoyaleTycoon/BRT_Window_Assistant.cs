@@ -6,8 +6,8 @@ using CodeMonkey.Utils;
 
 namespace BattleRoyaleTycoon {
     /// <summary>
-    /// The park assistant: greets the player with the first objective. Each message shows once;
-    /// the park does not autosave while one is open.
+    /// The park assistant: greets the player with the first objective and shows each next one as
+    /// it becomes active. Each message shows once; the park does not autosave while one is open.
     /// </summary>
     public class BRT_Window_Assistant : MonoBehaviour {
 
@@ -33,6 +33,13 @@ namespace BattleRoyaleTycoon {
         public static void Show(AssistantType assistantType) {
             if (instance.shownTypeList.Contains(assistantType)) return;
             instance.shownTypeList.Add(assistantType);
+            ShowActiveObjective(null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Listens to BRT_ObjectiveSystem.OnChangedActiveObjective from the park's setup on.
+        /// </summary>
+        public static void ShowActiveObjective(object sender, EventArgs e) {
             instance.gameObject.SetActive(true);
             instance.transform.SetAsLastSibling();
             instance.transform.Find("text").GetComponent<Text>().text = Park.parkName + "\n" + BRT_ObjectiveSystem.GetActiveObjectiveTitle();

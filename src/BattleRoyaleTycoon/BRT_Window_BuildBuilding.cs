@@ -4,8 +4,8 @@ using CodeMonkey.Utils;
 namespace BattleRoyaleTycoon {
     /// <summary>
     /// The window of one park building other than the Arena: open or close it, set its price,
-    /// add or remove workers, pick its weapon type, and place its entrance and exit. The shown
-    /// window reads the building again every frame.
+    /// add or remove workers, pick its weapon type, and place its entrance, exit and own objects.
+    /// The shown window reads the building again every frame.
     /// </summary>
     public abstract class BRT_Window_BuildBuilding : Window_BuildBase {
 
@@ -13,9 +13,11 @@ namespace BattleRoyaleTycoon {
         private const int STATE_ENTRANCE = 1;
         private const int STATE_EXIT = 2;
         private const int STATE_REMOVE = 3;
+        private const int STATE_OBJECT = 4;
 
         private BRT_Window_Generic windowGeneric;
         private int state;
+        private System.Action<BuildingLogic.BuildingCompleteBase, Vector3> tryAddObject;
 
         protected void Setup(bool hasWorkers, bool hasGuests, bool hasCost, bool hasWeaponType) {
             transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -80,8 +82,22 @@ namespace BattleRoyaleTycoon {
             case STATE_REMOVE:
                 TryRemoveBuilding();
                 break;
+            case STATE_OBJECT:
+                if (Input.GetMouseButtonDown(0) && IsPointerValid()) tryAddObject(baseBuildingComplete as BuildingLogic.BuildingCompleteBase, UtilsClass.GetMouseWorldPosition());
+                break;
             }
             if (Input.GetMouseButtonDown(1)) SetState(STATE_IDLE);
+        }
+
+        /// <summary>
+        /// The button picks a tool that places one of the building's own objects (a target lane,
+        /// an item slot, a workbench) on each click on the building.
+        /// </summary>
+        protected void SetupObjectTool(string buttonName, System.Action<BuildingLogic.BuildingCompleteBase, Vector3> tryAddObject) {
+            transform.Find(buttonName).GetComponent<Button_UI>().ClickFunc = () => {
+                this.tryAddObject = tryAddObject;
+                SetState(STATE_OBJECT);
+            };
         }
 
         protected void Show(BaseBuildingComplete baseBuildingComplete) {

@@ -6,6 +6,9 @@ namespace BattleRoyaleTycoon {
         private void Awake() {
             instance = this;
             Setup(true, true, true, true);
+            SetupObjectTool("laneBtn", (BuildingLogic.BuildingCompleteBase buildingComplete, UnityEngine.Vector3 position) => buildingComplete.TryAddBuildingObject(position, GoldCost.zero,
+                (Park.BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, UnityEngine.Vector3 worldPosition) => new TargetPractice.LaneBuildingObject(buildingQuadrantSystem, pathfinding, worldPosition)));
+            SetupObjectTool("itemSlotBtn", (BuildingLogic.BuildingCompleteBase buildingComplete, UnityEngine.Vector3 position) => buildingComplete.TryAddItemSlot(position));
         }
 
         public static void Show_Static(TargetPractice.BuildingComplete buildingComplete) {

@@ -6,6 +6,9 @@ namespace BattleRoyaleTycoon {
         private void Awake() {
             instance = this;
             Setup(true, false, false, false);
+            SetupObjectTool("workbenchBtn", (BuildingLogic.BuildingCompleteBase buildingComplete, UnityEngine.Vector3 position) => buildingComplete.TryAddBuildingObject(position, GoldCost.zero,
+                (Park.BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, UnityEngine.Vector3 worldPosition) => new Workshop.WorkbenchBuildingObject(buildingQuadrantSystem, pathfinding, worldPosition)));
+            SetupObjectTool("itemSlotBtn", (BuildingLogic.BuildingCompleteBase buildingComplete, UnityEngine.Vector3 position) => buildingComplete.TryAddItemSlot(position));
         }
 
         public static void Show_Static(Workshop.BuildingComplete buildingComplete) {

@@ -10,7 +10,7 @@ namespace BattleRoyaleTycoon {
     /// </summary>
     public class BRT_Window_Items : MonoBehaviour {
 
-        private static readonly V_Item.Type[] itemTypeArray = { V_Item.Type.Pistol, V_Item.Type.Shotgun, V_Item.Type.Rifle };
+        private static readonly V_Item.Type[] itemTypeArray = { V_Item.Type.Pistol, V_Item.Type.Shotgun, V_Item.Type.Rifle, V_Item.Type.Shotgun_2 };
 
         private void Awake() {
             foreach (V_Item.Type itemType in itemTypeArray) {
@@ -28,6 +28,8 @@ namespace BattleRoyaleTycoon {
         }
 
         private void Update() {
+            // The great shotgun is bought once its research is done.
+            transform.Find("Shotgun_2").gameObject.SetActive(Research.IsUnlocked(Research.Type.Shotgun_Tier2));
             foreach (V_Item.Type itemType in itemTypeArray) {
                 transform.Find(itemType.ToString()).Find("text").GetComponent<Text>().text = itemType + " " + Park.itemsHandler.GetItemCountOfType(itemType);
             }

@@ -16,7 +16,12 @@ namespace BattleRoyaleTycoon {
                 if (btn == null) continue;
                 Button_UI button = btn.GetComponent<Button_UI>();
                 button.ClickFunc = () => {
-                    if (!Research.CanUnlock(type) || !Research.TryBeginResearching(type)) {
+                    if (Research.HasActiveResearchActivity()) {
+                        Tooltip_UI_Warning.ShowWarning(BRT_Localization.GetString(BRT_Localization.Key.ActivelyDeveloping), 2f, false);
+                    } else if (!Research.CanUnlock(type)) {
+                        // Names the first earlier research that this one needs.
+                        Tooltip_UI_Warning.ShowWarning(BRT_Localization.GetString(BRT_Localization.Key.ResearchResearchName, Research.TypeInfo.GetNameString(Research.TypeInfo.GetTypeInfo(type).requiredPreviousResearchTypeArr[0])), 2f, false);
+                    } else if (!Research.TryBeginResearching(type)) {
                         Tooltip_UI_Warning.ShowWarning(Localization.GetString(Localization.Key.CannotAfford, Research.GetUnlockGoldCost(type).ToString()), 2f, false);
                     }
                 };

@@ -51,6 +51,13 @@ namespace BattleRoyaleTycoon {
 
         public virtual SimpleItemSlotContainer GetSimpleItemSlotContainer() => null;
 
+        /// <summary>
+        /// The building object of an item slot placed in this building.
+        /// </summary>
+        public virtual BuildingObject CreateItemSlotBuildingObject(BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, Vector3 worldPosition, SimpleSlot slot) {
+            return new SimpleItemSlotBuildingObject(buildingQuadrantSystem, pathfinding, worldPosition, slot);
+        }
+
         public int GetGuestCountInside() => guestVisitList.Count;
 
         public void SetEntrancePosition(Vector3 vec) { entrancePosition = vec; }
@@ -229,6 +236,28 @@ namespace BattleRoyaleTycoon {
             public override int GetGuestCountInside() => buildingLogicBase.GetGuestCountInside();
             public override GoldCost GetGoldCost() => buildingLogicBase.goldCost;
 
+            /// <summary>
+            /// Places one of the building's own objects on a free cell inside it when the bank pays
+            /// its cost.
+            /// </summary>
+            public void TryAddBuildingObject(Vector3 worldPosition, GoldCost goldCost, Func<BuildingQuadrantSystem, V_IPathfinding, Vector3, BuildingObject> createBuildingObject) {
+                worldPosition = buildingManager.GetBuildingWorldPositionSnapToQuadrant(worldPosition);
+                if (!buildingManager.IsValidAndEmptyWithSize(worldPosition, new MyUtils.PosXY_Int(1, 1))) return;
+                if (!Bank.TrySpendGoldCost(goldCost)) {
+                    CodeMonkey.Utils.Tooltip_UI_Warning.ShowWarning(Localization.GetString(Localization.Key.CannotAfford, goldCost.ToString()), 2f, false);
+                    return;
+                }
+                buildingManager.AddBuildingObjectToList(createBuildingObject(buildingManager.GetBaseBuildingQuadrantSystem(), GetPathfinding(), worldPosition));
+            }
+
+            /// <summary>
+            /// An item slot at the slot price; the building's container asks for an item for it.
+            /// </summary>
+            public void TryAddItemSlot(Vector3 worldPosition) {
+                TryAddBuildingObject(worldPosition, GetBuyItemSlotCost(), (BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, Vector3 position) =>
+                    buildingLogicBase.CreateItemSlotBuildingObject(buildingQuadrantSystem, pathfinding, position, GetSimpleItemSlotContainer().AddSlot(position)));
+            }
+
             public void IncreaseCost() {
                 buildingLogicBase.goldCost += 100;
             }
@@ -326,9 +355,23 @@ namespace BattleRoyaleTycoon {
             return JsonUtility.ToJson(GetBaseSaveObject());
         }
 
+        [Serializable]
+        private struct SaveObject {
+            public string type;
+            public BuildingObject.BaseSaveObject baseSaveObject;
+        }
+
+        /// <summary>
+        /// Loaded item slots come back without their slot, as SimpleItemSlotBuildingObject.Load
+        /// gives them.
+        /// </summary>
         protected override BuildingObject LoadBuildingObject(string saveJson, BaseObjectReferences baseObjectReferences) {
-            if (JsonUtility.FromJson<BuildingObjectTypeIdentifier>(saveJson).type == nameof(Workshop.WorkbenchBuildingObject)) {
-                return Workshop.WorkbenchBuildingObject.Load(saveJson, baseBuildingQuadrantSystem, pathfinding);
+            SaveObject saveObject = JsonUtility.FromJson<SaveObject>(saveJson);
+            switch (saveObject.type) {
+            case nameof(Workshop.WorkbenchBuildingObject): return Workshop.WorkbenchBuildingObject.Load(saveJson, baseBuildingQuadrantSystem, pathfinding);
+            case nameof(TargetPractice.LaneBuildingObject): return new TargetPractice.LaneBuildingObject(baseBuildingQuadrantSystem, pathfinding, saveObject.baseSaveObject.worldPosition);
+            case nameof(SimpleItemSlotBuildingObject): return SimpleItemSlotBuildingObject.Load(saveJson, baseBuildingQuadrantSystem, pathfinding, baseObjectReferences);
+            case nameof(Workshop.ItemSlotBuildingObject): return new Workshop.ItemSlotBuildingObject(baseBuildingQuadrantSystem, pathfinding, saveObject.baseSaveObject.worldPosition, null);
             }
             return base.LoadBuildingObject(saveJson, baseObjectReferences);
         }

@@ -7,12 +7,24 @@ namespace BattleRoyaleTycoon {
      * */
     public class TargetPractice : BuildingLogic {
 
+        private SimpleItemSlotContainer itemSlotContainer = new SimpleItemSlotContainer("TargetPractice");
+
         public TargetPractice() : base(800) { }
 
         public override int GetWorkerCountMax() => 1;
         public override int GetGuestCountMax() => 2;
         protected override Guest.Need.Type? GetSolvedNeedType() => Guest.Need.Type.Excitement;
         protected override float GetServiceTime() => 6f;
+        public override SimpleItemSlotContainer GetSimpleItemSlotContainer() => itemSlotContainer;
+
+        /*
+         * Target lane: one cell that blocks walking, placed like a workbench.
+         * */
+        public class LaneBuildingObject : Workshop.WorkbenchBuildingObject {
+            public LaneBuildingObject(BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, Vector3 worldPosition) : base(buildingQuadrantSystem, pathfinding, worldPosition) { }
+
+            public override BuildingObject.Type GetBuildingObjectType() => Type.TargetPractice_Lane;
+        }
 
         public class BuildingComplete : BuildingCompleteBase {
 

@@ -30,6 +30,10 @@ namespace BattleRoyaleTycoon {
         public override int GetGuestCountMax() => 0;
         public override SimpleItemSlotContainer GetSimpleItemSlotContainer() => itemSlotContainer;
 
+        public override BuildingObject CreateItemSlotBuildingObject(BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, Vector3 worldPosition, SimpleSlot slot) {
+            return new ItemSlotBuildingObject(buildingQuadrantSystem, pathfinding, worldPosition, slot);
+        }
+
         /// <summary>
         /// A new workshop has a workbench in its lower left corner and two slots along its top.
         /// </summary>
@@ -196,6 +200,15 @@ namespace BattleRoyaleTycoon {
                 SaveObject saveObject = JsonUtility.FromJson<SaveObject>(saveJson);
                 return new WorkbenchBuildingObject(buildingQuadrantSystem, pathfinding, saveObject.baseSaveObject.worldPosition);
             }
+        }
+
+        /*
+         * A workshop's item slot, told apart from other buildings' item slots by its type.
+         * */
+        public class ItemSlotBuildingObject : SimpleItemSlotBuildingObject {
+            public ItemSlotBuildingObject(BuildingQuadrantSystem buildingQuadrantSystem, V_IPathfinding pathfinding, Vector3 worldPosition, SimpleSlot slot) : base(buildingQuadrantSystem, pathfinding, worldPosition, slot) { }
+
+            public override BuildingObject.Type GetBuildingObjectType() => Type.Workshop_ItemSlot;
         }
 
         public class BuildingComplete : BuildingCompleteBase {

@@ -140,8 +140,8 @@ namespace GridPathfindingSystem {
         }
 
         /// <summary>
-        /// Node centres from the start node to the end node; an unwalkable end is replaced by the
-        /// closest walkable node. Empty when the end cannot be reached.
+        /// Node centres from the start node to the end node; an unwalkable start or end is replaced by
+        /// the closest walkable node. Empty when the end cannot be reached.
         /// </summary>
         public List<Vector3> GetPath(Vector3 startWorldPosition, Vector3 endWorldPosition) {
             List<Vector3> pathVectorList = new List<Vector3>();
@@ -149,6 +149,8 @@ namespace GridPathfindingSystem {
             GetXY(endWorldPosition, out int endX, out int endY);
             startX = Mathf.Clamp(startX, 0, width - 1);
             startY = Mathf.Clamp(startY, 0, height - 1);
+            // A start on an unwalkable node (a worker inside a building) leaves by the closest walkable node.
+            if (!IsWalkable(startX, startY)) TryGetClosestWalkable(startX, startY, out startX, out startY);
             if (!IsWalkable(endX, endY) && !TryGetClosestWalkable(endX, endY, out endX, out endY)) return pathVectorList;
 
             int nodeCount = width * height;
