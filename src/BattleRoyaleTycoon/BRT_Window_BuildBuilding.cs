@@ -48,18 +48,6 @@ namespace BattleRoyaleTycoon {
             Hide();
         }
 
-        /// <summary>
-        /// When the building has room: takes a free worker, or hires one when the bank can pay for it.
-        /// </summary>
-        private void AddWorker() {
-            if (!baseBuildingComplete.CanAddWorker()) return;
-            if (Park.workerManager.GetWorkerAvailableToWork() == null) {
-                if (!Bank.TrySpendGoldCost(Worker.GetWorkerCost())) return;
-                Park.workerManager.CreateWorker();
-            }
-            Park.workerManager.AddAnyWorkerToBuilding(baseBuildingComplete);
-        }
-
         private void SetState(int state) {
             this.state = state;
             switch (state) {

@@ -4,8 +4,8 @@ using static BattleRoyaleTycoon.Park;
 
 namespace BattleRoyaleTycoon {
     /// <summary>
-    /// Base of the building windows: places the shown building's entrance, exit and removals
-    /// where the mouse points on the park grid.
+    /// Base of the building windows: adds workers to the shown building, and places its entrance,
+    /// exit and removals where the mouse points on the park grid.
     /// </summary>
     public abstract class Window_BuildBase : MonoBehaviour, BuildingGhost.IGhostCaller {
 
@@ -60,6 +60,18 @@ namespace BattleRoyaleTycoon {
 
             baseBuildingComplete.SetExitPosition(position, buildingDir);
             return true;
+        }
+
+        /// <summary>
+        /// When the building has room: takes a free worker, or hires one when the bank can pay for it.
+        /// </summary>
+        protected void AddWorker() {
+            if (!baseBuildingComplete.CanAddWorker()) return;
+            if (Park.workerManager.GetWorkerAvailableToWork() == null) {
+                if (!Bank.TrySpendGoldCost(Worker.GetWorkerCost())) return;
+                Park.workerManager.CreateWorker();
+            }
+            Park.workerManager.AddAnyWorkerToBuilding(baseBuildingComplete);
         }
 
         public bool TryRemoveBuilding() {
