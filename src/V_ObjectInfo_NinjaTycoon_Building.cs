@@ -71,14 +71,20 @@ public class V_ObjectInfo_NinjaTycoon_Building {
         if (button != null) button.ClickFunc = OnClick;
 
         instanceList.Add(this);
-        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), this);
+        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), this, GetQuadrantSize());
         TimeTickSystem.OnTimeTick += OnTimeTick;
         CalcPopCap();
         if (!loading) OnNewBuilding?.Invoke(this, EventArgs.Empty);
     }
 
+    /// <summary>
+    /// A construction area takes the cells of the building it constructs.
+    /// </summary>
+    private MyUtils.PosXY_Int GetQuadrantSize() =>
+        GetBuildingQuadrantSize(subBuilding is SubBuilding.ConstructionArea constructionArea ? constructionArea.GetConstructingBuildingType() : buildingType);
+
     private MyUtils.PosXY_Int GetLowerLeftPosXY() {
-        MyUtils.PosXY_Int size = GetBuildingQuadrantSize(buildingType);
+        MyUtils.PosXY_Int size = GetQuadrantSize();
         Vector3 lowerLeftCellCenter = vObject.GetPosition() - new Vector3(size.x - 1, size.y - 1) * BuildQuadrantSystem.quadrantSize / 2f;
         return BuildQuadrantSystem.GetSingle(lowerLeftCellCenter).GetPosXY();
     }
@@ -128,7 +134,7 @@ public class V_ObjectInfo_NinjaTycoon_Building {
     public void Demolish() {
         TimeTickSystem.OnTimeTick -= OnTimeTick;
         instanceList.Remove(this);
-        BuildQuadrantSystem.RemoveInfoBuildingWithSize(GetLowerLeftPosXY(), this);
+        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), null, GetQuadrantSize());
         foreach (Worker worker in new List<Worker>(workerList)) {
             if (worker.GetActivityBuilding() == this) worker.iWorker.SetIdle();
         }

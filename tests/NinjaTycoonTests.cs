@@ -210,6 +210,17 @@ public class NinjaTycoonTests {
     }
 
     [Fact]
+    public void BuildingsOrderedInARowStandOnTheirOwnCells() {
+        HostRun run = Play();
+        run.Do(Ok, Build("WoodGenerator"), "frames 2", Build("HouseWorker"), "frames 2");
+        var areas = V_ObjectInfo_NinjaTycoon_Building.instanceList.Where(b => b.buildingType == BuildingType.ConstructionArea).ToList();
+        Assert.Equal(2, areas.Count);
+        foreach (var area in areas) Assert.Same(area, BuildQuadrantSystem.GetSingle(area.vObject.GetPosition()).GetInfoBuilding());
+        run.Do(SuperFast, "frames 1200");
+        foreach (var building in V_ObjectInfo_NinjaTycoon_Building.instanceList) Assert.Same(building, BuildQuadrantSystem.GetSingle(building.vObject.GetPosition()).GetInfoBuilding());
+    }
+
+    [Fact]
     public void SpendingMoreThanThereIsIsRefusedAndNothingIsTaken() {
         Play();
         Assert.False(TrySpendResource(new ResourceAmount(Resource.Type.Wood, 301)));
