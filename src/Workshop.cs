@@ -829,6 +829,8 @@ public static class Workshop {
 
 		//Copy Target UnitInfo folder to a "tmp" folder within Workshop folder, so we don't accidentally upload more than one.
 		CopyDirectory(unitInfoFolderFullPath, "tmp");
+		// Loading a workshop object needs its .ini: the unit's gives its readable name.
+		File.WriteAllText(WORKSHOP_LOC + "tmp/" + new DirectoryInfo(unitInfoFolderFullPath).Name + ".ini", "Type=Knight\nName=" + packName + "\n");
 		// The chosen thumbnail becomes tmp/preview.jpg, which OnCreateItemResult sets as the item
 		// preview.
 		CopyFile(WORKSHOP_LOC + selectedThumbnail + ".jpg", WORKSHOP_LOC + "tmp/", "preview");
@@ -1159,6 +1161,8 @@ public static class Workshop {
 			//Create Ini
 			fileInfo = new FileInfo(WORKSHOP_LOC + v.parent + "/" + v.name + ".ini");
 			fileInfo.CopyTo(WORKSHOP_LOC + newFolder + "/" + fileInfo.Name, true);
+			//Create Hku, a unit's data
+			if(v is Workshop_UnitInfo) v.GetFileInfo().CopyTo(WORKSHOP_LOC + newFolder + "/" + v.name + ".hku", true);
 		}
 
 		//Assign Thumbnail

@@ -83,6 +83,24 @@ public class WorkshopTests {
     }
 
     [Fact]
+    public void APublishedUnitsPackLoadsBackAsAWorkshopUnitAndPacksWithItsData() {
+        new HostRun("Workshop");
+        PutFile("ogreThumbnail.jpg");
+        UnitInfo unit = UnitInfo.Create("Ogre");
+        File.WriteAllBytes(UnitInfo.File_Save(unit.name, unit) + unit.name + ".png", new Texture2D(64, 64).EncodeToPNG());
+        Workshop.Try_Upload_UnitInfo(GameHandler.LOC_UNITINFO + unit.name, "ogreThumbnail", "Ogre", m => { }, m => { });
+        Directory.Move(Workshop.WORKSHOP_LOC + "tmp", Workshop.WORKSHOP_LOC + "_3003"); // as a subscriber's download lies
+        Workshop.LoadAll(false);
+        Workshop_UnitInfo loaded = Workshop.workshopUnitInfoList.Find(u => u.parent == "_3003");
+        Assert.Equal(unit.name, loaded.name);
+        string pack = Workshop.CreatePack(new System.Collections.Generic.List<Workshop_Base> { loaded }, "Ogre Pack", "ogreThumbnail");
+        Assert.True(File.Exists(Workshop.WORKSHOP_LOC + pack + "/" + unit.name + ".hku"));
+        // The battle scenes of later tests spawn every unit there is: this one goes again.
+        Workshop.workshopUnitInfoList.Remove(loaded);
+        foreach (string folder in new[] { GameHandler.LOC_UNITINFO + unit.name, Workshop.WORKSHOP_LOC + "_3003", Workshop.WORKSHOP_LOC + pack }) Directory.Delete(folder, true);
+    }
+
+    [Fact]
     public void OpeningTheUploadTabKeepsTheLoadedList() {
         var run = new HostRun("NinjaTycoon_Workshop");
         PutFile("samurai.png");
