@@ -145,7 +145,13 @@ public class ArenaTests {
     [Fact]
     public void ACaptureTheFlagEndsAfterThreeCapturesAndEveryoneLeaves() {
         HostRun run = Play();
-        run.Do("click " + B + "BRT_Window_BuildMenu/ArenaCaptureTheFlagBtn", Drag(58, 45, 82, 74), "mouse 640 360", "frames 2");
+        // A new park offers no Capture the Flag arena until the laboratory has researched it.
+        Assert.DoesNotContain("ArenaCaptureTheFlagBtn", run.Screen(B + "BRT_Window_BuildMenu"));
+        run.Do("click " + B + "BRT_Window_BuildMenu/LaboratoryBtn", Drag(112, 60, 119, 67), "frames 2");
+        for (int i = 0; i < 4; i++) run.Do("click " + Lab + "workers/showWorkerBtnsBtn", "click " + Lab + "workers/addWorkerBtn");
+        run.Do("click " + B + "BRT_Window_Research/Arena_CTF_SmallBtn");
+        RunUntil(run, () => Research.IsUnlocked(Research.Type.Arena_CTF_Small), 8000);
+        run.Do("frames 2", "click " + B + "BRT_Window_BuildMenu/ArenaCaptureTheFlagBtn", Drag(58, 45, 82, 74), "mouse 640 360", "frames 2");
         Arena.BuildingComplete arena = FirstArena();
         // The flag, the two bases and the teams' spawns through the window's Capture the Flag and team tools.
         run.Do("click " + W + "captureTheFlagContainer/flagPositionBtn", Click(70, 60), "click " + W + "captureTheFlagContainer/basePositionRedBtn", Click(70, 71),

@@ -46,9 +46,10 @@ namespace BattleRoyaleTycoon {
         }
 
         private void Update() {
-            // The Agility Target and the Duel Showdown are built once their research is done.
+            // The Agility Target, the Duel Showdown and the Capture the Flag arena are built once their research is done.
             transform.Find("AgilityTargetBtn").gameObject.SetActive(Research.IsUnlocked(Research.Type.AgilityTarget));
             transform.Find("DuelShowdownBtn").gameObject.SetActive(Research.IsUnlocked(Research.Type.DuelShowdown));
+            transform.Find("ArenaCaptureTheFlagBtn").gameObject.SetActive(Research.IsUnlocked(Research.Type.Arena_CTF_Small));
             if (buildingType == null) return;
             Vector3 mousePosition = buildingManager.GetBuildingWorldPositionSnapToQuadrant(UtilsClass.GetMouseWorldPosition());
             if (Input.GetMouseButtonDown(0) && !UICanvas.IsPointerOverGameObject()) {
