@@ -235,7 +235,7 @@ public static class BuildQuadrantSystem {
     }
 
     public static void AddInfoBuildingWithSize(MyUtils.PosXY_Int lowerLeftPosXY, V_ObjectInfo_NinjaTycoon_Building infoBuilding) {
-        AddInfoBuildingWithSize(lowerLeftPosXY, infoBuilding, NinjaTycoon.GetBuildingQuadrantSize(infoBuilding.buildingType));
+        AddInfoBuildingWithSize(lowerLeftPosXY, infoBuilding, infoBuilding.GetQuadrantSize());
     }
 
     /// <summary>
@@ -263,8 +263,8 @@ public static class BuildQuadrantSystem {
     /// the footprint size.
     /// </summary>
     public static void RemoveInfoBuildingWithSize(MyUtils.PosXY_Int lowerLeftPosXY, V_ObjectInfo_NinjaTycoon_Building infoBuilding) {
-        for (int x = lowerLeftPosXY.x; x < lowerLeftPosXY.x + NinjaTycoon.GetBuildingQuadrantSize(infoBuilding.buildingType).x; x++) {
-            for (int y = lowerLeftPosXY.y; y < lowerLeftPosXY.y + NinjaTycoon.GetBuildingQuadrantSize(infoBuilding.buildingType).y; y++) {
+        for (int x = lowerLeftPosXY.x; x < lowerLeftPosXY.x + infoBuilding.GetQuadrantSize().x; x++) {
+            for (int y = lowerLeftPosXY.y; y < lowerLeftPosXY.y + infoBuilding.GetQuadrantSize().y; y++) {
                 RemoveInfoBuilding(new MyUtils.PosXY_Int(x, y));
             }
         }

@@ -71,7 +71,7 @@ public class V_ObjectInfo_NinjaTycoon_Building {
         if (button != null) button.ClickFunc = OnClick;
 
         instanceList.Add(this);
-        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), this, GetQuadrantSize());
+        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), this);
         TimeTickSystem.OnTimeTick += OnTimeTick;
         CalcPopCap();
         if (!loading) OnNewBuilding?.Invoke(this, EventArgs.Empty);
@@ -80,7 +80,7 @@ public class V_ObjectInfo_NinjaTycoon_Building {
     /// <summary>
     /// A construction area takes the cells of the building it constructs.
     /// </summary>
-    private MyUtils.PosXY_Int GetQuadrantSize() =>
+    public MyUtils.PosXY_Int GetQuadrantSize() =>
         GetBuildingQuadrantSize(subBuilding is SubBuilding.ConstructionArea constructionArea ? constructionArea.GetConstructingBuildingType() : buildingType);
 
     private MyUtils.PosXY_Int GetLowerLeftPosXY() {
@@ -134,7 +134,7 @@ public class V_ObjectInfo_NinjaTycoon_Building {
     public void Demolish() {
         TimeTickSystem.OnTimeTick -= OnTimeTick;
         instanceList.Remove(this);
-        BuildQuadrantSystem.AddInfoBuildingWithSize(GetLowerLeftPosXY(), null, GetQuadrantSize());
+        BuildQuadrantSystem.RemoveInfoBuildingWithSize(GetLowerLeftPosXY(), this);
         foreach (Worker worker in new List<Worker>(workerList)) {
             if (worker.GetActivityBuilding() == this) worker.iWorker.SetIdle();
         }
