@@ -432,6 +432,9 @@ public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitP
         /// </summary>
         public void RemoveSpawnPosition(SpawnPosition spawnPosition) {
             spawnPositionList.Remove(spawnPosition);
+            if (nextSpawnPositionIndex >= spawnPositionList.Count) {
+                nextSpawnPositionIndex = 0;
+            }
 
             // Recount
             for (int i = 0; i < spawnPositionList.Count; i++) {
@@ -450,8 +453,8 @@ public partial class Arena : IReceiveGuests, IWorkerHolder, IHasEntranceAndExitP
         public SpawnPosition GetNextSpawnPosition() {
             // Reads at the index before advancing. The modulo cycles through the list, so with 3
             // positions the calls return 0, 1, 2, 0, and so on. An empty list throws here, both
-            // from the index and from the modulo by zero. Removing a position does not clamp this
-            // index, so it can point past the end of a shorter list.
+            // from the index and from the modulo by zero. Removing a position wraps this index
+            // back to 0 if it would point past the end of the shorter list.
             SpawnPosition spawnPosition = spawnPositionList[nextSpawnPositionIndex];
             nextSpawnPositionIndex = (nextSpawnPositionIndex + 1) % spawnPositionList.Count;
             return spawnPosition;
