@@ -45,8 +45,9 @@ namespace BattleRoyaleTycoon {
 			OnCompletedActiveObjective = null;
 			OnChangedActiveObjective = null;
 			OnChangedActiveObjectiveExtraString = null;
-			// ClearEvents is set to null here, not invoked, so any handler still attached to game
-			// events stays attached until Init replaces the chain.
+			// ClearEvents is invoked and then set to null, so no handler from the previous session
+			// stays attached to game events.
+			ClearEvents?.Invoke();
 			ClearEvents = null;
 			activeObjectiveType = Type.None;
 		}
@@ -466,6 +467,9 @@ namespace BattleRoyaleTycoon {
 					break;
 				case Type.L1_59:
 					TestActionOrSubscribe(() => Park.parkRating.GetRating() >= 100, Park.parkRating.OnRatingChanged_SubUnsub);
+					break;
+				case Type.L1_:
+					SetActiveObjectiveType(Type.Complete);
 					break;
 			}
 
