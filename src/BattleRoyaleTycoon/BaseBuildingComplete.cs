@@ -796,15 +796,9 @@ namespace BattleRoyaleTycoon
 
         public bool CanPlaceEntranceBuildingObject(UnityEngine.Vector2 position, BuildingObject.Dir buildingDir)
         {
-            // An existing entrance is removed during this check itself, so as a side effect the
-            // old entrance and its queue are gone before placement is validated. The removal fails
-            // if guests are still queued.
-            if (HasEntrance() && !TryRemoveEntranceBuilding())
-            {
-                Tooltip_UI_Warning.ShowWarning(BRT_Localization.GetString(BRT_Localization.Key.MustRemoveQueueBeforeRemovingEntrance));
-                return false;
-            }
-
+            // An existing entrance is removed during this check itself, once placement has been
+            // validated, so the old entrance and its queue are gone when true is returned. The
+            // removal fails if guests are still queued.
             PosXY_Int quadrantPosition = GetBuildingQuadrantPosition(position);
             PosXY_Int quadrantSize = BuildingObject.GetSize(EntranceBuildingObject.GetGridInfo_Static(buildingDir));
 
@@ -838,10 +832,15 @@ namespace BattleRoyaleTycoon
                 {
                     PosXY_Int emptyPosition = quadrantEmptyPositionList_Entrance[i];
                     emptyPosition = quadrantPosition + emptyPosition;
-                    if (!baseBuildingManager.IsEmpty(emptyPosition))
+                    if (!baseBuildingManager.IsEmpty(emptyPosition) && (!HasEntrance() || baseBuildingManager.GetBuildingObject(emptyPosition) != baseBuildingManager.GetEntranceBuildingObject()))
                     {
                         return false;
                     }
+                }
+                if (HasEntrance() && !TryRemoveEntranceBuilding())
+                {
+                    Tooltip_UI_Warning.ShowWarning(BRT_Localization.GetString(BRT_Localization.Key.MustRemoveQueueBeforeRemovingEntrance));
+                    return false;
                 }
                 return true;
             }
