@@ -642,6 +642,8 @@ namespace BattleRoyaleTycoon {
             // Clear
             baseBuildingQuadrantSystem.Clear();
             buildingObjectList.Clear();
+            SetEntranceBuildingObject(null);
+            SetExitBuildingObject(null);
 
             // Entries with an unknown type come back as null from LoadBuildingObject. The loops
             // below tolerate this, but other methods that read the list may not.
