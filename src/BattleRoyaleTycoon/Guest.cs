@@ -157,8 +157,8 @@ namespace BattleRoyaleTycoon {
 				inWaitingQueue = false;
 				baseBuildingComplete = null;
 
-				// Subscribes to a static tick event and never unsubscribes, so the handler stays
-				// referenced after the guest is destroyed.
+				// Subscribes to a static tick event. The handler unsubscribes itself on the first
+				// tick after the guest is destroyed.
 				TimeTickSystem.OnTimeTick += TimeTickSystem_OnTimeTick;
 
 				guest.OnAddedToQueue += Guest_OnAddedToQueue;
@@ -171,6 +171,10 @@ namespace BattleRoyaleTycoon {
 			public event EventHandler OnIncreasedWaitingQueueTick;
 
 			private void TimeTickSystem_OnTimeTick(object sender, TimeTickSystem.OnTimeTickEventArgs e) {
+				if (guest.isDestroyed) {
+					TimeTickSystem.OnTimeTick -= TimeTickSystem_OnTimeTick;
+					return;
+				}
 				if (IsInWaitingQueue()) {
 					// Happiness logic compares this count for exact equality to trigger the
 					// too-long events, so it must rise by exactly one per tick.
@@ -1542,7 +1546,9 @@ namespace BattleRoyaleTycoon {
 
 
 			private void TimeTickSystem_OnTimeTick(object sender, TimeTickSystem.OnTimeTickEventArgs e) {
-
+				if (guest.isDestroyed) {
+					TimeTickSystem.OnTimeTick -= TimeTickSystem_OnTimeTick;
+				}
 			}
 
 			private void Guest_OnDroppedItem(object sender, ParkItemEventArgs e) {
@@ -1983,6 +1989,10 @@ namespace BattleRoyaleTycoon {
 			/// and i-- keeps the loop on the shifted element.
 			/// </summary>
 			private void TimeTickSystem_OnTimeTick_5(object sender, TimeTickSystem.OnTimeTickEventArgs e) {
+				if (guest.isDestroyed) {
+					TimeTickSystem.OnTimeTick_5 -= TimeTickSystem_OnTimeTick_5;
+					return;
+				}
 				arenaDesirePenalty--;
 				if (arenaDesirePenalty < 0) arenaDesirePenalty = 0;
 				otherDesirePenalty--;
