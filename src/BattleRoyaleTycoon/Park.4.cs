@@ -653,12 +653,18 @@ namespace BattleRoyaleTycoon
                 this.parkBuildingInfo = parkBuildingInfo;
                 this.quadrantSize = quadrantSize;
 
-                // The building fills its full quadrantSize on the grid, but walkability is set
-                // only on the origin quadrant.
+                // The building fills its full quadrantSize on the grid, and walkability is set
+                // on every quadrant it covers.
                 buildingQuadrantSystem.AddObjectWithSize(quadrantPosition, this, quadrantSize);
                 // Whether the tile can be walked comes from parkBuildingInfo, so a null info fails
                 // here.
-                pathfinding.SetWalkable(quadrantPosition.x, quadrantPosition.y, parkBuildingInfo.GetIsWalkable());
+                for (int x = 0; x < quadrantSize.x; x++)
+                {
+                    for (int y = 0; y < quadrantSize.y; y++)
+                    {
+                        pathfinding.SetWalkable(quadrantPosition.x + x, quadrantPosition.y + y, parkBuildingInfo.GetIsWalkable());
+                    }
+                }
             }
 
             public override BuildingObject.Type GetBuildingObjectType()
