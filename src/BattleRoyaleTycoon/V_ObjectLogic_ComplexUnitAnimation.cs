@@ -471,6 +471,7 @@ namespace BattleRoyaleTycoon {
             Vector3 directionTowardsTarget = (targetPosition - parentObject.GetPosition()).normalized;
 
             SetState(State.Weapon_Busy);
+            isShooting = true;
 
             // Body and head are switched to the attack animation toward the target, reset so it
             // starts from its first frame.
@@ -479,6 +480,7 @@ namespace BattleRoyaleTycoon {
             unitSkeleton.ReplaceBodyPartSkeletonAnim(shootingAnim, "Body", "Head");
 
             unitSkeletonCompositeWeapon.Shoot(targetPosition, () => {
+                isShooting = false;
                 onShootCompleted();
             });
         }
@@ -497,11 +499,13 @@ namespace BattleRoyaleTycoon {
 
         public void PlayAnimationReload(Vector3 targetPosition, Action onAnimationCompleteAction) {
             SetState(State.Reload_Busy);
+            isReloading = true;
 
             // On completion the weapon layer is re-aimed at the same target and the skeleton
             // refreshed before the caller is told, so the return to idle shows no stale frame.
             unitSkeletonCompositeWeaponReload.Reload(targetPosition, () => {
                 // On Animation Complete
+                isReloading = false;
                 SetState(State.Weapon_Idle);
                 unitSkeletonCompositeWeapon.SetAimTarget(targetPosition);
 
