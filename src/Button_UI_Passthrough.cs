@@ -31,7 +31,7 @@ public class Button_UI_Passthrough : MonoBehaviour {
         uiCamera = GetUICamera();
         // Bounds are captured once at Awake, so later resizing or re-anchoring of the rect is not
         // picked up.
-        bounds = new Bounds(GetComponent<RectTransform>().anchoredPosition, GetComponent<RectTransform>().sizeDelta);
+        bounds = new Bounds(GetComponent<RectTransform>().rect.center, GetComponent<RectTransform>().sizeDelta);
         isMouseOver = false;
     }
 

@@ -247,6 +247,8 @@ namespace UnityEngine
         public float height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+
+        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
     }
 
     public struct Bounds
