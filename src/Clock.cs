@@ -18,7 +18,7 @@ public class Clock : MonoBehaviour {
     private static float currentTime10fpsUnscaled = 0f;
     private const float _10fps = 1f/10;
     private static float currentTime5fpsUnscaled = 0f;
-    private const float _5fps = 1f/20;
+    private const float _5fps = 1f/5;
     private static float currentTime1fpsUnscaled = 0f;
     private static float currentTime60fpsUnscaled = 0f;
     private const float _60fps = 1f / 60;
@@ -81,7 +81,7 @@ public class Clock : MonoBehaviour {
 
         count = 0;
         currentTime5fpsUnscaled += Time.unscaledDeltaTime;
-        // The named interval is 1/20 s, giving 20 events per second on this channel.
+        // The named interval is 1/5 s, giving 5 events per second on this channel.
         while (currentTime5fpsUnscaled > _5fps) {
             currentTime5fpsUnscaled -= _5fps;
             Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Time_5FPS_Unscaled);
@@ -184,9 +184,9 @@ public class Clock : MonoBehaviour {
     }
 
     public static float GetSecondsAgoMultiplayerTick(ushort testTick) {
-        // The ushort values are widened to int, so after a wrap the difference comes out negative:
-        // 5 minus 65530 gives -65525, not 11.
-        int ticksDiff = tickMultiplayer - testTick;
+        // The difference is taken back into ushort range, so after a wrap it stays small:
+        // 5 minus 65530 gives 11.
+        int ticksDiff = (ushort)(tickMultiplayer - testTick);
         return ticksDiff/60f;
     }
     public int GetMapMaxTicks() {
