@@ -186,12 +186,12 @@ public class CursorMenu {
     /// index fields are set, so SetupDirections must still run afterwards.
     /// </summary>
     public static void SetupCursorMatrix(Single[,] matrix) {
-        // Stops one short of the end because each step looks at r + 1; the last row of the first
-        // dimension is only reached as someone's right neighbour.
-        for (int r = 0; r < matrix.GetLength(0) - 1; r++) {
+        // Each step looks at r + 1; the last row of the first dimension has no right neighbour,
+        // so null avoids reading past the array.
+        for (int r = 0; r < matrix.GetLength(0); r++) {
             for (int c = 0; c < matrix.GetLength(1); c++) {
                 Single prevNode = matrix[r, c];
-                Single rightNode = matrix[r + 1, c];
+                Single rightNode = r + 1 < matrix.GetLength(0) ? matrix[r + 1, c] : null;
                 // The last entry of the second dimension has no lower neighbour, so null avoids
                 // reading past the array.
                 Single lowerNode = c + 1 < matrix.GetLength(1) ? matrix[r, c + 1] : null;
@@ -334,9 +334,8 @@ public class CursorMenu {
 
             Sound_Manager.PlaySound(Sound_Manager.Sound.UI_ButtonClick);
             if (single.cursorAction != null) {
-                // activateFunc is called without a null check, so an entry made without one throws
-                // when clicked.
-                single.cursorAction.activateFunc();
+                // An entry made without activateFunc does nothing when clicked.
+                if (single.cursorAction.activateFunc != null) single.cursorAction.activateFunc();
             }
         };
         if (clearClickFunc) {
