@@ -33,7 +33,7 @@ public static partial class NinjaTycoon {
             return "" + state;
         }
         public void Cancel() {
-            CancelActivity();
+            if (IsActive()) CancelActivity();
         }
         public void OnProgressTickFunc(object sender, EventArgs e) {
             OnProgressTick?.Invoke(sender, e);
