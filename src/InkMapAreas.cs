@@ -49,17 +49,18 @@ public static class InkMapAreas {
                 Single single = singleArr[arrPaintColor];
                 single.AddPosition(new PosXY_Int(x, y));
 
-                // Edge pixels read coordinates outside the texture; the result depends on the
-                // texture's wrap mode, so clamp or repeat can add neighbours from the opposite
-                // edge or repeat the region itself.
-                int left        = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x - 1, y    ));
-                int right       = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x + 1, y    ));
-                int up          = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x    , y + 1));
-                int down        = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x    , y - 1));
-                int leftUp      = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x - 1, y + 1));
-                int leftDown    = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x - 1, y - 1));
-                int rightUp     = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x + 1, y + 1));
-                int rightDown   = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x + 1, y - 1));
+                // Edge pixels clamp their reads to the texture, so they only see themselves or
+                // real adjacent pixels, whatever the texture's wrap mode.
+                int xl = Mathf.Max(x - 1, 0), xr = Mathf.Min(x + 1, pixelTexture.width - 1);
+                int yu = Mathf.Min(y + 1, pixelTexture.height - 1), yd = Mathf.Max(y - 1, 0);
+                int left        = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xl   , y    ));
+                int right       = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xr   , y    ));
+                int up          = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x    , yu   ));
+                int down        = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(x    , yd   ));
+                int leftUp      = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xl   , yu   ));
+                int leftDown    = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xl   , yd   ));
+                int rightUp     = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xr   , yu   ));
+                int rightDown   = Inklings.GetAreaIndexFromPixelColor(pixelTexture.GetPixel(xr   , yd   ));
 
                 // Eight-way neighbours, so regions that touch only at a corner also count as
                 // neighbours.
