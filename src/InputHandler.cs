@@ -33,6 +33,7 @@ public static class InputHandler {
         // Guard so repeated calls do not subscribe Update, LateUpdate and the connect handler a
         // second time, which would run them twice per frame.
         if (isInit) return;
+        isInit = true;
         player = ReInput.players.GetPlayer(playerId);
         lastActiveController = null;
         // Player 1 collects every joystick so any pad can claim control; player 0 only ever holds
