@@ -64,13 +64,13 @@ public class Misc_InputTextCursorMenu : MonoBehaviour {
 					string str = transform.Find("TextBox").GetComponent<InputField>().text;
 					// Keeps the text within characterLimit even though it is written directly and
 					// bypasses InputField's own limit.
-					if (str.Length < transform.Find("TextBox").GetComponent<InputField>().characterLimit) {
-						str += ValidateChar(validDictionary, e.character);
+					if (str.Length < transform.Find("TextBox").GetComponent<InputField>().characterLimit && ValidateChar(validDictionary, e.character) != '\0') {
+						str += e.character;
 						transform.Find("TextBox").GetComponent<InputField>().text = str;
 					}
 				} else {
 					// keycode input
-					if (e.keyCode == KeyCode.Backspace && backspaceDelay <= 0f) {
+					if (e.type == EventType.KeyDown && e.keyCode == KeyCode.Backspace && backspaceDelay <= 0f) {
 						backspaceDelay = 0.1f;
 						// Backspace
 						string curTxt = transform.Find("TextBox").GetComponent<InputField>().text;
@@ -106,6 +106,7 @@ public class Misc_InputTextCursorMenu : MonoBehaviour {
 		transform.Find("TextBox").GetComponent<InputField>().onValidateInput += delegate (string input, int charIndex, char addedChar) {
 			return ValidateChar(validDictionary, addedChar);
 		};
+		transform.Find("TextBox").GetComponent<InputField>().readOnly = true;
 		transform.Find("TextBox").GetComponent<InputField>().ActivateInputField();
 		transform.Find("TextBox").GetComponent<InputField>().Select();
 

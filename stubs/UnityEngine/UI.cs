@@ -91,6 +91,7 @@ namespace UnityEngine.UI
         private string m_Text = "";
         public OnValidateInput onValidateInput;
         public int characterLimit;
+        public bool readOnly;
         public bool isFocused { get; private set; }
 
         public string text
@@ -120,7 +121,7 @@ namespace UnityEngine.UI
 
         private void Update()
         {
-            if (!isFocused || !Input.GetKeyDown(KeyCode.Backspace)) return;
+            if (readOnly || !isFocused || !Input.GetKeyDown(KeyCode.Backspace)) return;
             m_Text = allSelected || m_Text.Length == 0 ? "" : m_Text.Substring(0, m_Text.Length - 1);
             allSelected = false;
         }
@@ -128,6 +129,7 @@ namespace UnityEngine.UI
         /// <summary>Typed characters as the host delivers them, each checked by onValidateInput and characterLimit.</summary>
         public void Append(string input)
         {
+            if (readOnly) return;
             if (allSelected && input.Length > 0) m_Text = "";
             allSelected = false;
             foreach (char typed in input)
