@@ -134,6 +134,8 @@ public static partial class NinjaTycoon
         /// </summary>
         private Mission(string save)
         {
+            InitSubUnsub();
+
             string[] content = MyUtils.LoadStringWithEndpoints(save, "MISSIONSINGLE");
 
             state = (Mission.State)MyUtils.GetEnumFromStringInt<Mission.State>(content[0]);
