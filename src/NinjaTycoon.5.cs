@@ -216,6 +216,7 @@ public static partial class NinjaTycoon {
                 public V_ObjectInfo_NinjaTycoon_Building.SubBuilding.Inspire inspireBuilding;
 
                 public Inspiring(V_ObjectInfo_NinjaTycoon_Building.SubBuilding.Inspire inspireBuilding) {
+                    type = NinjaActivity.Type.Inspiring;
                     this.inspireBuilding = inspireBuilding;
                 }
             }
@@ -548,7 +549,7 @@ public static partial class NinjaTycoon {
             string[] content = {
                 MyUtils.SaveEnumAsStringInt(state),
                 name,
-                ""+house.SaveId(),
+                house == null ? "-1" : ""+house.SaveId(),
                 activity == null ? "" : activity.Save_Single(),
                 MyUtils.Save_Vector3(iWorker == null ? Vector3.zero : iWorker.GetPosition()),
             };
