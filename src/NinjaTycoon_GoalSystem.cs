@@ -207,9 +207,9 @@ public static partial class NinjaTycoon {
                 TestResearch(Research.Type.BuildArea_1);
                 break;
             case Type.L1_17:
-                // Re-tested on ninja recruitment, not on hiring a worker, so the worker count is
-                // only checked when a ninja is recruited or when the goal is first set.
-                TestActionOrSubscribe(() => GetAmountWorker() >= 20, Ninja.OnRecruitNinja_SubUnsub);
+                // Re-tested on hiring a worker, so the worker count is checked when a worker is
+                // hired or when the goal is first set.
+                TestActionOrSubscribe(() => GetAmountWorker() >= 20, Worker.OnHiredWorker_SubUnsub);
                 break;
             case Type.L1_18:
                 MyUtils.EventHandlerClass.Create(Equip.OnEquipCrafted_SubUnsub, (sender, e) => {
@@ -294,7 +294,7 @@ public static partial class NinjaTycoon {
                 }, ref ClearEvents);
                 break;
             case Type.L2_4:
-                TestActionOrSubscribe(() => GetAmountWorker() >= 10, Ninja.OnRecruitNinja_SubUnsub);
+                TestActionOrSubscribe(() => GetAmountWorker() >= 10, Worker.OnHiredWorker_SubUnsub);
                 break;
             case Type.L2_5:
                 MyUtils.EventHandlerClass.Create(Equip.OnEquipCrafted_SubUnsub, (sender, e) => {
@@ -331,7 +331,7 @@ public static partial class NinjaTycoon {
                 CompleteActiveGoalOnEvent(Ninja.OnRecruitNinja_SubUnsub);
                 break;
             case Type.L3_2:
-                TestActionOrSubscribe(() => GetAmountWorker() >= 10, Ninja.OnRecruitNinja_SubUnsub);
+                TestActionOrSubscribe(() => GetAmountWorker() >= 10, Worker.OnHiredWorker_SubUnsub);
                 break;
             case Type.L3_3:
                 TestActionOrSubscribe(() => GetAmountNinja() >= 5, Ninja.OnRecruitNinja_SubUnsub);
