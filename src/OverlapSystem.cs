@@ -87,25 +87,31 @@ public static class OverlapSystem {
             penaltyAround1 = (uint)(50000f * penaltyMultiplier);
             penaltyAround2 = (uint)(30000f * penaltyMultiplier);
         }
-        // Indexes up to two cells beyond x and y, so the cell must sit at least two cells inside
-        // the grid.
-        graphNodeArr[x, y].Penalty = penalty;
+        // Indexes up to two cells beyond x and y; cells outside the grid are skipped.
+        SetGraphNodePenalty(x, y, penalty);
 
         // around, up, down, left, right
-        graphNodeArr[x + 1, y].Penalty = penaltyAround1;
-        graphNodeArr[x - 1, y].Penalty = penaltyAround1;
-        graphNodeArr[x, y + 1].Penalty = penaltyAround1;
-        graphNodeArr[x, y - 1].Penalty = penaltyAround1;
+        SetGraphNodePenalty(x + 1, y, penaltyAround1);
+        SetGraphNodePenalty(x - 1, y, penaltyAround1);
+        SetGraphNodePenalty(x, y + 1, penaltyAround1);
+        SetGraphNodePenalty(x, y - 1, penaltyAround1);
 
-        graphNodeArr[x + 1, y + 1].Penalty = penaltyAround1;
-        graphNodeArr[x - 1, y + 1].Penalty = penaltyAround1;
-        graphNodeArr[x + 1, y - 1].Penalty = penaltyAround1;
-        graphNodeArr[x - 1, y - 1].Penalty = penaltyAround1;
+        SetGraphNodePenalty(x + 1, y + 1, penaltyAround1);
+        SetGraphNodePenalty(x - 1, y + 1, penaltyAround1);
+        SetGraphNodePenalty(x + 1, y - 1, penaltyAround1);
+        SetGraphNodePenalty(x - 1, y - 1, penaltyAround1);
 
-        graphNodeArr[x + 2, y].Penalty = penaltyAround2;
-        graphNodeArr[x - 2, y].Penalty = penaltyAround2;
-        graphNodeArr[x, y + 2].Penalty = penaltyAround2;
-        graphNodeArr[x, y - 2].Penalty = penaltyAround2;
+        SetGraphNodePenalty(x + 2, y, penaltyAround2);
+        SetGraphNodePenalty(x - 2, y, penaltyAround2);
+        SetGraphNodePenalty(x, y + 2, penaltyAround2);
+        SetGraphNodePenalty(x, y - 2, penaltyAround2);
+    }
+
+    private static void SetGraphNodePenalty(int x, int y, uint penalty) {
+        if (x < 0 || y < 0 || x >= graphNodeArr.GetLength(0) || y >= graphNodeArr.GetLength(1)) {
+            return;
+        }
+        graphNodeArr[x, y].Penalty = penalty;
     }
 
     public static Quadrant AddObject(Vector3 position, V_Object vObject, float penaltyMultiplier) {
