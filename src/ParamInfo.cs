@@ -151,10 +151,10 @@ public class ParamInfo {
         return CreateParamInfo_VariableName(paramName, variableParam, new VariableObject.Type[] { variableParam.variableType });
     }
     /// <summary>
-    /// This overload skips the single-or-list widening, so only the exact declared type is allowed.
+    /// This overload uses the parameter's own name as the label and applies the same type rules.
     /// </summary>
     public static ParamInfo CreateParamInfo_VariableName(VariableParam variableParam) {
-        return CreateParamInfo_VariableName(variableParam, new VariableObject.Type[] { variableParam.variableType });
+        return CreateParamInfo_VariableName(variableParam.paramName, variableParam);
     }
     public static ParamInfo CreateParamInfo_VariableName(Localization.Key localizationKey, VariableParam variableParam, VariableObject.Type[] validVariableTypeArr) {
         return CreateParamInfo_VariableName(Localization.GetString(localizationKey), variableParam, validVariableTypeArr);
