@@ -227,6 +227,12 @@ public static class QuadrantSystem {
         // Lengths cached once so clamping in the hot lookup path avoids repeated GetLength calls.
         singleArrGetLength0 = singleArr.GetLength(0);
         singleArrGetLength1 = singleArr.GetLength(1);
+
+        for(int x = 0; x < sizeX; x++) {
+            for(int y = 0; y < sizeY; y++) {
+                singleArr[x, y].SetSingleRadiusListListNoSorting(GetSingleRadiusListList(singleArr[x, y], cachingQuadrantSizeRadius * quadrantSize));
+            }
+        }
     }
 
 
