@@ -56,8 +56,8 @@ public static partial class NinjaTycoon {
             default:
             case Type.Gold: return goldColor;
             case Type.Wood: return woodColor;
-            case Type.Iron: return stoneColor;
-            case Type.Stone: return ironColor;
+            case Type.Iron: return ironColor;
+            case Type.Stone: return stoneColor;
             case Type.Diamond: return diamondColor;
             }
         }
