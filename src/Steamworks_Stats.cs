@@ -108,17 +108,18 @@ public class Steamworks_Stats : MonoBehaviour {
     }
 
     /// <summary>
-    /// Matches by id string, so only leaderboards whose id equals the handle's text form get the
+    /// Matches by leaderboard name, so only leaderboards whose name equals the given string get the
     /// handle.
     /// </summary>
     private static void TrySetLeaderboard (string id, SteamLeaderboard_t lead) {
         foreach (Leaderboard l in leaderboardList) {
-            if (l.id == id) l.SetLeaderboard(lead);
+            if (l.name.ToString() == id) l.SetLeaderboard(lead);
         }
     }
 
     private void Awake() {
         // Disables Update-style calls on this component; callbacks and static methods still work.
+        instance = this;
         this.enabled = false;
     }
 
@@ -205,7 +206,7 @@ public class Steamworks_Stats : MonoBehaviour {
         // Needs both no IO failure and a found flag; otherwise both values are logged and nothing
         // is set.
         if (!bIOFailure && pCallback.m_bLeaderboardFound != 0) {
-            TrySetLeaderboard(pCallback.m_hSteamLeaderboard.ToString(), pCallback.m_hSteamLeaderboard);
+            TrySetLeaderboard(SteamUserStats.GetLeaderboardName(pCallback.m_hSteamLeaderboard), pCallback.m_hSteamLeaderboard);
         } else {
             Debug.Log("Leaderboard find result: " + bIOFailure + " " + pCallback.m_bLeaderboardFound);
         }

@@ -32,6 +32,7 @@ namespace Steamworks {
             pData = 0;
             return false;
         }
+        public static string GetLeaderboardName(SteamLeaderboard_t hSteamLeaderboard) { return string.Empty; }
         public static SteamAPICall_t FindLeaderboard(string pchLeaderboardName) { return SteamAPICall_t.Invalid; }
         public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount) { return SteamAPICall_t.Invalid; }
     }
