@@ -222,8 +222,8 @@ public class UIUVCoords : MonoBehaviour {
 			Vector3 mousePosition = uiCamera.ScreenToWorldPoint(e.position);
 			Vector3 localPos = transform.InverseTransformPoint(mousePosition);
 			Vector2 localPosMapped = new Vector2(squareTextureWidth / 2f + localPos.x, squareTextureHeight / 2f + localPos.y);
-			int _x0 = Mathf.RoundToInt(localPosMapped.x / squareTextureWidth * texture.width)-1;
-			int _y0 = Mathf.RoundToInt(localPosMapped.y / squareTextureHeight * texture.height)-1;
+			int _x0 = Mathf.Clamp(Mathf.RoundToInt(localPosMapped.x / squareTextureWidth * texture.width)-1, 0, texture.width - 1);
+			int _y0 = Mathf.Clamp(Mathf.RoundToInt(localPosMapped.y / squareTextureHeight * texture.height)-1, 0, texture.height - 1);
 			// state is incremented only after both checks, so the first click cannot also run the
 			// state 1 branch in the same call.
 			if (state == 0) { // Picking lower left corner
@@ -273,6 +273,12 @@ public class UIUVCoords : MonoBehaviour {
 				}
 				if (_y0 >= texture.height) {
 					_y0 = texture.height - 1;
+				}
+				if (_x0 < 0) {
+					_x0 = 0;
+				}
+				if (_y0 < 0) {
+					_y0 = 0;
 				}
 				RefreshUVSelectionSquare(x0, y0, _x0, _y0, texture.width, texture.height);
 			}
