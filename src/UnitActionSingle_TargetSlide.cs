@@ -96,9 +96,10 @@ public class UnitActionSingle_TargetSlide : UnitActionCodeBlockSingle {
                     objectLogicSlide.ForceDestroySelf();
                 }
 
-                // The target walker is used with no null check, so the target must have a
-                // V_IObjectWalker.
-                targetObject.AddActiveLogic(new V_ObjectLogic_Slide(targetObject, objectWalker.TeleportTo, objectWalker.GetPosition, slideToPosition, speed, onSlideCompleteCallback, targetObject.GetSuperLogic(), 990, 5f));
+                // Targets without a V_IObjectWalker are skipped and do not slide.
+                if (objectWalker != null) {
+                    targetObject.AddActiveLogic(new V_ObjectLogic_Slide(targetObject, objectWalker.TeleportTo, objectWalker.GetPosition, slideToPosition, speed, onSlideCompleteCallback, targetObject.GetSuperLogic(), 990, 5f));
+                }
             }
         }
     }
