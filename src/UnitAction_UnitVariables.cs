@@ -16,6 +16,7 @@ public class UnitAction_UnitVariables : UnitAction {
 
     public UnitAction_UnitVariables() {
         type = Type.UnitVariables;
+        extraUnitVariableContainer = new VariableObjectContainer();
         unitVariableObjectContainer = new VariableObjectContainer();
         unitVariableObjectContainer.SetupDefaultUnitVariables();
     }
