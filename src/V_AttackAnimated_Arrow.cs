@@ -118,12 +118,14 @@ public class V_AttackAnimated_Arrow : V_IAttackAnimated_Class {
     /// </summary>
     private void OnAnimComplete(V_AnimationSystem.UnitAnim unitAnim) {
         // Complete
+        activeTargetObject = null;
         if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = attackTarget });
         OnAttackComplete();
     }
 
     private void OnAnimInterrupted(V_AnimationSystem.UnitAnim interruptedUnitAnim, V_AnimationSystem.UnitAnim unitAnim, bool alreadyLooped) {
         // An interruption after the animation has already looped once is not treated as a cancel.
+        activeTargetObject = null;
         if (!alreadyLooped) {
             OnAttackCancelled();
         }
