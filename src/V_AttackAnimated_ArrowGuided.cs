@@ -120,6 +120,7 @@ public class V_AttackAnimated_ArrowGuided : V_IAttackAnimated_Class {
     /// </summary>
     private void OnAnimComplete(V_AnimationSystem.UnitAnim unitAnim) {
         // Complete
+        activeTargetObject = null;
         if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = attackTarget });
         OnAttackComplete();
     }
