@@ -107,6 +107,7 @@ public class V_AttackAnimated_Melee : V_IAttackAnimated_Class {
 
     void OnAnimComplete(V_AnimationSystem.UnitAnim unitAnim) {
         debugString = "OnAnimComplete";
+        activeTargetObject = null;
         OnCompleteAttack?.Invoke(this, new OnCompleteAttackEventArgs { attackTarget = attackTarget });
         OnAttackComplete();
     }
