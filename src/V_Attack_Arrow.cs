@@ -61,6 +61,7 @@ public class V_Attack_Arrow : V_IAttack_Class {
 
     public override void CancelAttack() {
         if (OnCancelAttack != null) OnCancelAttack(this, EventArgs.Empty);
+        activeAttackTarget = null;
     }
 
     public override void Update(float deltaTime) {
@@ -107,9 +108,11 @@ public class V_Attack_Arrow : V_IAttack_Class {
                     // had a health system.
                     return true;
                 });
-                // Complete is raised and OnAttackComplete called with activeAttackTarget left set,
-                // so unless the callback begins a new attack, the next Update fires again.
-                if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = activeAttackTarget });
+                // activeAttackTarget is cleared before Complete is raised and OnAttackComplete
+                // called, so nothing fires again unless the callback begins a new attack.
+                V_IAttackTarget completedAttackTarget = activeAttackTarget;
+                activeAttackTarget = null;
+                if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = completedAttackTarget });
                 // Invoked without a null check, so BeginAttack must have been given a non-null
                 // OnAttackComplete before the timer runs out.
                 OnAttackComplete();
