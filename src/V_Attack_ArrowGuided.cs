@@ -61,6 +61,7 @@ public class V_Attack_ArrowGuided : V_IAttack_Class {
     }
 
     public override void CancelAttack() {
+        activeAttackTarget = null;
         if (OnCancelAttack != null) OnCancelAttack(this, EventArgs.Empty);
     }
 
@@ -107,6 +108,7 @@ public class V_Attack_ArrowGuided : V_IAttack_Class {
                     return true;
                 });
                 if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = activeAttackTarget });
+                activeAttackTarget = null;
                 // Called without a null check; BeginAttack must have received a non-null
                 // completion callback.
                 OnAttackComplete();
