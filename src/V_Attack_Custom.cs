@@ -58,6 +58,7 @@ public class V_Attack_Custom : V_IAttack_Class {
 
     public override void CancelAttack() {
         if (OnCancelAttack != null) OnCancelAttack(this, EventArgs.Empty);
+        activeAttackTarget = null;
     }
 
     public override void Update(float deltaTime) {
@@ -67,6 +68,7 @@ public class V_Attack_Custom : V_IAttack_Class {
             // effect.
             if (attackTime >= attackTimeMax) {
                 if (OnCompleteAttack != null) OnCompleteAttack(this, new OnCompleteAttackEventArgs { attackTarget = activeAttackTarget });
+                activeAttackTarget = null;
                 // Not null-checked, so callers of BeginAttack must pass a non-null
                 // OnAttackComplete.
                 OnAttackComplete();
