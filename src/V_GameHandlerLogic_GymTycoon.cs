@@ -19,7 +19,7 @@ public class V_GameHandlerLogic_GymTycoon : V_IGameHandlerLogic {
 		QuadrantSystem.Init(25f,MapAreasBottomLeft,MapAreasTopRight,5);
 		OverlapSystem.Init(8f,MapAreasBottomLeft,MapAreasTopRight);
 
-		V_GameHandler.instance.setupBackgroundIsometricSprites.Setup(MapAreasBottomLeft.x -100f, MapAreasBottomLeft.y-100f,MapAreasTopRight.x+100, MapAreasTopRight.x+100,global::OvermapNode.Environment.Grass);
+		V_GameHandler.instance.setupBackgroundIsometricSprites.Setup(MapAreasBottomLeft.x -100f, MapAreasBottomLeft.y-100f,MapAreasTopRight.x+100, MapAreasTopRight.y+100,global::OvermapNode.Environment.Grass);
 		
 		V_Object.CreateObject(global::V_Main.UpdateType.Main).AddActiveLogic(new V_ObjectLogic_Camera(Camera.main));
 		// The lambda runs Find on each call, so the camera follows wherever the PlayerStart child
