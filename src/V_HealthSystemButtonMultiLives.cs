@@ -136,9 +136,9 @@ public class V_HealthSystemButtonMultiLives : V_IHealthSystemButtonMultiLives, V
     }
 
     /// <summary>
-    /// Clears only the current life. With lives still queued the unit is not dead afterwards, yet
-    /// OnDeadByCombo is raised anyway. While invulnerable nothing is removed but the event still
-    /// fires.
+    /// Clears only the current life; with lives still queued the next one becomes current (raising
+    /// OnDeadSingleLife) and the unit is not dead afterwards, yet OnDeadByCombo is raised anyway.
+    /// While invulnerable nothing is removed but the event still fires.
     /// </summary>
     public void DamageCombo(V_Object attacker, V_ComboInfo combo) {
         if (IsDead()) {
@@ -148,6 +148,16 @@ public class V_HealthSystemButtonMultiLives : V_IHealthSystemButtonMultiLives, V
         // Damaged by Combo
         while (!invulnerable && healthButtonList.Count > 0) {
             healthButtonList.RemoveAt(0);
+        }
+
+        if (healthButtonList.Count == 0 && totalHealthButtonList.Count > 0) {
+            // Current life lost, move on to the next queue of buttons
+            healthButtonList = totalHealthButtonList[0];
+            totalHealthButtonList.RemoveAt(0);
+
+            if (OnDeadSingleLife != null) OnDeadSingleLife(this, new OnDeadSingleLifeEventArgs {
+                attacker = attacker
+            });
         }
 
         if (OnDeadByCombo != null) OnDeadByCombo(this, new OnDeadByComboEventArgs {
