@@ -20,6 +20,7 @@ public class V_IDash_Class : V_IDash {
     /// </summary>
     public void Dash(Vector3 dir, float distance) {
         dir.z = 0;
+        dir = dir.normalized;
         RaycastHit2D raycastHit2D = TestRaycast(dir, distance);
 
         if (raycastHit2D.collider != null) {
