@@ -113,8 +113,8 @@ public class V_Inventory {
                 if (itemBundle.IsEmpty()) {
                     itemBundleList.RemoveAt(i);
                     if (OnRemoveItemBundle != null) OnRemoveItemBundle(this, new OnChangeItemBundleEventArgs { itemBundle = itemBundle });
-                    // Raised whenever a bundle disappears, even if other bundles remain.
-                    if (OnInventoryEmpty != null) OnInventoryEmpty(this, EventArgs.Empty);
+                    // Raised only when no bundles remain.
+                    if (IsEmpty() && OnInventoryEmpty != null) OnInventoryEmpty(this, EventArgs.Empty);
                 } else {
                     if (OnDecreaseItemBundleAmount != null) OnDecreaseItemBundleAmount(this, new OnChangeItemBundleAmountEventArgs { itemBundle = itemBundle, previousAmount = previousAmount, newAmount = itemBundle.GetAmount() });
                 }
