@@ -64,9 +64,9 @@ public class V_ObjectLogic_ObjectTrebuchetRock : V_IObjectActiveLogic {
         scale.y += sizeChanger * deltaTime;
         objectTransform.SetScale(scale);
 
-        // Tested every frame; if one frame's move of speed times deltaTime exceeds 20 units the
-        // rock can pass the target without triggering.
-        if (Vector3.Distance(GetPosition(), targetPosition) < HIT_TARGET_DISTANCE) {
+        // Tested every frame; a rock that has moved past the target in one long frame also
+        // triggers.
+        if (Vector3.Distance(GetPosition(), targetPosition) < HIT_TARGET_DISTANCE || Vector3.Dot(targetPosition - GetPosition(), dir) <= 0f) {
             OnHitTargetPosition(parentObject, targetPosition);
             Emiter_DebrisFlying.Spawn(GetPosition(), dir);
             V_ObjectLogic_Camera_Fov.ShakeCamera(2f);
