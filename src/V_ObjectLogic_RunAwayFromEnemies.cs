@@ -134,10 +134,10 @@ public class V_ObjectLogic_RunAwayFromEnemies : V_IObjectActiveLogic, V_IActiveI
     }
 
     /// <summary>
-    /// An interrupted run leaves the state at RunningAway, where no scanning or timeout happens.
+    /// An interrupted run ends the flight and enters the idle pause, which scans and then releases the slot.
     /// </summary>
     private void OnInterruptedMovementToRunAwayPosition(Vector3 pos) {
-
+        StopRunningAway();
     }
 
     private void RunAway() {
