@@ -93,6 +93,10 @@ public class V_ObjectLogic_UnitHealer : V_IObjectActiveLogic, V_IHeal_Actor, V_I
 
     private void OnSuperLogicInterrupted()
     {
+        if (state == State.MovingToUnit)
+        {
+            objectWalkerAnimated.StopMovingIgnoreInterruptIfMatches(OnInterruptedMovementToActeePosition);
+        }
         ClearHealActee();
     }
 
@@ -140,6 +144,10 @@ public class V_ObjectLogic_UnitHealer : V_IObjectActiveLogic, V_IHeal_Actor, V_I
 
     private void OnAnimComplete_Heal(V_AnimationSystem.UnitAnim unitAnim)
     {
+        if (state != State.HealingUnit || activeHealActee == null)
+        {
+            return;
+        }
         activeHealActee.Heal(this, 1);
 
         if (activeHealActee.IsHealthFull())
