@@ -69,6 +69,7 @@ public class V_ObjectTransform_HealthSystemButton : V_IDestroySelf
         if (healthSystemButton is V_IHealthSystemButtonMultiLives) {
             (healthSystemButton as V_IHealthSystemButtonMultiLives).OnDeadSingleLife -= HealthSystemButtonMultiLives_OnDeadSingleLife;
         }
+        InputHandler.onChangeInput -= new MyUtils.DelVoid(OnChangeInput);
     }
 
     #region death
@@ -127,6 +128,11 @@ public class V_ObjectTransform_HealthSystemButton : V_IDestroySelf
     /// </summary>
     protected void SetupVisualHealthButtons(Vector3 offset) {
         int count = 0;
+        for (int i = transform.childCount - 1; i >= 0; i--) {
+            Transform oldChild = transform.GetChild(i);
+            oldChild.SetParent(null);
+            GameObject.Destroy(oldChild.gameObject);
+        }
         singleOnChangeInput = null;
         showHighlights = null;
         hideHighlights = null;
@@ -215,6 +221,7 @@ public class V_ObjectTransform_HealthSystemButton : V_IDestroySelf
 
         // When the active input device changes, OnChangeInput swaps each button's icon and
         // highlight shape.
+        InputHandler.onChangeInput -= new MyUtils.DelVoid(OnChangeInput);
         InputHandler.onChangeInput += new MyUtils.DelVoid(OnChangeInput);
 
         if (b_HealthButtonsHighlighted) {
