@@ -85,11 +85,14 @@ public class V_ObjectWalker_Pathfinding : V_IObjectWalker, V_IDestroySelf {
                     bool foundValidPositionAround = unitOverlapHandler.TryGetValidPositionAround(moveToPosition, (position - moveToPosition).normalized, alternativePositions, out Vector3 validPositionAround);
                     if (foundValidPositionAround) {
                         this.alternativePositions = null;
-                        // The new target is stored, but with path now null, Update no longer moves
-                        // toward it. Only a refresher tick or a new MoveTo resumes movement.
+                        // The new target is stored and a new path search toward it is started;
+                        // movement resumes once OnPathComplete delivers the result.
                         this.finalPathMaxDistance = FINAL_PATH_MAX_DISTANCE_DEFAULT / 5f;
                         this.moveToPosition = validPositionAround;
                         this.moveToPositionRefresher = null;
+                        seeker.CancelPath();
+                        seeker.StartPath(position, moveToPosition, OnPathComplete);
+                        canSearchNewPath = false;
                         canStopMoving = false;
                     } else {
                         canStopMoving = true;
