@@ -17,6 +17,7 @@ public class V_UnitAnimTypeScene : MonoBehaviour{
 
 
     private string testUnsavedChanges;
+    private List<Action> languageHandlers = new List<Action>();
 
     private void Awake() {
         V_AnimationSystem.UnitAnim.CheckDirty();
@@ -50,6 +51,7 @@ public class V_UnitAnimTypeScene : MonoBehaviour{
         
         onChangeLanguage();
         Localization.onChangeLanguage += onChangeLanguage;
+        languageHandlers.Add(onChangeLanguage);
        
         GameState.InitConstantArrays();
         GameSettings.PrepareNewGameUseAll();
@@ -106,11 +108,13 @@ public class V_UnitAnimTypeScene : MonoBehaviour{
             var animDirBtn = MyUtils.CloneTransform(unitAnimsContainer.Find("Btn"), "" + animDir, unitAnimsContainer.Find("Btn").GetComponent<RectTransform>().anchoredPosition + new Vector2(0,-32*count)); 
             animDirBtn.Find("AnimDir").GetComponent<Text>().text = GetAnimDirString(animDir);
             
-            // This handler is never removed from the static event. It captures animDirBtn, so it
-            // keeps a reference to the button after this screen goes away.
-            Localization.onChangeLanguage += () => {
+            // This handler is removed from the static event in OnDestroy, so it does not keep a
+            // reference to the button after this screen goes away.
+            Action onChangeDirLanguage = () => {
                 animDirBtn.Find("AnimDir").GetComponent<Text>().text = GetAnimDirString(animDir);
             };
+            Localization.onChangeLanguage += onChangeDirLanguage;
+            languageHandlers.Add(onChangeDirLanguage);
             
             animDirBtn.Find("UnitAnim").GetComponent<Text>().text = Localization.GetString(Localization.Key.None);
             
@@ -176,6 +180,13 @@ public class V_UnitAnimTypeScene : MonoBehaviour{
     /// </summary>
     private bool HasUnsavedChanges() {
         return transform.Find("AnimationNameBtn").Find("UnsavedChanges").gameObject.activeSelf;
+    }
+    
+    private void OnDestroy() {
+        foreach (Action handler in languageHandlers) {
+            Localization.onChangeLanguage -= handler;
+        }
+        languageHandlers.Clear();
     }
     
     private void Update() {
