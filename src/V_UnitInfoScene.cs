@@ -27,6 +27,8 @@ public class V_UnitInfoScene : MonoBehaviour {
     /// </summary>
     private Action showDialogFunc;
 
+    private Action changeLanguageHandler;
+
     private struct SubParamInfo {
         public string toggleName;
         public List<ParamInfo> paramInfoList;
@@ -92,7 +94,8 @@ public class V_UnitInfoScene : MonoBehaviour {
         };
 
         handleChangeLanguage();
-        Localization.onChangeLanguage += handleChangeLanguage;
+        changeLanguageHandler = handleChangeLanguage;
+        Localization.onChangeLanguage += changeLanguageHandler;
 
         Cursor.visible = true;
 
@@ -182,6 +185,12 @@ public class V_UnitInfoScene : MonoBehaviour {
         // Starts with editing hidden and the New/Load arrow shown. The arrow is visible exactly
         // when the interface is hidden.
         SetDefaultInterfaceVisibility(false);
+    }
+
+    private void OnDestroy() {
+        if (changeLanguageHandler != null) {
+            Localization.onChangeLanguage -= changeLanguageHandler;
+        }
     }
 
     void Start() {
