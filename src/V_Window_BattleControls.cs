@@ -16,6 +16,7 @@ public class V_Window_BattleControls : MonoBehaviour {
     private Action uiHide;
     private Action uiShow;
     private bool isVisible;
+    private Action localizeTxt;
 
     /// <summary>
     /// Creates the window from its prefab under the UI canvas on first use; Setup runs through
@@ -44,14 +45,15 @@ public class V_Window_BattleControls : MonoBehaviour {
         instance = this;
         gameObject.transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         gameObject.transform.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
-        Action localizeTxt = () => {
+        Localization.onChangeLanguage -= localizeTxt;
+        localizeTxt = () => {
             Tooltip_UI.AddTip(transform.Find("MenuBtn"), Localization.GetString(Localization.Key.Menu));
             Localization.SetText(transform, "K_ZoomIn", Localization.GetString(Localization.Key.ZoomIn));
             Localization.SetText(transform, "K_ZoomOut", Localization.GetString(Localization.Key.ZoomOut));
             Localization.SetText(transform, "K_HideUI", Localization.GetString(Localization.Key.HideUI));
         };
         localizeTxt();
-        // Adds a handler on every Setup and never removes it, so Setup should run once per window.
+        // Replaces this window's handler on each Setup; OnDestroy removes it.
         Localization.onChangeLanguage += localizeTxt;
         transform.Find("MenuBtn").GetComponent<Button_UI>().ClickFunc = () => {
         };
@@ -66,6 +68,10 @@ public class V_Window_BattleControls : MonoBehaviour {
     void Start() {
         InputHandler.onChangeInput += OnChangeInput;
         OnChangeInput();
+    }
+    void OnDestroy() {
+        Localization.onChangeLanguage -= localizeTxt;
+        InputHandler.onChangeInput -= OnChangeInput;
     }
     public void Show_Instance(Action uiHide, Action uiShow, Action showMenu) {
         gameObject.SetActive(true);
