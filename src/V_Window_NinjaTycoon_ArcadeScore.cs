@@ -14,6 +14,8 @@ public class V_Window_NinjaTycoon_ArcadeScore : MonoBehaviour {
     private readonly static string windowTypeName = System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.ToString();
     private static V_Window_NinjaTycoon_ArcadeScore instance;
     private static Action dgn;
+    private Text scoreText;
+    private bool scoreTickSubscribed;
 
     public static V_Window_NinjaTycoon_ArcadeScore GetInstance() {
         Init();
@@ -60,11 +62,14 @@ public class V_Window_NinjaTycoon_ArcadeScore : MonoBehaviour {
         transform.Find("arcadeScoreLabel").GetComponent<Text>().text = Localization.GetString(Localization.Key.ArcadeScore).ToUpper();
         Text arcadeScoreText = transform.Find("arcadeScore").GetComponent<Text>();
         arcadeScoreText.text = "0";
-        // Each Show adds another tick handler and none is removed, so the score text is refreshed
-        // once per handler on every tick.
-        TimeTickSystem.OnTimeTick += delegate (object sender, TimeTickSystem.OnTimeTickEventArgs e) {
-            arcadeScoreText.text = NinjaTycoon.MapLevel.GetArcadeScore().ToString();
-        };
+        scoreText = arcadeScoreText;
+        // A single tick handler is added on the first Show; it refreshes the score text on every tick.
+        if (!scoreTickSubscribed) {
+            scoreTickSubscribed = true;
+            TimeTickSystem.OnTimeTick += delegate (object sender, TimeTickSystem.OnTimeTickEventArgs e) {
+                scoreText.text = NinjaTycoon.MapLevel.GetArcadeScore().ToString();
+            };
+        }
     }
     public void Hide_Instance() {
         this.gameObject.SetActive(false);
