@@ -203,8 +203,8 @@ public class V_Window_NinjaTycoon_FullNinjaList : MonoBehaviour {
         RectTransform containerRectTransform = container.GetComponent<RectTransform>();
         RectTransform scrollAreaRectTransform = transform.Find("container").GetComponent<RectTransform>();
         int entryCount = transformList.Count;
-        // Content height uses 20 per entry while rows are placed 22 apart.
-        float entryHigh = 20;
+        // Content height uses 22 per entry, matching the row spacing.
+        float entryHigh = 22;
         containerRectTransform.sizeDelta = new Vector3(scrollAreaRectTransform.sizeDelta.x, entryHigh * entryCount);
         // If scrolled past the end, pulls the view back so the last entries fill the area.
         if (entryHigh * entryCount - containerRectTransform.anchoredPosition.y < scrollAreaRectTransform.sizeDelta.y) {
