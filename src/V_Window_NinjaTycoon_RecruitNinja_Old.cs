@@ -72,14 +72,17 @@ public class V_Window_NinjaTycoon_RecruitNinja_Old : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each call adds the three handlers again and none are removed on hide, so repeated shows make
-    /// events rebuild the list several times.
+    /// Each call removes and re-adds the three handlers, and hide removes them, so repeated shows
+    /// keep a single subscription.
     /// </summary>
     public void Show_Instance() {
         gameObject.SetActive(true);
 
         SetupNinjaList();
 
+        Ninja.OnNewNinjaRecruit -= OnNewNinjaRecruit;
+        Ninja.OnRecruitNinja -= OnRecruitNinja;
+        Ninja.OnExpiredNinjaRecruit -= OnExpiredNinjaRecruit;
         Ninja.OnNewNinjaRecruit += OnNewNinjaRecruit;
         Ninja.OnRecruitNinja += OnRecruitNinja;
         Ninja.OnExpiredNinjaRecruit += OnExpiredNinjaRecruit;
@@ -131,6 +134,10 @@ public class V_Window_NinjaTycoon_RecruitNinja_Old : MonoBehaviour {
 
     public void Hide_Instance() {
         gameObject.SetActive(false);
+
+        Ninja.OnNewNinjaRecruit -= OnNewNinjaRecruit;
+        Ninja.OnRecruitNinja -= OnRecruitNinja;
+        Ninja.OnExpiredNinjaRecruit -= OnExpiredNinjaRecruit;
     }
 
     public static void Show() {
