@@ -87,11 +87,19 @@ public class V_Window_NinjaTycoon_SideMessages : MonoBehaviour {
         // Clears entries from a previous Show but keeps the template, which later clones depend
         // on.
         MyUtils.DestroyChildren(container, new string[] { "copy" });
+        transformList.Clear();
+        singleTransformDic.Clear();
 
-        // Subscribing again on every Show without unsubscribing in Hide means repeated Show calls
-        // fire each handler more than once per event.
+        // Any earlier subscription is dropped first so each handler fires once per event; Hide
+        // unsubscribes through ClearEventCallbacks.
+        NinjaTycoon.SideMessages.OnSingleAdded -= SideMessages_OnSingleAdded;
+        NinjaTycoon.SideMessages.OnSingleRemoved -= SideMessages_OnSingleRemoved;
         NinjaTycoon.SideMessages.OnSingleAdded += SideMessages_OnSingleAdded;
         NinjaTycoon.SideMessages.OnSingleRemoved += SideMessages_OnSingleRemoved;
+        ClearEventCallbacks = () => {
+            NinjaTycoon.SideMessages.OnSingleAdded -= SideMessages_OnSingleAdded;
+            NinjaTycoon.SideMessages.OnSingleRemoved -= SideMessages_OnSingleRemoved;
+        };
 
         // Replays messages that already exist, since only later additions raise OnSingleAdded.
         foreach (NinjaTycoon.SideMessages.Single single in NinjaTycoon.SideMessages.singleList)
