@@ -70,6 +70,7 @@ public class V_Window_NinjaTycoon_TimeControls : MonoBehaviour {
     {
         gameObject.SetActive(true);
 
+        NinjaTycoon.OnTimeStateChanged -= NinjaTycoon_OnTimeStateChanged;
         NinjaTycoon.OnTimeStateChanged += NinjaTycoon_OnTimeStateChanged;
         // Colors the icons for the current state immediately, since the event only fires on later
         // changes.
