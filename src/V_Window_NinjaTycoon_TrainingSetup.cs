@@ -348,7 +348,14 @@ public class V_Window_NinjaTycoon_TrainingSetup : MonoBehaviour {
             ninjaContainer.gameObject.SetActive( false );
         }
         Action hideStopTrainingBtn = delegate () {
-            transform.Find( "StopTrainingBtn" ).gameObject.SetActive( !skillTrainer.IsIdle() );
+            bool trainerIdle = skillTrainer.IsIdle();
+            transform.Find( "StopTrainingBtn" ).gameObject.SetActive( !trainerIdle );
+            transform.Find( "BeginBtn" ).gameObject.SetActive( trainerIdle );
+            transform.Find( "Stealth" ).gameObject.SetActive( trainerIdle );
+            transform.Find( "Attack" ).gameObject.SetActive( trainerIdle );
+            transform.Find( "Support" ).gameObject.SetActive( trainerIdle );
+            transform.Find( "Agility" ).gameObject.SetActive( trainerIdle );
+            ninjaContainer.gameObject.SetActive( trainerIdle );
         };
         hideStopTrainingBtn();
         EventHandlerClass.Create( skillTrainer.OnStateChange_SubUnsub, hideStopTrainingBtn, ref OnHideInstance );
