@@ -76,14 +76,14 @@ public class V_Window_NinjaTycoon_UIBlocker : MonoBehaviour {
 
         gameObject.SetActive( true );
 
-        // For example, with a canvas 800 wide, hole x 100 and width 50, this gives 400 - 100 - 50
-        // = 250.
-        blockerL.sizeDelta = new Vector2( (GetScreenWidth() / 2f) - holePosition.x - holeSize.x, 0 );
+        // For example, with a canvas 800 wide, hole x 100 and width 50, this gives the left panel
+        // 400 + 100 - 50 = 450 and the right one 400 - 100 - 50 = 250.
+        blockerL.sizeDelta = new Vector2( (GetScreenWidth() / 2f) + holePosition.x - holeSize.x, 0 );
         blockerR.sizeDelta = new Vector2( (GetScreenWidth() / 2f) - holePosition.x - holeSize.x, 0 );
         // The top and bottom panels take the width left between the side panels, with their height
         // worked out the same way from the canvas height.
         blockerU.sizeDelta = new Vector2( GetScreenWidth() - blockerL.sizeDelta.x - blockerR.sizeDelta.x, (GetScreenHeight() / 2f) - holePosition.y - holeSize.y );
-        blockerD.sizeDelta = new Vector2( GetScreenWidth() - blockerL.sizeDelta.x - blockerR.sizeDelta.x, (GetScreenHeight() / 2f) - holePosition.y - holeSize.y );
+        blockerD.sizeDelta = new Vector2( GetScreenWidth() - blockerL.sizeDelta.x - blockerR.sizeDelta.x, (GetScreenHeight() / 2f) + holePosition.y - holeSize.y );
 
     }
 
