@@ -359,9 +359,9 @@ public class V_Window_NinjaTycoon_Workshop : MonoBehaviour
 
         subUpload.Find("uploadBtn").GetComponent<Button_UI>().ClickFunc = () =>
         {
-            // The upload asks for confirmation only when a ninja is selected; with none to offer
-            // the button does nothing.
-            if (selectedWorkshopNinjaToUpload != null)
+            // The upload asks for confirmation only when a ninja and a thumbnail are selected;
+            // with either missing the button does nothing.
+            if (selectedWorkshopNinjaToUpload != null && selectedThumbnailTexture != null)
             {
                 ShowBlocker();
                 Window_QuestionDialog.Show(Localization.GetString(Localization.Key.ReallyUploadToWorkshopQuestion) + "\n" + selectedWorkshopNinjaToUpload.ninjaName, Window_QuestionDialog.Buttons.YesNo, () =>
