@@ -673,6 +673,7 @@ public class VariableObject {
             case Type.Condition_List:
                 return MyUtils.Load_ListEndPoints<UnitActionCondition>(save, UnitActionCondition.Load, "UNITACTIONCONDITIONLIST");
             case Type.String: return save;
+            case Type.Color: return save;
             case Type.Value: return null;
             case Type.UnitAnim: return V_AnimationSystem.UnitAnim.Load(save);
             case Type.UnitAnimType: return V_AnimationSystem.UnitAnimType.Load(save);
