@@ -267,9 +267,9 @@ public partial class VisualWallGridSystem {
     }
 
     /// <summary>
-    /// Turns each wall cell into a 3x3 block. The middle row is always solid. The outer columns of
-    /// the bottom and top rows are filled only when a wall lies below or above, so vertical runs
-    /// stay connected. Non-wall cells are left null, and HasWallAt treats null as empty.
+    /// Turns each wall cell into a 3x3 block. The centre is always solid. The middle cells of the
+    /// edges are filled only when a wall lies on that side, so runs stay connected. Non-wall cells
+    /// are left null, and HasWallAt treats null as empty.
     /// </summary>
     public void PrintWallGridMultiply3(string[,] tmpWallGrid) {
         int rows = tmpWallGrid.GetLength(0);
@@ -287,17 +287,17 @@ public partial class VisualWallGridSystem {
                 if (hasWall) {
                     int x3 = x * 3;
                     int y3 = y * 3;
-                    wallGrid[x3, y3] = hasWallDown ? "1" : "0";
-                    wallGrid[x3 + 1, y3] = "0";
-                    wallGrid[x3 + 2, y3] = hasWallDown ? "1" : "0";
+                    wallGrid[x3, y3] = "0";
+                    wallGrid[x3 + 1, y3] = hasWallDown ? "1" : "0";
+                    wallGrid[x3 + 2, y3] = "0";
 
-                    wallGrid[x3, y3+1] = "1";
+                    wallGrid[x3, y3+1] = hasWallLeft ? "1" : "0";
                     wallGrid[x3 + 1, y3+1] = "1";
-                    wallGrid[x3 + 2, y3+1] = "1";
+                    wallGrid[x3 + 2, y3+1] = hasWallRight ? "1" : "0";
 
-                    wallGrid[x3, y3 + 2] = hasWallUp ? "1" : "0";
-                    wallGrid[x3 + 1, y3 + 2] = "0";
-                    wallGrid[x3 + 2, y3 + 2] = hasWallUp ? "1" : "0";
+                    wallGrid[x3, y3 + 2] = "0";
+                    wallGrid[x3 + 1, y3 + 2] = hasWallUp ? "1" : "0";
+                    wallGrid[x3 + 2, y3 + 2] = "0";
                 }
             }
         }
