@@ -38,6 +38,7 @@ public class WeaponTracer {
                 if (frame >= 4) {
                     // Remove from Existence
                     tracerMesh.DestroySelf();
+                    UnityEngine.Object.Destroy(tracerMaterial);
                     return true;
                 } else {
 
