@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 public class Window_Controls : MonoBehaviour {
 
+	private Action onLocalize;
+
 	/// <summary>
 	/// Swaps the hint icons to match the active input device; also called once in Start so the
 	/// first frame is correct.
@@ -16,7 +18,7 @@ public class Window_Controls : MonoBehaviour {
 	private void Awake() {
 
 		// Font is set before text so the new string renders with the language's font.
-		Action onLocalize = () => {
+		onLocalize = () => {
 			transform.Find("Label_Back").GetComponent<Text>().font = Localization.GetFont();
 			transform.Find("Label_Select").GetComponent<Text>().font = Localization.GetFont();
 
@@ -33,6 +35,11 @@ public class Window_Controls : MonoBehaviour {
 	private void Start() {
 		InputHandler.onChangeInput += OnChangeInput;
 		OnChangeInput();
+	}
+
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= onLocalize;
+		InputHandler.onChangeInput -= OnChangeInput;
 	}
 
 }
