@@ -13,6 +13,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 
     // Private variables
     CursorMenu cursorMenu;
+    System.Action refreshLanguageFunc;
     /// <summary>
     /// Receives the final text when OK is clicked or Return is pressed; it is called after the
     /// window is hidden, with the text trimmed first when b_AutoTrim is set.
@@ -52,7 +53,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
         this.transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
         // Setup language
-        var refreshLanguageFunc = new System.Action(() => {
+        refreshLanguageFunc = new System.Action(() => {
             this.transform.Find("OkBtn").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             this.transform.Find("CapsLock").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             this.transform.Find("Delete").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -75,6 +76,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 
         // Start hidden
         Hide_Instance();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= refreshLanguageFunc;
     }
 
     // Gets a function to hide or show the named child's "Background" upon hovering over this cursor action
@@ -297,10 +302,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
             keyInfo.transform = BuildButton(buttons, new Vector2(70 * i, -x * 70), letter);
             keyInfo.letter = "" + letters[i];
             keyInfo.cursorMenuSingle = cursorMenu.AddCursorAction(
-                // Cursor over
+                // Cursor off
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(false),
 
-                // Cursor off
+                // Cursor over
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(true),
 
                 // On click
@@ -324,10 +329,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
             keyInfo.transform = BuildButton(buttons, new Vector2(70 * i, -x * 70), letter);
             keyInfo.letter = "" + letters[i];
             keyInfo.cursorMenuSingle = cursorMenu.AddCursorAction(
-                // Cursor over
+                // Cursor off
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(false),
 
-                // Cursor off
+                // Cursor over
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(true),
 
                 // On click
@@ -348,10 +353,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
             keyInfo.transform = BuildButton(buttons, new Vector2(70 * i, -x * 70), letter);
             keyInfo.letter = "" + letters[i];
             keyInfo.cursorMenuSingle = cursorMenu.AddCursorAction(
-                // Cursor over
+                // Cursor off
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(false),
 
-                // Cursor off
+                // Cursor over
                 () => keyInfo.transform.Find("BackgroundWhite").gameObject.SetActive(true),
 
                 // On click
@@ -403,10 +408,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 
         // Space 
         CursorMenu.Single spaceCursorSingle = cursorMenu.AddCursorAction(
-            // Cursor over
+            // Cursor off
             SetBackgroundVisibility(this.transform, "SpaceBtn", false),
 
-            // Cursor off   
+            // Cursor over   
             SetBackgroundVisibility(this.transform, "SpaceBtn", true),
 
             // On click
@@ -415,10 +420,10 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 
         // Ok Button
         CursorMenu.Single okCursorSingle = cursorMenu.AddCursorAction(
-            // Cursor over
+            // Cursor off
             SetBackgroundVisibility(this.transform, "OkBtn", false),
 
-            // Cursor off
+            // Cursor over
             SetBackgroundVisibility(this.transform, "OkBtn", true),
 
             // On click
