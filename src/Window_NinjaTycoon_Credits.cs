@@ -5,13 +5,14 @@ using UnityEngine.UI;
 public class Window_NinjaTycoon_Credits : MonoBehaviour, IMainMenuWindow {
 
     private CursorMenu cursorMenu;
+    private System.Action labelUpdate;
 
     private void Awake() {
         GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
         // Kept subscribed for the lifetime of the window so labels and fonts follow a language
         // change even while it is hidden.
-        System.Action labelUpdate = () => {
+        labelUpdate = () => {
             transform.Find("Label_Developer").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_CheckOut").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Label_ThankYou").GetComponent<Text>().font = Localization.GetFont();
@@ -66,6 +67,10 @@ public class Window_NinjaTycoon_Credits : MonoBehaviour, IMainMenuWindow {
         cursorMenu.AddMouseButtonToIndex(4, transform.Find("Back").Find("MouseButton"), false);
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= labelUpdate;
     }
 
     private void Update() {
