@@ -7,6 +7,7 @@ using UnityEngine.UI;
 public class Window_NinjaTycoon_LoadGame : MonoBehaviour, IMainMenuWindow {
 
     private CursorMenu cursorMenu;
+    private System.Action labelUpdate;
 
     /// <summary>
     /// Unlike the other windows there is no CursorMenu here; save entries respond only to the
@@ -15,7 +16,7 @@ public class Window_NinjaTycoon_LoadGame : MonoBehaviour, IMainMenuWindow {
     private void Awake() {
         GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        System.Action labelUpdate = () => {
+        labelUpdate = () => {
             Localization.SetText(base.transform, "Back", Localization.GetString(Localization.Key.Back).ToUpper());
         };
         labelUpdate();
@@ -26,6 +27,10 @@ public class Window_NinjaTycoon_LoadGame : MonoBehaviour, IMainMenuWindow {
         buttonUI.MouseOverOnceFunc = SetBackgroundVisibility("Back", true);
         buttonUI.MouseOutOnceFunc = SetBackgroundVisibility("Back", false);
 
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= labelUpdate;
     }
 
     private void Update() {
