@@ -6,12 +6,13 @@ using UnityEngine.UI;
 public class Window_NinjaTycoon_MainMenu : MonoBehaviour, IMainMenuWindow {
 
     private CursorMenu cursorMenu;
+    private System.Action labelUpdate;
     public GameObject window_KeyboardDefaultsChanged;
 
     private void Awake() {
         GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        System.Action labelUpdate = () => {
+        labelUpdate = () => {
             transform.Find("Play").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Options").Find("Text").GetComponent<Text>().font = Localization.GetFont();
             transform.Find("Newsletter").Find("Text").GetComponent<Text>().font = Localization.GetFont();
@@ -81,6 +82,10 @@ public class Window_NinjaTycoon_MainMenu : MonoBehaviour, IMainMenuWindow {
 
     private void Update() {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= labelUpdate;
     }
 
     private void Click_Play() {
