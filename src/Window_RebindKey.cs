@@ -7,21 +7,29 @@ using Rewired;
 /// </summary>
 public class Window_RebindKey : MonoBehaviour, IMainMenuWindow {
 
+    private System.Action localizationUpdate;
+
     private void Awake() {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         GetComponent<RectTransform>().offsetMin = Vector2.zero;
         GetComponent<RectTransform>().offsetMax = Vector2.zero;
 
-        System.Action localizationUpdate = () => {
+        localizationUpdate = () => {
             transform.Find("Text").GetComponent<UnityEngine.UI.Text>().font = Localization.GetFont();
             transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = Localization.GetString(Localization.Key.PressKeyToBind).ToUpper();
         };
         localizationUpdate();
-        // The handler is never removed, so it still runs on language changes after this object is
-        // destroyed.
+        // The handler is removed in OnDestroy, so it does not run on language changes after this
+        // object is destroyed.
         Localization.onChangeLanguage += localizationUpdate;
 
         Hide();
+    }
+
+    private void OnDestroy() {
+        if (localizationUpdate != null) {
+            Localization.onChangeLanguage -= localizationUpdate;
+        }
     }
 
     private void Update() {
