@@ -11,6 +11,7 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
     private const string STEAM_APP_ID = "YOUR_STEAM_APP_ID";
 
     private CursorMenu cursorMenu;
+    private System.Action localizationUpdate;
 
     public GameObject worldLogo;
 
@@ -18,7 +19,7 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
     private void Awake() {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        System.Action localizationUpdate = () => {
+        localizationUpdate = () => {
             transform.Find("OpenSteamPage").Find("Text").GetComponent<UnityEngine.UI.Text>().font = Localization.GetFont();
             transform.Find("Quit").Find("Text").GetComponent<UnityEngine.UI.Text>().font = Localization.GetFont();
             transform.Find("ReviewTextRelease").GetComponent<UnityEngine.UI.Text>().font = Localization.GetFont();
@@ -37,7 +38,7 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
                 Localization.GetString(Localization.Key.ManyThanks);
         };
         localizationUpdate();
-        // Subscribed once in Awake and never removed.
+        // Subscribed once in Awake and removed in OnDestroy.
         Localization.onChangeLanguage += localizationUpdate;
 
         cursorMenu = new CursorMenu();
@@ -64,6 +65,12 @@ public class Window_ReviewMessage : MonoBehaviour, IMainMenuWindow {
 
     private void Update() {
         cursorMenu.Update();
+    }
+
+    private void OnDestroy() {
+        if (localizationUpdate != null) {
+            Localization.onChangeLanguage -= localizationUpdate;
+        }
     }
     
     private void Click_OpenSteamPage() {
