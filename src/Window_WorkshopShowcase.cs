@@ -22,11 +22,12 @@ public class Window_WorkshopShowcase : MonoBehaviour {
     private static bool alreadyDownloaded = false;
     public Transform pfWindow_WorkshopShowcase_Single;
     private Transform container;
+    private Action localizationUpdate;
 
     private void Awake() {
         instance = this;
 
-        Action localizationUpdate = () => {
+        localizationUpdate = () => {
             transform.Find("Label").GetComponent<UnityEngine.UI.Text>().text = Localization.GetString(Localization.Key.BrowseWorkshop).ToUpper();
         };
         localizationUpdate();
@@ -53,6 +54,11 @@ public class Window_WorkshopShowcase : MonoBehaviour {
     void Start() {
         OnChangeInput();
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= localizationUpdate;
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     private void PrintThumbnails() {
