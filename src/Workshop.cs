@@ -76,7 +76,8 @@ public static class Workshop {
 		while(!www.isDone) { }
 		AudioClip result = www.GetAudioClip();
 		string name = path.Substring(path.LastIndexOf("/") + 1);
-		name = name.Substring(0, name.IndexOf("."));
+		if(name.IndexOf(".") != -1)
+			name = name.Substring(0, name.IndexOf("."));
 		result.name = name;
 		return result;
 	}
@@ -457,6 +458,9 @@ public static class Workshop {
 					// Entries are removed from the in-memory lists before the folder is deleted,
 					// so nothing that is still loaded points at files that have gone.
 					DeleteIfAlreadyLoaded(directories[i].Name, v.Name.Substring(0, v.Name.Length - 4));
+				}
+				foreach(FileInfo v in directories[i].GetFiles("*.ini")) {
+					DeleteIfAlreadyLoaded(directories[i].Name, v.Name.Substring(0, v.Name.Length - ".ini".Length));
 				}
 				Debug.Log("Workshop Unsubscribed: " + directories[i].Name + "; " + lostText);
 				//Delete File Locally
