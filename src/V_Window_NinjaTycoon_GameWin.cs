@@ -176,6 +176,11 @@ public class V_Window_NinjaTycoon_GameWin : MonoBehaviour
 
          //Register callback to destroy ninja render rexture and game object
          OnHideInstanceFunc += ninjaObject.DestroySelf;
+         //Destroy it once it has crossed the screen
+         FunctionTimer.Create(() => {
+            OnHideInstanceFunc -= ninjaObject.DestroySelf;
+            ninjaObject.DestroySelf();
+         }, ninjaMoveTime);
       };
       
       transform.Find("backgroundRibbon").GetComponent<Image>().color = MyUtils.GetColorFromString("3AAB5BFF");
