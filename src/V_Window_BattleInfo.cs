@@ -18,6 +18,7 @@ public class V_Window_BattleInfo : MonoBehaviour {
     private Func<int> GetEvilDeathCount;
     private Action BeginBattle;
     private Action EndBattle;
+    private Action localizeTxt;
 
     private Text goodLiveText;
     private Text goodDeathText;
@@ -38,11 +39,15 @@ public class V_Window_BattleInfo : MonoBehaviour {
     void Awake() {
         Setup();
     }
+    void OnDestroy() {
+        Localization.onChangeLanguage -= localizeTxt;
+    }
     public void Setup() {
         instance = this;
         gameObject.transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         gameObject.transform.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
-        Action localizeTxt = () => {
+        Localization.onChangeLanguage -= localizeTxt;
+        localizeTxt = () => {
             Localization.SetText(transform, "BeginBtn", Localization.GetString(Localization.Key.Begin).ToUpper());
             Localization.SetText(transform, "EndBattleBtn", Localization.GetString(Localization.Key.EndBattle).ToUpper());
         };
