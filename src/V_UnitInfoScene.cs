@@ -1703,6 +1703,8 @@ public class V_UnitInfoScene : MonoBehaviour {
         // Clears the hover state when clicked, because the window is hidden in the same click.
         transform2.Find("PublishBtn").GetComponent<Button_UI>().triggerMouseOutFuncOnClick = true;
         transform2.Find("PublishBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+            // With no thumbnail to upload the button does nothing.
+            if (selectedThumbnail == null) return;
             transform.Find("PublishWindow").gameObject.SetActive(false);
             // The blocker is released only when the loading message finishes, not when the upload
             // starts.
