@@ -92,6 +92,7 @@ public class V_ObjectLogic_InventoryWorldGrab : V_IObjectActiveLogic, V_IDestroy
     }
 
     private void OnAnimComplete_GrabItem(UnitAnim unitAnim) {
+        if (state != State.GrabbingItemAtPosition || itemObject == null) return;
         // The item is passed to GrabItem before the reset clears the reference and unsubscribes.
         GrabItem(itemObject, inventory);
         ResetActiveItemObject();
@@ -101,6 +102,9 @@ public class V_ObjectLogic_InventoryWorldGrab : V_IObjectActiveLogic, V_IDestroy
     }
 
     private void OnSuperLogicInterrupted() {
+        if (state == State.MovingToPosition) {
+            walkerAnimated.StopMovingIgnoreInterruptIfMatches(OnInterruptedMovementToPosition);
+        }
         ResetActiveItemObject();
     }
 
