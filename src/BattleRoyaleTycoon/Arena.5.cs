@@ -542,6 +542,8 @@ namespace BattleRoyaleTycoon {
                 buildingQuadrantSystem.Clear();
 
                 buildingObjectList.Clear();
+                SetEntranceBuildingObject(null);
+                SetExitBuildingObject(null);
                 buildingObjectList = MyUtils.Load_List<BuildingObject>(loadList[1], (string saveJson) => { return LoadBuildingObject(saveJson, objectReferences); }, "#BUILDINGOBJECTLIST#");
                 // Entrance and exit are restored from the loaded objects. Null entries fail both
                 // "is" checks, so they are skipped here.
