@@ -222,6 +222,7 @@ namespace BattleRoyaleTycoon {
                 arena.RemoveAllWorkers();
                 // Items still in slots are dropped into the world rather than lost.
                 arena.itemsHandler.DestroySelfAndDropAllItems();
+                TimeTickSystem.OnTimeTick -= arena.TimeTickSystem_OnTimeTick;
                 Park.buildingsHandler.RemoveBuilding(Park.BuildingsHandler.BuildingType.Arena, this);
             }
 
