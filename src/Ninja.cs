@@ -217,7 +217,7 @@ using UnityEngine;
                 string[] saveArr = {
                     MyUtils.SaveEnumAsStringInt<State>(state),
                     name,
-                    "" + house.SaveId(),
+                    house == null ? "-1" : "" + house.SaveId(),
                     MyUtils.Save_Vector3(iNinja == null ? Vector3.zero : iNinja.GetPosition()),
                     skillStealth.Save_Single(),
                     skillAttack.Save_Single(),
