@@ -463,14 +463,13 @@ public class WorkshopScene : MonoBehaviour
         // Throws if no thumbnails were found, since firstCursorActionThumbnail stays null; the
         // list is expected to hold at least one, e.g. the default preview created in Awake.
         cursorActionUpload.upIndex = firstCursorActionThumbnail.index;
-        // Stops one column short of the array end so x + 1 stays in range; the last array column
-        // is never linked.
-        for (int x = 0; x < cursorMenuActionArray.GetLength(0) - 1; x ++)
+        // The last array column has no right neighbour, so null avoids reading past the array.
+        for (int x = 0; x < cursorMenuActionArray.GetLength(0); x ++)
         {
             for (int y = 0; y < cursorMenuActionArray.GetLength(1); y ++)
             {
                 CursorMenu.Single action = cursorMenuActionArray[x, y];
-                CursorMenu.Single right = cursorMenuActionArray[x + 1, y];
+                CursorMenu.Single right = x + 1 < cursorMenuActionArray.GetLength(0) ? cursorMenuActionArray[x + 1, y] : null;
                 CursorMenu.Single down = y + 1 < cursorMenuActionArray.GetLength(1) ? cursorMenuActionArray[x, y + 1] : null;
 
                 if (action != null)
