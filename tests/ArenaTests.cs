@@ -214,6 +214,26 @@ public class ArenaTests {
     }
 
     [Fact]
+    public void APlaceholderAfterTheLastObjectiveEndsTheChain() {
+        HostRun run = Play();
+        object last = System.Enum.Parse(typeof(BRT_ObjectiveSystem).GetNestedType("Type", BindingFlags.NonPublic), "L1_");
+        BRT_ObjectiveSystem.Load("{\"objectiveType\":" + (int)last + "}");
+        Assert.False(BRT_ObjectiveSystem.HasActiveObjective());
+    }
+
+    [Fact]
+    public void ASpawnPositionRemovedAtTheNextIndexSendsTheNextGuestToTheFirst() {
+        var spawns = new Arena.ArenaSpawnPositions();
+        Arena.ArenaSpawnPositions.SpawnPosition first = spawns.AddSpawnPosition(Vector3.zero, Arena.ArenaTeam.Brawler);
+        spawns.AddSpawnPosition(Vector3.one, Arena.ArenaTeam.Brawler);
+        Arena.ArenaSpawnPositions.SpawnPosition third = spawns.AddSpawnPosition(Vector3.up, Arena.ArenaTeam.Brawler);
+        spawns.GetNextSpawnPosition();
+        spawns.GetNextSpawnPosition();
+        spawns.RemoveSpawnPosition(third);
+        Assert.Same(first, spawns.GetNextSpawnPosition());
+    }
+
+    [Fact]
     public void APlacedStatueIsKeptAfterTheMonthEndSaveAndContinue() {
         HostRun run = Play();
         // The month-end save waits while the assistant's message is open.
