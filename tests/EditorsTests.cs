@@ -77,6 +77,9 @@ public class EditorsTests {
         string unused = HostRun.DataPath;
         UnitInfo unit = UnitInfo.Create("Archer");
         unit.GetExtraUnitVariableContainer().AddVariable(new VariableObject("arrows", VariableObject.Type.Int));
+        var tint = new VariableObject("tint", VariableObject.Type.Color);
+        tint.Set(valColor: "FF0000");
+        unit.GetExtraUnitVariableContainer().AddVariable(tint);
         UnitActionCondition condition = UnitActionCondition.CreateCondition(UnitActionCondition.Type.HasTargetInRange);
         condition.nameReadable = "In Range";
         unit.AddCondition(condition);
@@ -91,6 +94,9 @@ public class EditorsTests {
         Assert.Equal(new[] { UnitAction.Type.UnitVariables, UnitAction.Type.Attack, UnitAction.Type.Action }, loaded.actionList.ConvertAll(a => a.type));
         Assert.Equal("arrows", loaded.GetExtraUnitVariableContainer().variableList[0].name);
         Assert.Equal(VariableObject.Type.Int, loaded.GetExtraUnitVariableContainer().variableList[0].type);
+        string color = null;
+        loaded.GetExtraUnitVariableContainer().variableList[1].Get(ref color);
+        Assert.Equal("FF0000", color);
         Assert.Equal("In Range", loaded.conditionList[0].nameReadable);
         Assert.Same(loaded.conditionList[0], ((UnitAction_Action)loaded.actionList[2]).actionCondition);
         Assert.Equal(unit.Save(), loaded.Save());
