@@ -24,8 +24,11 @@ public class WorkshopTests {
             "key Backspace", "type Kunoichi", "key Return", "click " + Window + "/subCreate/createBtn", "click UICanvas/Window_QuestionDialog/Yes/MouseButton");
         Assert.Contains("Name=Kunoichi", File.ReadAllText(folder + "/game_Data/Workshop/ukunoichi/kunoichi.ini"));
 
-        string again = HostRun.Program(folder, new[] { "NinjaTycoon_Workshop" }, "show " + Window + "/subLoaded");
+        string again = HostRun.Program(folder, new[] { "NinjaTycoon_Workshop" }, "show " + Window + "/subLoaded",
+            "click " + Window + "/uploadBtn", "click " + Window + "/subUpload/uploadBtn", "show UICanvas/Window_QuestionDialog");
         Assert.Contains("name \"Kunoichi\"", again);
+        // With no thumbnail in the folder there is nothing to upload.
+        Assert.Contains("No active object UICanvas/Window_QuestionDialog", again);
     }
 
     [Fact]
