@@ -326,6 +326,9 @@ public class NinjaTycoonTests {
         Assert.Equal(Ninja.State.Training, ninja.GetState());
         run.Do("frames 600");
         Assert.True(ninja.skillStealth.GetTotalLevel() > stealth);
+        // Stopping it in the window offers a new training there.
+        run.Do("click Building_TrainingField", "frames 2", "click " + W("TrainingSetup") + "/StopTrainingBtn", "frames 2");
+        Assert.Contains("BeginBtn", run.Screen(W("TrainingSetup")));
     }
 
     [Fact]
