@@ -401,6 +401,17 @@ public class NinjaTycoonTests {
     }
 
     [Fact]
+    public void AWorkerCountGoalIsDoneByTheHireThatReachesIt() {
+        HostRun run = Play();
+        run.Do(Ok);
+        object goal = System.Enum.Parse(typeof(GoalSystem).GetNestedType("Type", System.Reflection.BindingFlags.NonPublic), "L1_17");
+        GoalSystem.Load(MyUtils.SaveStringWithEndpoints(new[] { "" + (int)goal }, "GOALSYSTEM"));
+        string title = GoalSystem.GetActiveGoalTitle();
+        while (GetAmountWorker() < 20) Worker.ForceHireWorker(null);
+        Assert.NotEqual(title, GoalSystem.GetActiveGoalTitle());
+    }
+
+    [Fact]
     public void TheFinalLevelsEndShowsTheWinWindowAndLeadsToTheMenu() {
         HostRun run = Play();
         run.Do(Ok, "click Building_HouseWorker", "frames 2");
