@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static BattleRoyaleTycoon.Park;
 
-/// <summary>BattleRoyaleTycoon jobs 27, 28, 31, 32, 33 (arena design and fights, research, objectives, decoration) as a player runs them from the menu's Play window, and the rules they rest on.</summary>
+/// <summary>BattleRoyaleTycoon's arena design and fights, research, objectives and decoration as a player runs them from the menu's Play window, and the rules they rest on.</summary>
 [Collection("Program")]
 public class ArenaTests {
     private const string B = "UICanvas/BRTCanvas/";

@@ -4,7 +4,7 @@ using BattleRoyaleTycoon;
 using Xunit;
 using static BattleRoyaleTycoon.Park;
 
-/// <summary>BattleRoyaleTycoon (jobs 25, 26, 29, 30, 34) as a player runs it from the menu's Play window, and the rules the jobs rest on.</summary>
+/// <summary>BattleRoyaleTycoon as a player runs it from the menu's Play window, and the rules it rests on.</summary>
 [Collection("Program")]
 public class BattleRoyaleTycoonTests {
     private const string B = "UICanvas/BRTCanvas/";

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 38 (unit editor) and 39 (animation-type and skeleton editors).</summary>
+/// <summary>The unit editor and the animation-type and skeleton editors.</summary>
 [Collection("Program")]
 public class EditorsTests {
     private const string Editor = "Canvas/V_UnitInfo";

@@ -5,7 +5,7 @@ using Xunit;
 [CollectionDefinition("Program", DisableParallelization = true)]
 public class ProgramCollection { }
 
-/// <summary>Jobs 1-7: each test starts the program itself, as a player does, in a new install folder.</summary>
+/// <summary>The start and the menus: each test starts the program itself, as a player does, in a new install folder.</summary>
 public class FrontEndTests {
     private const string SkipIntro = "frames 20|key Escape|frames 200";
     private const string French = "click Canvas/Window_MultipleChoice/Container/pfWindow_MultipleChoice_Single(Clone)#2/MouseButton|frames 10";

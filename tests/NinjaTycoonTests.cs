@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 using static NinjaTycoon;
 
-/// <summary>NinjaTycoon (jobs 8-24) as a player runs it from the menu's Play window, and the rules the jobs rest on.</summary>
+/// <summary>NinjaTycoon as a player runs it from the menu's Play window, and the rules it rests on.</summary>
 [Collection("Program")]
 public class NinjaTycoonTests {
     private static string W(string window) { return "UICanvas/pfV_Window_NinjaTycoon_" + window + "(Clone)"; }

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 35-37: Inklings, GymTycoon, the battle scenes and the challenges, opened as the editor opens V_GameScene.</summary>
+/// <summary>Inklings, GymTycoon, the battle scenes and the challenges, opened as the editor opens V_GameScene.</summary>
 [Collection("Program")]
 public class ScenesTests {
     // After ten presses of S the camera rests at (500, 209) with ortho size 200: the headquarters (381, 124) is at

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 40 (workshop content) and 41 (lifetime stats).</summary>
+/// <summary>Workshop content and lifetime stats.</summary>
 [Collection("Program")]
 public class WorkshopTests {
     private const string Window = "UICanvas/V_Window_NinjaTycoon_Workshop";
