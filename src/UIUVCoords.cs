@@ -263,24 +263,8 @@ public class UIUVCoords : MonoBehaviour {
 		// the cursor. Only the display is updated; the fields stay as they are.
 		transform.Find("Image").GetComponent<Button_UI>().MouseUpdate = () => {
 			if (state == 1){
-				Vector3 mousePosition = uiCamera.ScreenToWorldPoint(Input.mousePosition);
-				Vector3 localPos = transform.InverseTransformPoint(mousePosition);
-				Vector2 localPosMapped = new Vector2(squareTextureWidth / 2f + localPos.x, squareTextureHeight / 2f + localPos.y);
-				int _x0 = Mathf.RoundToInt(localPosMapped.x / squareTextureWidth * texture.width)-1;
-				int _y0 = Mathf.RoundToInt(localPosMapped.y / squareTextureHeight * texture.height)-1;
-				if (_x0 >= texture.width) {
-					_x0 = texture.width - 1;
-				}
-				if (_y0 >= texture.height) {
-					_y0 = texture.height - 1;
-				}
-				if (_x0 < 0) {
-					_x0 = 0;
-				}
-				if (_y0 < 0) {
-					_y0 = 0;
-				}
-				RefreshUVSelectionSquare(x0, y0, _x0, _y0, texture.width, texture.height);
+				Vector2 coord = GetTextureXY();
+				RefreshUVSelectionSquare(x0, y0, (int)coord.x, (int)coord.y, texture.width, texture.height);
 			}
 		};
 		SetMessage(string.Empty);
