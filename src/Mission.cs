@@ -129,8 +129,8 @@ public static partial class NinjaTycoon
         }
 
         /// <summary>
-        /// Fields are read by position: state, info, outcome, ninja id list, then tick count. This
-        /// must match the order written by Save_Single.
+        /// Fields are read by position: state, info, outcome, ninja id list, tick count, then a
+        /// complete mission's results. This must match the order written by Save_Single.
         /// </summary>
         private Mission(string save)
         {
@@ -158,8 +158,9 @@ public static partial class NinjaTycoon
 
                 if (state == State.Complete)
                 {
-                    // Already complete
-                    finishMissionResults = CalculateFinishMissionResults(ninjaList, missionInfo, MissionInfo.Outcome.Result.CalculateResult(ninjaList, outcome));
+                    // Already complete: the saved results come back as they were, since their
+                    // bonuses are already in the ninjas' saved skills.
+                    finishMissionResults = FinishMissionResults.Load(content[5]);
                 }
                 else
                 {
@@ -253,6 +254,38 @@ public static partial class NinjaTycoon
                 {
 
                 }
+
+                public static string Save_Static(NinjaResult ninjaResult)
+                {
+                    Bonus bonus = ninjaResult as Bonus ?? new Bonus();
+                    return ninjaResult.GetType().Name + "," + ninjaResult.ninja.SaveId() + "," + bonus.bonusSkillAmount + "," + MyUtils.SaveEnumAsStringInt(bonus.skillType);
+                }
+
+                public static NinjaResult Load_Static(string save)
+                {
+                    string[] content = save.Split(',');
+                    NinjaResult ninjaResult = content[0] == "Bonus" ? new Bonus { bonusSkillAmount = int.Parse(content[2]), skillType = MyUtils.GetEnumFromStringInt<Ninja.Skill.Type>(content[3]) } : content[0] == "Death" ? new Death() : new Injured();
+                    ninjaResult.ninja = Ninja.LoadId(int.Parse(content[1]));
+                    return ninjaResult;
+                }
+            }
+
+            public string Save()
+            {
+                return MyUtils.SaveStringWithEndpoints(new string[] {
+                    MyUtils.SaveEnumAsStringInt(outcomeResult.type),
+                    "" + outcomeResult.resultNinja.SaveId(),
+                    MyUtils.Save_List(ninjaResultList, NinjaResult.Save_Static, "#NINJARESULTLIST#"),
+                }, "FINISHMISSIONRESULTS");
+            }
+
+            public static FinishMissionResults Load(string save)
+            {
+                string[] content = MyUtils.LoadStringWithEndpoints(save, "FINISHMISSIONRESULTS");
+                return new FinishMissionResults {
+                    outcomeResult = new MissionInfo.Outcome.Result { type = MyUtils.GetEnumFromStringInt<MissionInfo.Outcome.Result.Type>(content[0]), resultNinja = Ninja.LoadId(int.Parse(content[1])) },
+                    ninjaResultList = MyUtils.Load_List<NinjaResult>(content[2], NinjaResult.Load_Static, "#NINJARESULTLIST#"),
+                };
             }
 
             /// <summary>
@@ -499,6 +532,7 @@ public static partial class NinjaTycoon
                 outcome.Save_Single(),
                 MyUtils.Save_List(ninjaList, ninja => {return "" + ninja.SaveId();}, "#NINJAIDLIST#"),
                 ""+timeTickCount,
+                state == State.Complete ? finishMissionResults.Save() : "",
             }, "MISSIONSINGLE");
         }
 

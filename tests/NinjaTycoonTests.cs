@@ -121,6 +121,23 @@ public class NinjaTycoonTests {
     }
 
     [Fact]
+    public void AMissionCompletedBeforeTheMonthsSaveLoadsWithItsResultsAndTheSameSkills() {
+        HostRun run = CampaignWithNinja();
+        run.Do("click " + W("AvailableMissionList") + "/container/mission_0", "frames 2", "click " + W("MissionSetup") + "/containerNinja/containerNinja/ninja",
+            "frames 2", "click " + W("MissionSetup") + "/BeginBtn", "frames 1500");
+        Assert.True(Mission.activeMissionList[0].IsComplete());
+        bool saved = false;
+        FileSystem.OnFileSave += (sender, e) => saved = true;
+        RunUntil(run, () => saved, 700);
+        string save = FileSystem.File_Load(FileSystem.GetContinueFile());
+        LoadGame(FileSystem.GetContinueFile());
+        run.Do("frames 5");
+        FileSystem.SaveFile before = FileSystem.SaveFile.Load(save), after = FileSystem.SaveFile.Load(FileSystem.Save());
+        Assert.Equal(before.ninja, after.ninja);
+        Assert.Equal(before.mission, after.mission);
+    }
+
+    [Fact]
     public void ContinueLoadsTheNewestAutosave() {
         HostRun run = Play();
         run.Do(Ok, Build("GoldMine"), SuperFast, "frames 620");
