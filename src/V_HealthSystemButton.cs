@@ -90,8 +90,8 @@ public class V_HealthSystemButton : V_IHealthSystemButton {
      * Simulte a massive damage that is un-interceptable and removes all buttons inCombo
      * */
     public void DamageCombo(V_Object attacker, V_ComboInfo combo) {
-        // OnDeadByCombo fires even while invulnerable, although then no buttons are removed and
-        // IsDead stays false.
+        // While invulnerable no buttons are removed, so the unit stays alive and OnDeadByCombo is
+        // not raised.
         if (IsDead()) {
             return;
         }
@@ -99,7 +99,7 @@ public class V_HealthSystemButton : V_IHealthSystemButton {
             healthButtonList.RemoveAt(0);
         }
 
-        if (OnDeadByCombo != null) OnDeadByCombo(this, new OnDeadByComboEventArgs { attacker = attacker, combo = combo });
+        if (!invulnerable && OnDeadByCombo != null) OnDeadByCombo(this, new OnDeadByComboEventArgs { attacker = attacker, combo = combo });
     }
 
     public void SetInvulnerable(bool invuln) {

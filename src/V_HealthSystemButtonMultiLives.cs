@@ -138,7 +138,7 @@ public class V_HealthSystemButtonMultiLives : V_IHealthSystemButtonMultiLives, V
     /// <summary>
     /// Clears only the current life; with lives still queued the next one becomes current (raising
     /// OnDeadSingleLife) and the unit is not dead afterwards, yet OnDeadByCombo is raised anyway.
-    /// While invulnerable nothing is removed but the event still fires.
+    /// While invulnerable nothing is removed and the event is not raised.
     /// </summary>
     public void DamageCombo(V_Object attacker, V_ComboInfo combo) {
         if (IsDead()) {
@@ -160,7 +160,7 @@ public class V_HealthSystemButtonMultiLives : V_IHealthSystemButtonMultiLives, V
             });
         }
 
-        if (OnDeadByCombo != null) OnDeadByCombo(this, new OnDeadByComboEventArgs {
+        if (!invulnerable && OnDeadByCombo != null) OnDeadByCombo(this, new OnDeadByComboEventArgs {
             attacker = attacker,
             combo = combo
         });

@@ -103,14 +103,15 @@ public class V_IConstruction_Actee_Class : V_IConstruction_Actee {
     }
 
     /// <summary>
-    /// Consumes at most one unit of requirement, for the first inventory item that can be used.
-    /// Nothing is taken out of the inventory here.
+    /// Consumes at most one unit of requirement, for the first inventory item that can be used,
+    /// and takes that item out of the inventory.
     /// </summary>
     public void AddProgress(V_IConstruction_Actor constructionActor, V_Inventory inventory) {
         List<V_ItemBundle> itemBundleList = inventory.GetContents();
         foreach (V_ItemBundle itemBundle in itemBundleList) {
             if (CanAddProgress(itemBundle.GetItemType())) {
                 AddProgress(constructionActor, itemBundle.GetItemType());
+                inventory.TryRemoveItem(itemBundle.GetItemType());
                 break;
             }
         }

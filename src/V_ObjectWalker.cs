@@ -119,15 +119,15 @@ public class V_ObjectWalker : V_IObjectWalker, V_IDestroySelf {
                     // starts from a clean, stopped walker.
                     moveToPositionRefresher = null;
                     if (OnStopMoving != null) OnStopMoving();
+                    // Arrival ends the move, so a later stop must not report this finished move as
+                    // interrupted.
+                    OnPathMovementInterrupted = null;
                     // The callback is taken out of the field before it is invoked. If it starts a
-                    // new move, its new callback is not wiped out, and a re-entrant stop cannot
+                    // new move, its new callbacks are not wiped out, and a re-entrant stop cannot
                     // fire it twice.
                     Action<Vector3> temp = OnPathArrivedAtPosition;
                     OnPathArrivedAtPosition = null;
                     if (temp != null) temp(GetPosition());
-                    // Arrival ends the move, so a later stop must not report this finished move as
-                    // interrupted.
-                    OnPathMovementInterrupted = null;
                 }
             }
         } else {

@@ -155,8 +155,8 @@ public class V_ObjectWalker_Pathfinding : V_IObjectWalker, V_IDestroySelf {
         if (OnStopMoving != null) OnStopMoving();
         Action<Vector3> temp = OnPathArrivedAtPosition;
         OnPathArrivedAtPosition = null;
-        if (temp != null) temp(GetPosition());
         OnPathMovementInterrupted = null;
+        if (temp != null) temp(GetPosition());
     }
 
     /// <summary>

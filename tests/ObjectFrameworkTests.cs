@@ -56,6 +56,50 @@ public class ObjectFrameworkTests {
     }
 
     [Fact]
+    public void AMoveStartedOnArrivalStillReportsItsInterruption() {
+        new GameObject("AstarPath", typeof(AstarPath)).GetComponent<AstarPath>().Scan();
+        int interrupted = 0;
+        bool arrived = false;
+        var walker = new V_ObjectWalker(new Vector3(100, 100), 60f);
+        walker.MoveTo(new Vector3(130, 100), p => walker.MoveTo(new Vector3(300, 100), null, q => interrupted++), null);
+        for (int i = 0; i < 100; i++) walker.Update(.02f);
+        V_ObjectWalkerAnimated unit = V_Object.CreateBasicUnit(new Vector3(200, 300), Team.GetGood(), 60f, 10, null).GetLogic<V_ObjectWalkerAnimated>();
+        unit.MoveTo(new Vector3(230, 300), 5f, null, p => { arrived = true; unit.MoveTo(new Vector3(900, 300), 5f, null, null, q => interrupted++); });
+        for (int i = 0; i < 200 && !arrived; i++) EngineHost.Step();
+        EngineHost.Step();
+        walker.StopMoving();
+        unit.StopMoving();
+        Assert.Equal(2, interrupted);
+    }
+
+    [Fact]
+    public void AComboSparesAnInvulnerableUnit() {
+        var button = new V_HealthSystemButton(new System.Collections.Generic.List<Player.GamepadButton> { Player.GamepadButton.X });
+        var lives = new V_HealthSystemButtonMultiLives(new System.Collections.Generic.List<System.Collections.Generic.List<Player.GamepadButton>> { new() { Player.GamepadButton.X } });
+        int dead = 0;
+        button.OnDeadByCombo += (sender, e) => dead++;
+        lives.OnDeadByCombo += (sender, e) => dead++;
+        button.SetInvulnerable(true);
+        lives.SetInvulnerable(true);
+        button.DamageCombo(null, new V_ComboInfo("Combo"));
+        lives.DamageCombo(null, new V_ComboInfo("Combo"));
+        Assert.Equal(0, dead);
+        Assert.False(button.IsDead());
+    }
+
+    [Fact]
+    public void ProgressFromAnInventoryUsesUpTheItem() {
+        V_ItemType wood = new V_ItemType("Wood");
+        var site = new V_IConstruction_Actee_Class(new[] { new V_ItemBundle(wood, 2) });
+        var inventory = new V_Inventory(5);
+        inventory.TryAddItem(wood);
+        site.AddProgress(new V_IConstruction_Actor_Class(inventory), inventory);
+        site.AddProgress(new V_IConstruction_Actor_Class(inventory), inventory);
+        Assert.True(inventory.IsEmpty());
+        Assert.False(site.IsComplete());
+    }
+
+    [Fact]
     public void ATimerObjectFiresAfterItsTime() {
         bool fired = false;
         V_Object.CreateFunctionTimerObject(() => fired = true, 1f);
