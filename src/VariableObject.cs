@@ -639,6 +639,9 @@ public class VariableObject {
             case Type.Position: return MyUtils.Save_Vector3((Vector3)val);
             case Type.Bool: return MyUtils.Save_Bool((bool)val);
             case Type.Value: return "";
+            case Type.Int_List:
+                if (val == null) return "";
+                return MyUtils.Save_ListEndPoints<int>((List<int>)val, i => "" + i, "INTLIST");
             case Type.CodeBlock:
                 if (val == null) return "";
                 return ((UnitActionCodeBlock)val).Save();
@@ -668,6 +671,7 @@ public class VariableObject {
             case Type.Float: return MyUtils.Load_Float(save, 1000f);
             case Type.Position: return MyUtils.Load_Vector3(save);
             case Type.Bool: return MyUtils.Load_Bool(save);
+            case Type.Int_List: return MyUtils.Load_ListEndPoints<int>(save, MyUtils.Parse_Int, "INTLIST");
             case Type.CodeBlock: return UnitActionCodeBlock.Load(save);
             case Type.Condition: return UnitActionCondition.Load(save);
             case Type.Condition_List:

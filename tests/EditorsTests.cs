@@ -80,6 +80,9 @@ public class EditorsTests {
         var tint = new VariableObject("tint", VariableObject.Type.Color);
         tint.Set(valColor: "FF0000");
         unit.GetExtraUnitVariableContainer().AddVariable(tint);
+        var targets = new VariableObject("targets", VariableObject.Type.Int_List);
+        targets.Set(valIntList: new System.Collections.Generic.List<int> { 3, 5 });
+        unit.GetExtraUnitVariableContainer().AddVariable(targets);
         UnitActionCondition condition = UnitActionCondition.CreateCondition(UnitActionCondition.Type.HasTargetInRange);
         condition.nameReadable = "In Range";
         unit.AddCondition(condition);
@@ -97,6 +100,9 @@ public class EditorsTests {
         string color = null;
         loaded.GetExtraUnitVariableContainer().variableList[1].Get(ref color);
         Assert.Equal("FF0000", color);
+        System.Collections.Generic.List<int> numbers = null;
+        Assert.True(loaded.GetExtraUnitVariableContainer().variableList[2].Get(ref numbers));
+        Assert.Equal(new[] { 3, 5 }, numbers);
         Assert.Equal("In Range", loaded.conditionList[0].nameReadable);
         Assert.Same(loaded.conditionList[0], ((UnitAction_Action)loaded.actionList[2]).actionCondition);
         Assert.Equal(unit.Save(), loaded.Save());
