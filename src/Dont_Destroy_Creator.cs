@@ -39,7 +39,7 @@ public class Dont_Destroy_Creator : MonoBehaviour
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
 
             Debug.Log("Dont_Destroy_Creator.Init();");
-            Debug.Log("GAME: " + GameHandler.GAME.BattleRoyaleTycoon);
+            Debug.Log("GAME: " + GameHandler.game);
             Debug.Log("OS:" + Application.platform + "; RAM: " + SystemInfo.systemMemorySize + "; Version: " + GameHandler.version);
             Debug.Log("GPU: " + SystemInfo.graphicsDeviceVendor + "; " + SystemInfo.graphicsDeviceName + "; VRAM: " + SystemInfo.graphicsMemorySize);
 

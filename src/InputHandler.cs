@@ -270,10 +270,11 @@ public static class InputHandler {
                 if (IsActiveInput_Gamepad() && onControllerDisconnected != null) {
                     onControllerDisconnected();
                 }
-                if (onControllerReconnected != null) {
+            } else {
+                // A controller active again after a gamepad was lost is a reconnect.
+                if (lastActiveController == null && IsActiveInput_Gamepad() && onControllerReconnected != null) {
                     onControllerReconnected();
                 }
-            } else {
                 lastActiveController = activeController;
                 switch (lastActiveController.type) {
                     default:

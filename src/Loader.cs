@@ -96,8 +96,8 @@ public class Loader : MonoBehaviour {
     public static void LoadMainMenu() {
         // File_Save drops writes within 30 s of the last, so the game being left writes its last stats now.
         GameState_Stats.File_Save_Forced();
-        // The main menu scene name is built by appending the suffix to the enum value's name.
-        Load(GameHandler.GAME.BattleRoyaleTycoon + "_MainMenu");
+        // The main menu scene name is built by appending the suffix to the built game's name.
+        Load(GameHandler.game + "_MainMenu");
     }
 
     public static void Load(string level) {

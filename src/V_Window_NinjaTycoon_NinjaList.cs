@@ -104,7 +104,7 @@ public class V_Window_NinjaTycoon_NinjaList : MonoBehaviour
         if (UICanvas.GetScreenRatio() < (1 + (2f) / 5)) { transform.localScale = new Vector3(.9f, .9f, 1f); }
         RefreshAllNinjas();
 
-        // These static subscriptions are added on every Show and are not removed in Hide.
+        // These static subscriptions are added on every Show and removed in Hide.
         Ninja.OnAnyNinjaChangeState += OnAnyNinjaChangeState;
         Ninja.OnRecruitNinja += OnRecruitNinja;
     }
@@ -304,6 +304,8 @@ public class V_Window_NinjaTycoon_NinjaList : MonoBehaviour
         // Detaches the per-row ninja handlers so a hidden list stops updating.
         this.ClearEventCallbacks();
         this.ClearEventCallbacks = MyUtils.EmptyAction;
+        Ninja.OnAnyNinjaChangeState -= OnAnyNinjaChangeState;
+        Ninja.OnRecruitNinja -= OnRecruitNinja;
     }
 
     public static void Show()

@@ -123,7 +123,7 @@ namespace BattleRoyaleTycoon {
             }
             
             public void AddObjectWithSizeToQuadrantSystem(BuildingQuadrantSystem buildingQuadrantSystem) {
-                buildingQuadrantSystem.AddObjectWithSize(quadrantPosition, this, GetSize(GetGridInfo()));
+                buildingQuadrantSystem.AddObjectWithSize(quadrantPosition, this, GetSize());
             }
             
             public void RemoveObjectWithSizeFromQuadrantSystem(BuildingQuadrantSystem buildingQuadrantSystem) {
@@ -220,13 +220,13 @@ namespace BattleRoyaleTycoon {
             }
             
             /// <summary>
-            /// Sets walkable only where the value is 1 and unwalkable everywhere else, the opposite
-            /// of ApplyPathfindingWalls.
+            /// Sets walkable again where the value is 1, the cells ApplyPathfindingWalls made
+            /// unwalkable; the other cells stay walkable as ApplyPathfindingWalls left them.
             /// </summary>
             protected static void RemovePathfindingWalls(V_IPathfinding pathfinding, PosXY_Int originXY, int[,] pathfindingWalls) {
                 for (int x = 0; x < pathfindingWalls.GetLength(1); x++) {
                     for (int y = 0; y < pathfindingWalls.GetLength(0); y++) {
-                        pathfinding.SetWalkable(originXY.x + x, originXY.y + y, (pathfindingWalls[y, x] == 1));
+                        if (pathfindingWalls[y, x] == 1) pathfinding.SetWalkable(originXY.x + x, originXY.y + y, true);
                     }
                 }
             }
