@@ -271,8 +271,8 @@ public static class InputHandler {
                     onControllerDisconnected();
                 }
             } else {
-                // A controller active again after a gamepad was lost is a reconnect.
-                if (lastActiveController == null && IsActiveInput_Gamepad() && onControllerReconnected != null) {
+                // A gamepad active again after a gamepad was lost is a reconnect.
+                if (lastActiveController == null && IsActiveInput_Gamepad() && activeController.type == ControllerType.Joystick && onControllerReconnected != null) {
                     onControllerReconnected();
                 }
                 lastActiveController = activeController;

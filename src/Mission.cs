@@ -159,8 +159,9 @@ public static partial class NinjaTycoon
                 if (state == State.Complete)
                 {
                     // Already complete: the saved results come back as they were, since their
-                    // bonuses are already in the ninjas' saved skills.
-                    finishMissionResults = FinishMissionResults.Load(content[5]);
+                    // bonuses are already in the ninjas' saved skills. A save from before they
+                    // were kept has no sixth field and calculates them.
+                    finishMissionResults = content.Length > 5 ? FinishMissionResults.Load(content[5]) : CalculateFinishMissionResults(ninjaList, missionInfo, MissionInfo.Outcome.Result.CalculateResult(ninjaList, outcome));
                 }
                 else
                 {
